@@ -1,0 +1,81 @@
+using UnityEngine;
+using System.Collections.Generic;
+using System.IO;
+using System.Windows.Forms;
+
+namespace GameEditor
+{
+	public class PictureLoader : MonoBehaviour
+	{
+		private Texture2D img;
+		public UnityEngine.UI.Image image;
+
+		public Sprite sprite;
+
+		byte[] _data;
+		string _fileName;
+
+		// Use this for initialization
+		void Start()
+		{
+		}
+
+		// Update is called once per frame
+		void Update()
+		{
+		}
+
+		public void load()
+		{
+			OpenFileDialog FilesSeclet = new OpenFileDialog();
+			FilesSeclet.Title = "请选择头像图片";
+			FilesSeclet.Multiselect = false;
+			FilesSeclet.Filter = "图片文件(*.jpg,*.png,*.bmp)|*.jpg;*.png;*.bmp";
+
+			if (FilesSeclet.ShowDialog() == DialogResult.OK)
+			{
+				_fileName = FilesSeclet.SafeFileName;
+				StartCoroutine(GetTexture(("file://" + FilesSeclet.FileName)));
+			}
+			else
+			{
+				_data = null;
+			}
+		}
+
+		public void save()
+		{
+			if (_data == null) return;
+
+			string path = DataPathManager.saveData_event;
+			FileStream sw = new FileStream(path + _fileName, FileMode.OpenOrCreate);
+			sw.SetLength(0);
+			BinaryWriter writer = new BinaryWriter(sw);
+
+			writer.Write(_data);
+			writer.Close();
+			sw.Close();
+			sw.Dispose();
+		}
+
+		private System.Collections.IEnumerator GetTexture(string url)
+		{
+			WWW www = new WWW(url);
+
+			yield return www;
+
+			if (www.isDone && www.error == null)
+			{
+				img = new Texture2D(800, 480);
+
+				img = www.texture;
+
+				sprite = Sprite.Create(img, new Rect(0f, 0f, img.width, img.height), new Vector2(0.5f, 0.5f));
+
+				image.sprite = sprite;
+
+				_data = image.sprite.texture.EncodeToJPG();
+			}
+		}
+	}
+}

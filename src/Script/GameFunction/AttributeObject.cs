@@ -1,0 +1,232 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Xml;
+using GameLogic;
+
+public abstract class AttributeObject : ILogicObject
+{
+	public enum Type
+	{
+		Null,
+		// 数值型
+		Value,
+		// 字符串
+		String,
+		// 布尔型
+		Bool,
+		// 等级型
+		Level,
+		// 分级型数值
+		GradeValue,
+		// 状态型
+		State,
+		// 数值型数组
+		ValueArray,
+		// 热情型数值
+		Zeal,
+		// 字符串数组
+		StringArray,
+		// 等级数组
+		LevelArray,
+	}
+
+	public Type type
+	{
+		get { return _type; }
+	}
+
+	// 缓冲误差, 小于此就不成变化
+	protected static double ERROR_VALUE = 0.00001;
+	protected static int	DEFAULT_DOT = 5;
+
+	protected string _name;
+	public string titleName
+	{
+		get { return _name; }
+	}
+
+	protected string _desc;
+	public string desc
+	{
+		get { return _desc; }
+	}
+
+	protected Type _type;
+
+	public abstract Dictionary<string, FunctionData> functionDict { get; }
+	public abstract Dictionary<string, ConditionData> conditionDict { get; }
+
+	// 重置
+	public abstract void reset();
+
+	public IndexNode<ILogicObject> createIndexNode()
+	{
+		return new IndexNode<ILogicObject>(_name, this);
+	}
+
+	public bool onLogicDataInit(LogicManager lm)
+	{
+		return _onInit(lm);
+	}
+
+	public virtual double value
+	{
+		get { return 0; }
+		set { }
+	}
+	public virtual string valueString
+	{
+		get { return string.Empty; }
+		set { }
+	}
+
+	public void xml_save(XmlTextWriter xWriter)
+	{
+		xml_onSave(xWriter);
+	}
+	protected abstract void xml_onSave(XmlTextWriter xWriter);
+
+	public bool xml_load(XmlReader xReader)
+	{
+		try
+		{
+			xml_onLoad(xReader);
+		}
+		catch(Exception)
+		{
+			throw new Exception("Load failed!:" + titleName);
+		}
+		return true;
+	}
+	protected abstract bool xml_onLoad(XmlReader xReader);
+
+
+	protected virtual bool _onLoadConfigData(string str)
+	{
+		return true;
+	}
+
+	protected virtual bool _onInit(LogicManager lm)
+	{
+		return true;
+	}
+
+	public static Dictionary<string, AttributeObject> CreateByConfig(string configFilename)
+	{
+		if (!Func.FileExists(configFilename))
+		{
+			return null;
+		}
+		// 读取文件内容
+		byte[] configbytes = Func.readBytes(configFilename);
+		StreamReader sr = new StreamReader(new MemoryStream(configbytes));
+		string str1 = string.Empty;
+
+		// 返回内容
+		Dictionary<string, AttributeObject> rd = new Dictionary<string, AttributeObject>();
+
+		string returnString = string.Empty;
+
+		do
+		{
+			// 判断一个 [类名][定义类型]
+			if (returnString.Contains("[") && returnString.Contains("]"))
+			{
+				str1 = returnString.Split(new char[2] { '[', ']' }, StringSplitOptions.RemoveEmptyEntries)[0];
+
+				// 创建
+				if (rd.ContainsKey(str1))
+				{
+					throw new Exception("重复定义:" + str1);
+				}
+				else
+				{
+					do
+					{
+						returnString = sr.ReadLine();
+						returnString = returnString.Replace(" ", string.Empty);
+
+						if (returnString.Contains("Type") && returnString.Contains("="))
+						{
+							string[] @params = returnString.Split(new char[] { '=' }, StringSplitOptions.RemoveEmptyEntries);
+							if (@params.Length >= 2)
+							{
+								switch (@params[1])
+								{
+									case "Value":
+										rd[str1] = new AttributeValue();
+										rd[str1]._type = Type.Value;
+										rd[str1]._name = str1;
+										break;
+									case "GradeValue":
+										rd[str1] = new AttributeGradeValue();
+										rd[str1]._type = Type.GradeValue;
+										rd[str1]._name = str1;
+										break;
+									case "String":
+										rd[str1] = new AttributeString();
+										rd[str1]._type = Type.String;
+										rd[str1]._name = str1;
+										break;
+									case "Bool":
+										rd[str1] = new AttributeBool();
+										rd[str1]._type = Type.Bool;
+										rd[str1]._name = str1;
+										break;
+									case "Level":
+										rd[str1] = new AttributeLevel();
+										rd[str1]._type = Type.Level;
+										rd[str1]._name = str1;
+										break;
+									case "ValueArray":
+										rd[str1] = new AttributeValueArray();
+										rd[str1]._type = Type.ValueArray;
+										rd[str1]._name = str1;
+										break;
+									case "Zeal":
+										rd[str1] = new AttributeZeal();
+										rd[str1]._type = Type.Zeal;
+										rd[str1]._name = str1;
+										break;
+									case "StringArray":
+										break;
+									case "LevelArray":
+										break;
+								}
+							}
+						}
+						else if (returnString.Contains("Desc") && returnString.Contains("="))
+						{
+							string[] @params = returnString.Split(new char[] { '=' }, StringSplitOptions.RemoveEmptyEntries);
+							if (@params.Length >= 2)
+							{
+								rd[str1]._desc = @params[1];
+							}
+						}
+						else if (returnString.Contains("="))
+						{
+							if (rd.ContainsKey(str1))
+							{
+								rd[str1]._onLoadConfigData(returnString);
+							}
+							else
+							{
+								throw new Exception("未定义类型:" + str1);
+							}
+						}
+					} while (!sr.EndOfStream && !returnString.Contains("[") && !returnString.Contains("]"));
+				}
+			}
+			else
+			{
+				returnString = sr.ReadLine();
+			}
+		} while (!sr.EndOfStream);
+
+		sr.Close();
+		sr.Dispose();
+
+		return rd;
+	}
+}

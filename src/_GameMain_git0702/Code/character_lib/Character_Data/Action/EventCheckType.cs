@@ -1,0 +1,9 @@
+public enum EventCheckType
+{
+	Year = 0,
+	Season,
+	Hour,
+	Minute,
+	OnAction,
+	NewGame,
+}

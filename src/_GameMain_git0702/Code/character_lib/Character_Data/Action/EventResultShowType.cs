@@ -1,0 +1,7 @@
+public enum EventResultShowType
+{
+	All = 0,
+	Enabled,
+	RandomEnabledOne,
+	OrderEnabledOne,
+}
