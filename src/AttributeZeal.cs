@@ -8,23 +8,23 @@ public class AttributeZeal : AttributeObject
 {
     public static Dictionary<string, ConditionData> _condDict = new Dictionary<string, ConditionData>()
     {
-        {NAME_COND_GradeGreaterEqual, new ConditionData(NAME_COND_GradeGreaterEqual, ValueArgs.Type.SINGLE, new List<ArgsInputType>() { ArgsInputType.Int}, (target, args) => {return (target as AttributeZeal).grade >= args.value;})},
-        {NAME_COND_GradeLessEqual, new ConditionData(NAME_COND_GradeLessEqual, ValueArgs.Type.SINGLE, new List<ArgsInputType>() { ArgsInputType.Int} , (target, args) => {return (target as AttributeZeal).grade <= args.value;})},
-        {NAME_COND_GradeInRange, new ConditionData(NAME_COND_GradeInRange, ValueArgs.Type.LIST, new List<ArgsInputType>() { ArgsInputType.UIntRange } , (target, args) => {return (target as AttributeZeal).grade >= args.valueList[0] && (target as AttributeZeal).grade <= args.valueList[1];})},
-        {NAME_COND_GradeOutRange, new ConditionData(NAME_COND_GradeOutRange, ValueArgs.Type.LIST, new List<ArgsInputType>() { ArgsInputType.UIntRange } , (target, args) => {return (target as AttributeZeal).grade < args.valueList[0] || (target as AttributeZeal).grade > args.valueList[1];})},
+        {NAME_COND_GradeGreaterEqual, new ConditionData(NAME_COND_GradeGreaterEqual, ValueArgs.Type.Value, new List<ArgsInputType>() { ArgsInputType.Int}, (target, args) => {return (target as AttributeZeal).grade >= args.value;})},
+        {NAME_COND_GradeLessEqual, new ConditionData(NAME_COND_GradeLessEqual, ValueArgs.Type.Value, new List<ArgsInputType>() { ArgsInputType.Int} , (target, args) => {return (target as AttributeZeal).grade <= args.value;})},
+        {NAME_COND_GradeInRange, new ConditionData(NAME_COND_GradeInRange, ValueArgs.Type.ValueArray, new List<ArgsInputType>() { ArgsInputType.UIntRange } , (target, args) => {return (target as AttributeZeal).grade >= args.valueList[0] && (target as AttributeZeal).grade <= args.valueList[1];})},
+        {NAME_COND_GradeOutRange, new ConditionData(NAME_COND_GradeOutRange, ValueArgs.Type.ValueArray, new List<ArgsInputType>() { ArgsInputType.UIntRange } , (target, args) => {return (target as AttributeZeal).grade < args.valueList[0] || (target as AttributeZeal).grade > args.valueList[1];})},
 
-        {NAME_COND_MaxGradeGreaterEqual, new ConditionData(NAME_COND_MaxGradeGreaterEqual, ValueArgs.Type.SINGLE, new List<ArgsInputType>() { ArgsInputType.Int} , (target, args) => {return (target as AttributeZeal).maxGrade >= args.value;})},
-        {NAME_COND_MaxGradeLessEqual, new ConditionData(NAME_COND_MaxGradeLessEqual, ValueArgs.Type.SINGLE, new List<ArgsInputType>() { ArgsInputType.Int} , (target, args) => {return (target as AttributeZeal).maxGrade <= args.value;})},
-        {NAME_COND_MaxGradeInRange, new ConditionData(NAME_COND_MaxGradeInRange, ValueArgs.Type.LIST, new List<ArgsInputType>() { ArgsInputType.UIntRange } , (target, args) => {return (target as AttributeZeal).maxGrade >= args.valueList[0] && (target as AttributeZeal).maxGrade <= args.valueList[1];})},
-        {NAME_COND_MaxGradeOutRange, new ConditionData(NAME_COND_MaxGradeOutRange, ValueArgs.Type.LIST, new List<ArgsInputType>() { ArgsInputType.UIntRange } , (target, args) => {return (target as AttributeZeal).maxGrade < args.valueList[0] || (target as AttributeZeal).maxGrade > args.valueList[1];})}
+        {NAME_COND_MaxGradeGreaterEqual, new ConditionData(NAME_COND_MaxGradeGreaterEqual, ValueArgs.Type.Value, new List<ArgsInputType>() { ArgsInputType.Int} , (target, args) => {return (target as AttributeZeal).maxGrade >= args.value;})},
+        {NAME_COND_MaxGradeLessEqual, new ConditionData(NAME_COND_MaxGradeLessEqual, ValueArgs.Type.Value, new List<ArgsInputType>() { ArgsInputType.Int} , (target, args) => {return (target as AttributeZeal).maxGrade <= args.value;})},
+        {NAME_COND_MaxGradeInRange, new ConditionData(NAME_COND_MaxGradeInRange, ValueArgs.Type.ValueArray, new List<ArgsInputType>() { ArgsInputType.UIntRange } , (target, args) => {return (target as AttributeZeal).maxGrade >= args.valueList[0] && (target as AttributeZeal).maxGrade <= args.valueList[1];})},
+        {NAME_COND_MaxGradeOutRange, new ConditionData(NAME_COND_MaxGradeOutRange, ValueArgs.Type.ValueArray, new List<ArgsInputType>() { ArgsInputType.UIntRange } , (target, args) => {return (target as AttributeZeal).maxGrade < args.valueList[0] || (target as AttributeZeal).maxGrade > args.valueList[1];})}
     };
 
     public static Dictionary<string, FunctionData> _funcDict = new Dictionary<string, FunctionData>()
     {
-       {NAME_FUNC_AddDownValue, new FunctionData(NAME_FUNC_AddDownValue, ValueArgs.Type.SINGLE, new List<ArgsInputType>() { ArgsInputType.Double}, (target, args, count, buf) => {return (target as AttributeZeal).addDynamicDownValue(args.value * count, buf);})},
-       {NAME_FUNC_AddUpTimeRatio, new FunctionData(NAME_FUNC_AddUpTimeRatio, ValueArgs.Type.SINGLE, new List<ArgsInputType>() { ArgsInputType.Ratio}, (target, args, count, buf) => {return (target as AttributeZeal).addUpTimeRatio(args.value * count, buf);})},
-       {NAME_FUNC_AddMaxGrade, new FunctionData(NAME_FUNC_AddMaxGrade, ValueArgs.Type.SINGLE, new List<ArgsInputType>() { ArgsInputType.Int}, (target, args, count, buf) => {return (target as AttributeZeal).addDynamicMaxGrade(args.value * count, buf);})},
-       {NAME_FUNC_AddValueRatio,     new FunctionData(NAME_FUNC_AddValueRatio, ValueArgs.Type.SINGLE, new List<ArgsInputType>() { ArgsInputType.Ratio}, (target, args, count, buf) => {return (target as AttributeZeal).addValueWithRatio(args.value * count);})}
+       {NAME_FUNC_AddDownValue, new FunctionData(NAME_FUNC_AddDownValue, ValueArgs.Type.Value, new List<ArgsInputType>() { ArgsInputType.Double}, (target, args, count, buf) => {return (target as AttributeZeal).addDynamicDownValue(args.value * count, buf);})},
+       {NAME_FUNC_AddUpTimeRatio, new FunctionData(NAME_FUNC_AddUpTimeRatio, ValueArgs.Type.Value, new List<ArgsInputType>() { ArgsInputType.Ratio}, (target, args, count, buf) => {return (target as AttributeZeal).addUpTimeRatio(args.value * count, buf);})},
+       {NAME_FUNC_AddMaxGrade, new FunctionData(NAME_FUNC_AddMaxGrade, ValueArgs.Type.Value, new List<ArgsInputType>() { ArgsInputType.Int}, (target, args, count, buf) => {return (target as AttributeZeal).addDynamicMaxGrade(args.value * count, buf);})},
+       {NAME_FUNC_AddValueRatio,     new FunctionData(NAME_FUNC_AddValueRatio, ValueArgs.Type.Value, new List<ArgsInputType>() { ArgsInputType.Ratio}, (target, args, count, buf) => {return (target as AttributeZeal).addValueWithRatio(args.value * count);})}
     };
 
     public const string NAME_COND_GradeGreaterEqual = "大于等于";

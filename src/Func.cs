@@ -463,6 +463,13 @@ public static class Func
 		return UnityEngine.Random.Range(topLevelMin, topLevelMax + 1);
 	}
 
+	//条件标记，与 TBL_ConditionFunction.FlagMask 一致
+	public enum ConFlagMask
+	{
+		OR_FRONT = 1 << 0,	//子条件(或逻辑)
+		NOT = 1 << 1,		//取反判定
+	}
+
 	public static bool IsSomeValueInMask(int value, int mask)
 	{
 		return (mask == (value & mask));

@@ -450,21 +450,21 @@ public class BuffController : ILogicObject
     static BuffController()
     {
         _condDict = new Dictionary<string, ConditionData>();
-        _condDict.Add(NAME_COND_HaveClass, new ConditionData(NAME_COND_HaveClass, GameLogic.ValueArgs.Type.Number, new List<ArgsInputType>() { ArgsInputType.BuffClass },
+        _condDict.Add(NAME_COND_HaveClass, new ConditionData(NAME_COND_HaveClass, GameLogic.ValueArgs.Type.Index, new List<ArgsInputType>() { ArgsInputType.BuffClass },
             ( ILogicObject target, ValueArgs args )=>
             {
                 return (target as BuffController).haveBuffClass( (int) args.index );
             },
             "拥有[0]类Buff", false
             ));
-        _condDict.Add(NAME_COND_BuffCountGreaterEqual, new ConditionData(NAME_COND_BuffCountGreaterEqual, GameLogic.ValueArgs.Type.Boolean, new List<ArgsInputType>() { ArgsInputType.Buff, ArgsInputType.BuffCount },
+        _condDict.Add(NAME_COND_BuffCountGreaterEqual, new ConditionData(NAME_COND_BuffCountGreaterEqual, GameLogic.ValueArgs.Type.IndexValue, new List<ArgsInputType>() { ArgsInputType.Buff, ArgsInputType.BuffCount },
             (ILogicObject target, ValueArgs args) =>
             {
                 return (target as BuffController).getBuffCount((int)args.index) >= args.value;
             },
             "[0]Buff层数大于等于[1]", false
             ));
-        _condDict.Add(NAME_COND_BuffCountLessEqual, new ConditionData(NAME_COND_BuffCountLessEqual, GameLogic.ValueArgs.Type.Boolean, new List<ArgsInputType>() { ArgsInputType.Buff, ArgsInputType.BuffCount },
+        _condDict.Add(NAME_COND_BuffCountLessEqual, new ConditionData(NAME_COND_BuffCountLessEqual, GameLogic.ValueArgs.Type.IndexValue, new List<ArgsInputType>() { ArgsInputType.Buff, ArgsInputType.BuffCount },
             (ILogicObject target, ValueArgs args) =>
             {
                 return (target as BuffController).getBuffCount((int)args.index) <= args.value;
@@ -472,7 +472,7 @@ public class BuffController : ILogicObject
             "[0]Buff层数小于等于[1]", false
             ));
         _funcDict = new Dictionary<string, FunctionData>();
-        _funcDict.Add(NAME_FUNC_AddBuffCount, new FunctionData(NAME_FUNC_AddBuffCount, GameLogic.ValueArgs.Type.Boolean, new List<ArgsInputType>() { ArgsInputType.Buff, ArgsInputType.BuffCount },
+        _funcDict.Add(NAME_FUNC_AddBuffCount, new FunctionData(NAME_FUNC_AddBuffCount, GameLogic.ValueArgs.Type.IndexValue, new List<ArgsInputType>() { ArgsInputType.Buff, ArgsInputType.BuffCount },
             (ILogicObject target, ValueArgs args, int count, FunctionEntry buf) =>
             {
                 return (target as BuffController).create((int) args.index, (int)args.value);
@@ -480,7 +480,7 @@ public class BuffController : ILogicObject
             "添加[1]层[0]Buff", false
             ));
 
-        _funcDict.Add(NAME_FUNC_RemoveBuffCount, new FunctionData(NAME_FUNC_RemoveBuffCount, Player.DATA_TYPE_INT, new List<ArgsInputType>() { ArgsInputType.Buff, ArgsInputType.BuffLevel, ArgsInputType.BuffCount },
+        _funcDict.Add(NAME_FUNC_RemoveBuffCount, new FunctionData(NAME_FUNC_RemoveBuffCount, GameLogic.ValueArgs.Type.IndexValueArray, new List<ArgsInputType>() { ArgsInputType.Buff, ArgsInputType.BuffLevel, ArgsInputType.BuffCount },
             (ILogicObject target, ValueArgs args, int count, FunctionEntry buf) =>
             {
                 return (target as BuffController).removeBuff((int)args.index, (int)args.valueList[0], (int)args.valueList[1]);
@@ -488,7 +488,7 @@ public class BuffController : ILogicObject
             "移除[2]层[1]级[0]Buff", false
             ));
 
-        _funcDict.Add(NAME_FUNC_RemoveBuffClass, new FunctionData(NAME_FUNC_RemoveBuffClass, Player.DATA_TYPE_INT, new List<ArgsInputType>() { ArgsInputType.BuffClass, ArgsInputType.BuffLevel, ArgsInputType.BuffCount },
+        _funcDict.Add(NAME_FUNC_RemoveBuffClass, new FunctionData(NAME_FUNC_RemoveBuffClass, GameLogic.ValueArgs.Type.IndexValueArray, new List<ArgsInputType>() { ArgsInputType.BuffClass, ArgsInputType.BuffLevel, ArgsInputType.BuffCount },
             (ILogicObject target, ValueArgs args, int count, FunctionEntry buf) =>
             {
                 return (target as BuffController).removeBuffWithClass((int)args.index, (int)args.valueList[0], (int)args.valueList[1]);

@@ -168,7 +168,7 @@ public class GameEventManager : GameLogic.ILogicObject
 						if (ed.triggerCond.timeList.Count == 0) { timeLength = 1440; }
 						else
 						{
-							foreach (GameLogic.TimeRange tr in ed.triggerCond.timeList)
+							foreach (TimeRange tr in ed.triggerCond.timeList)
 							{
 								timeLength += tr.timeLength;
 							}
@@ -203,7 +203,7 @@ public class GameEventManager : GameLogic.ILogicObject
 						if (ed.triggerCond.timeList.Count == 0) { timeLength = 1440; }
 						else
 						{
-							foreach (GameLogic.TimeRange tr in ed.triggerCond.timeList)
+							foreach (TimeRange tr in ed.triggerCond.timeList)
 							{
 								timeLength += tr.timeLength;
 							}
@@ -823,13 +823,13 @@ public class GameEventManager : GameLogic.ILogicObject
 	public static Dictionary<string, ConditionData> _condDict =
 		new Dictionary<string, ConditionData>()
 	{
-		{ NAME_COND_Triggered, new ConditionData(NAME_COND_Triggered, ValueArgs.Type.Int, new List<ArgsInputType> { ArgsInputType.Event },
+		{ NAME_COND_Triggered, new ConditionData(NAME_COND_Triggered, ValueArgs.Type.String, new List<ArgsInputType> { ArgsInputType.Event },
 			(ILogicObject target, ValueArgs args) => { return (target as GameEventManager).getTriggerCount(args.str) > 0; }) },
-		{ NAME_COND_NotTrigger, new ConditionData(NAME_COND_NotTrigger, ValueArgs.Type.Int, new List<ArgsInputType> { ArgsInputType.Event },
+		{ NAME_COND_NotTrigger, new ConditionData(NAME_COND_NotTrigger, ValueArgs.Type.String, new List<ArgsInputType> { ArgsInputType.Event },
 			(ILogicObject target, ValueArgs args) => { return (target as GameEventManager).getTriggerCount(args.str) <= 0; }) },
-		{ NAME_COND_ResultTriggered, new ConditionData(NAME_COND_ResultTriggered, ValueArgs.Type.Int, new List<ArgsInputType> { ArgsInputType.Event, ArgsInputType.Int },
+		{ NAME_COND_ResultTriggered, new ConditionData(NAME_COND_ResultTriggered, ValueArgs.Type.StringValue, new List<ArgsInputType> { ArgsInputType.Event, ArgsInputType.Int },
 			(ILogicObject target, ValueArgs args) => { return (target as GameEventManager).getResultTriggerCount(args.str,(int)args.value) > 0; }, "已触发[0]结局[1]") },
-		{ NAME_COND_ResultNotTrigger, new ConditionData(NAME_COND_ResultNotTrigger, ValueArgs.Type.Int, new List<ArgsInputType> { ArgsInputType.Event, ArgsInputType.Int },
+		{ NAME_COND_ResultNotTrigger, new ConditionData(NAME_COND_ResultNotTrigger, ValueArgs.Type.StringValue, new List<ArgsInputType> { ArgsInputType.Event, ArgsInputType.Int },
 			(ILogicObject target, ValueArgs args) => { return (target as GameEventManager).getResultTriggerCount(args.str,(int)args.value) <= 0; }, "未触发[0]结局[1]") },
 	};
 
@@ -839,9 +839,9 @@ public class GameEventManager : GameLogic.ILogicObject
 	public static Dictionary<string, FunctionData> _funcDict =
 		new Dictionary<string, FunctionData>()
 	{
-		{ NAME_FUNC_Trigger, new FunctionData(NAME_FUNC_Trigger, ValueArgs.Type.Int, new List<ArgsInputType> { ArgsInputType.Event },
+		{ NAME_FUNC_Trigger, new FunctionData(NAME_FUNC_Trigger, ValueArgs.Type.String, new List<ArgsInputType> { ArgsInputType.Event },
 			(ILogicObject target, ValueArgs args, int count, FunctionEntry buf) => { return (target as GameEventManager).pushEvent(args.str); })},
-		{ NAME_FUNC_ClearCount, new FunctionData(NAME_FUNC_ClearCount, ValueArgs.Type.Int, new List<ArgsInputType> { ArgsInputType.Event },
+		{ NAME_FUNC_ClearCount, new FunctionData(NAME_FUNC_ClearCount, ValueArgs.Type.String, new List<ArgsInputType> { ArgsInputType.Event },
 			(ILogicObject target, ValueArgs args, int count, FunctionEntry buf) => { return (target as GameEventManager).clearTriggerCount(args.str); })},
 	};
 	#endregion

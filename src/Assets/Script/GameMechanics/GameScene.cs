@@ -1405,7 +1405,7 @@ public class GameScene : MonoBehaviour, ILogicObject, IGoodsPackOwner
             NAME_COND_ID,
             new ConditionData(
                 NAME_COND_ID,
-                ValueArgs.Type.Custom, 
+                ValueArgs.Type.Index, 
                 new List<ArgsInputType>{ArgsInputType.Scene}, 
                 condIsScene,
                 string.Empty,
@@ -1416,7 +1416,7 @@ public class GameScene : MonoBehaviour, ILogicObject, IGoodsPackOwner
             NAME_COND_HaveGoods, 
             new ConditionData(
                 NAME_COND_HaveGoods, 
-                ValueArgs.Type.Custom, 
+                ValueArgs.Type.Index, 
                 new List<ArgsInputType>{ArgsInputType.Goods}, 
                 condHaveGoods,
                 string.Empty,
@@ -1427,7 +1427,7 @@ public class GameScene : MonoBehaviour, ILogicObject, IGoodsPackOwner
             NAME_COND_HaveGoodsClass, 
             new ConditionData(
                 NAME_COND_HaveGoodsClass, 
-                ValueArgs.Type.Custom, 
+                ValueArgs.Type.Index, 
                 new List<ArgsInputType>{ArgsInputType.GoodsClass}, 
                 condHaveGoodsClass,
                 "拥有[0]类物品",
@@ -1439,7 +1439,7 @@ public class GameScene : MonoBehaviour, ILogicObject, IGoodsPackOwner
             NAME_COND_HaveAction, 
             new ConditionData(
                 NAME_COND_HaveAction, 
-                ValueArgs.Type.Custom, 
+                ValueArgs.Type.Index, 
                 new List<ArgsInputType>{ArgsInputType.Action}, 
                 condHaveAction,
                 string.Empty,
@@ -1451,7 +1451,7 @@ public class GameScene : MonoBehaviour, ILogicObject, IGoodsPackOwner
             NAME_COND_HaveActionClass, 
             new ConditionData(
                 NAME_COND_HaveActionClass, 
-                ValueArgs.Type.Custom, 
+                ValueArgs.Type.Index, 
                 new List<ArgsInputType>{ArgsInputType.ActionClass}, 
                 condHaveActionClass,
                 "拥有[0]类行为",
@@ -1466,7 +1466,7 @@ public class GameScene : MonoBehaviour, ILogicObject, IGoodsPackOwner
             NAME_FUNC_AddGoods, 
             new FunctionData(
                 NAME_FUNC_AddGoods, 
-                ValueArgs.Type.Int, 
+                ValueArgs.Type.IndexValueArray, 
                 new List<ArgsInputType>{
                     ArgsInputType.GoodsClass, 
                     ArgsInputType.GoodsIndex, 
@@ -1480,7 +1480,7 @@ public class GameScene : MonoBehaviour, ILogicObject, IGoodsPackOwner
             NAME_FUNC_RemoveGoods, 
             new FunctionData(
                 NAME_FUNC_RemoveGoods, 
-                ValueArgs.Type.Int, 
+                ValueArgs.Type.IndexValueArray, 
                 new List<ArgsInputType>{
                     ArgsInputType.GoodsClass, 
                     ArgsInputType.GoodsIndex, 
@@ -1494,7 +1494,7 @@ public class GameScene : MonoBehaviour, ILogicObject, IGoodsPackOwner
             NAME_FUNC_AddGoodsCondition, 
             new FunctionData(
                 NAME_FUNC_AddGoodsCondition, 
-                ValueArgs.Type.Int, 
+                ValueArgs.Type.IndexValueArray, 
                 new List<ArgsInputType>{
                     ArgsInputType.GoodsClass, 
                     ArgsInputType.GoodsIndex, 
@@ -1508,7 +1508,7 @@ public class GameScene : MonoBehaviour, ILogicObject, IGoodsPackOwner
             NAME_FUNC_RemoveGoodsCondition, 
             new FunctionData(
                 NAME_FUNC_RemoveGoodsCondition, 
-                ValueArgs.Type.Int, 
+                ValueArgs.Type.IndexValueArray, 
                 new List<ArgsInputType>{
                     ArgsInputType.GoodsClass, 
                     ArgsInputType.GoodsIndex, 
@@ -1522,7 +1522,7 @@ public class GameScene : MonoBehaviour, ILogicObject, IGoodsPackOwner
             NAME_FUNC_AddGoodsAction, 
             new FunctionData(
                 NAME_FUNC_AddGoodsAction, 
-                ValueArgs.Type.Int, 
+                ValueArgs.Type.IndexValueArray, 
                 new List<ArgsInputType>{
                     ArgsInputType.GoodsClass, 
                     ArgsInputType.GoodsIndex, 
@@ -1536,7 +1536,7 @@ public class GameScene : MonoBehaviour, ILogicObject, IGoodsPackOwner
             NAME_FUNC_RemoveGoodsAction, 
             new FunctionData(
                 NAME_FUNC_RemoveGoodsAction, 
-                ValueArgs.Type.Int, 
+                ValueArgs.Type.IndexValueArray, 
                 new List<ArgsInputType>{
                     ArgsInputType.GoodsClass, 
                     ArgsInputType.GoodsIndex, 

@@ -216,10 +216,6 @@ public class GameEvent : MonoBehaviour
         
         bool canDisplayAmusement = true;
         bool canDisplayFeeling = true;
-        if (tblAgeAttributeRevise[(int)m_target.info.Age].Amusement == 0f)
-        { canDisplayAmusement = false; }
-        if (tblAgeAttributeRevise[(int)m_target.info.Age].Feeling == 0f)
-        { canDisplayFeeling = false; }
 
         if (Amusement != 0f && canDisplayAmusement)
         {

@@ -291,7 +291,7 @@ public class Map {
         Vector2[] intersection;
         foreach (Path oldPath in m_mainPaths) {
             Func.CrossType type = Func.isTwoLineIntersect(oldPath.nodeA.position, oldPath.nodeB.position, p0, p1, out intersection);
-            if (type > Func.CrossType.NO) {
+            if (type > Func.CrossType.NO_CROSS) {
                 if (type == Func.CrossType.COLLINEAR) this._crossCollinear(intersection[0], intersection[1], oldPath, newPath);
                 else if (type == Func.CrossType.CONTAINS) this._crossContains(intersection[0], intersection[1], oldPath, newPath);
                 else this._cross(intersection[0], oldPath, newPath);
@@ -309,7 +309,7 @@ public class Map {
                 foreach (Path oldPath in m_mainPaths) {
                     if (mainPath == oldPath) continue;
                     Func.CrossType type = Func.isTwoLineIntersect(oldPath.nodeA.position, oldPath.nodeB.position, p0, p1, out intersection);
-                    if (type > Func.CrossType.NO) {
+                    if (type > Func.CrossType.NO_CROSS) {
                         if (type == Func.CrossType.COLLINEAR) this._separateCollinear(intersection[0], intersection[1], this._findSegmentPath(intersection[0], oldPath), this._findSegmentPath(intersection[1], mainPath));
                         else if (type == Func.CrossType.CONTAINS) {
                             if (Func.equal_Vector2(intersection[0], oldPath.nodeA.position, 0.001f)) 

@@ -435,11 +435,11 @@ public class GameWorldManager : MonoBehaviour, ILogicObject
     public static Dictionary<string, ConditionData> _condDict = new Dictionary<string, ConditionData>() { 
         { NAME_COND_YearInRange, new ConditionData(
                 NAME_COND_YearInRange, 
-                ValueArgs.Type.IntRange,
+                ValueArgs.Type.ValueArray,
                 new List<ArgsInputType>() { ArgsInputType.UIntRange }, cond_yearInRange) },
         { NAME_COND_YearOutRange, new ConditionData(
                 NAME_COND_YearOutRange,
-                ValueArgs.Type.IntRange,
+                ValueArgs.Type.ValueArray,
                  new List<ArgsInputType>() { ArgsInputType.UIntRange }, cond_yearOutRange) },
         { NAME_COND_SeasonSelect, new ConditionData(
                 NAME_COND_SeasonSelect, 
@@ -447,11 +447,11 @@ public class GameWorldManager : MonoBehaviour, ILogicObject
                 new List<ArgsInputType>() { ArgsInputType.Season }, cond_season, "[0]季", true) },
         { NAME_COND_TimeInRange, new ConditionData(
                 NAME_COND_TimeInRange, 
-                ValueArgs.Type.IntRange,
+                ValueArgs.Type.ValueArray,
                 new List<ArgsInputType>() { ArgsInputType.TimeRange }, cond_time_InRange)},
         { NAME_COND_TimeOutRange, new ConditionData(
                 NAME_COND_TimeOutRange, 
-                ValueArgs.Type.IntRange,
+                ValueArgs.Type.ValueArray,
                 new List<ArgsInputType>() { ArgsInputType.TimeRange }, cond_time_OutRange)}
        };
 
@@ -465,7 +465,7 @@ public class GameWorldManager : MonoBehaviour, ILogicObject
     public static Dictionary<string, FunctionData> _funcDict = new Dictionary<string, FunctionData>() { 
         { NAME_FUNC_AddMinute, new FunctionData(
                 NAME_FUNC_AddMinute, 
-                ValueArgs.Type.Int,
+                ValueArgs.Type.Value,
                 new List<ArgsInputType>() { ArgsInputType.Int }, func_addMinute, "时间流逝[0]分钟", false) }
        };
 

@@ -513,21 +513,21 @@ public class GoodsPack : GameLogic.ILogicObject {
     static GoodsPack() {
         _condDict = new Dictionary<string, ConditionData>() {
             {
-                NAME_COND_SpaceNumGreaterEqual, new ConditionData(NAME_COND_SpaceNumGreaterEqual, ValueArgs.Type.Int,
+                NAME_COND_SpaceNumGreaterEqual, new ConditionData(NAME_COND_SpaceNumGreaterEqual, ValueArgs.Type.Value,
                     new List<ArgsInputType>() { ArgsInputType.Int },
                     (ILogicObject target, ValueArgs args) => {
                         return ((GoodsPack) target).emptySpace >= args.value;
                     })
             },
             {
-                NAME_COND_SpaceNumLessEqual, new ConditionData(NAME_COND_SpaceNumLessEqual, ValueArgs.Type.Int,
+                NAME_COND_SpaceNumLessEqual, new ConditionData(NAME_COND_SpaceNumLessEqual, ValueArgs.Type.Value,
                     new List<ArgsInputType>() { ArgsInputType.Int },
                     (ILogicObject target, ValueArgs args) => {
                         return ((GoodsPack) target).emptySpace <= args.value;
                     })
             },
             {
-                NAME_COND_ItemNumRange, new ConditionData(NAME_COND_ItemNumRange, ValueArgs.Type.UIntRange,
+                NAME_COND_ItemNumRange, new ConditionData(NAME_COND_ItemNumRange, ValueArgs.Type.IndexValueArray,
                     new List<ArgsInputType>() { ArgsInputType.Item, ArgsInputType.UIntRange },
                     (ILogicObject target, ValueArgs args) => {
                         int num = ((GoodsPack)target).findItems(args.index).Count;
@@ -535,7 +535,7 @@ public class GoodsPack : GameLogic.ILogicObject {
                     }, "道具[0]数量[1]~[2]个")
             },
             {
-                NAME_COND_ItemDurableRange, new ConditionData(NAME_COND_ItemDurableRange, ValueArgs.Type.UIntRange,
+                NAME_COND_ItemDurableRange, new ConditionData(NAME_COND_ItemDurableRange, ValueArgs.Type.IndexValueArray,
                     new List<ArgsInputType>() { ArgsInputType.Item, ArgsInputType.RatioRange },
                     (ILogicObject target, ValueArgs args) => {
                         return ((GoodsPack)target).itemDurableRateInRange(args.index, args.valueList[0] / 100d, args.valueList[1] / 100d);
@@ -543,7 +543,7 @@ public class GoodsPack : GameLogic.ILogicObject {
             },
 
             {
-                NAME_COND_ItemClassNumRange, new ConditionData(NAME_COND_ItemClassNumRange, ValueArgs.Type.UIntRange,
+                NAME_COND_ItemClassNumRange, new ConditionData(NAME_COND_ItemClassNumRange, ValueArgs.Type.IndexValueArray,
                     new List<ArgsInputType>() { ArgsInputType.ItemClass, ArgsInputType.UIntRange },
                     (ILogicObject target, ValueArgs args) => {
                         int num = ((GoodsPack)target).findItemsByClass(args.index).Count;
@@ -551,7 +551,7 @@ public class GoodsPack : GameLogic.ILogicObject {
                     }, "[0]类道具数量[1]~[2]个")
             },
             {
-                NAME_COND_ItemClassDurableRange, new ConditionData(NAME_COND_ItemClassDurableRange, ValueArgs.Type.UIntRange,
+                NAME_COND_ItemClassDurableRange, new ConditionData(NAME_COND_ItemClassDurableRange, ValueArgs.Type.IndexValueArray,
                     new List<ArgsInputType>() { ArgsInputType.ItemClass, ArgsInputType.RatioRange },
                     (ILogicObject target, ValueArgs args) => {
                         return ((GoodsPack)target).itemDurableRateInRangeByClass(args.index, args.valueList[0] / 100d, args.valueList[1] / 100d);
@@ -559,14 +559,14 @@ public class GoodsPack : GameLogic.ILogicObject {
             },
 
             {
-                NAME_COND_ItemHave, new ConditionData(NAME_COND_ItemHave, ValueArgs.Type.Boolean,
+                NAME_COND_ItemHave, new ConditionData(NAME_COND_ItemHave, ValueArgs.Type.Index,
                     new List<ArgsInputType>() { ArgsInputType.Item },
                     (ILogicObject target, ValueArgs args) => {
                         return ((GoodsPack) target).findItemGoods(args.index) != null;
                     }, "拥有道具[0]")
             },
             {
-                NAME_COND_ItemClassHave, new ConditionData(NAME_COND_ItemClassHave, ValueArgs.Type.Boolean,
+                NAME_COND_ItemClassHave, new ConditionData(NAME_COND_ItemClassHave, ValueArgs.Type.Index,
                     new List<ArgsInputType>() { ArgsInputType.ItemClass },
                     (ILogicObject target, ValueArgs args) => {
                         return ((GoodsPack) target).findItemGoodsByClass(args.index) != null;
@@ -576,7 +576,7 @@ public class GoodsPack : GameLogic.ILogicObject {
 
         _funcDict = new Dictionary<string, FunctionData>() {
             {
-                NAME_FUNC_AddSpace, new FunctionData(NAME_FUNC_AddSpace, ValueArgs.Type.Int,
+                NAME_FUNC_AddSpace, new FunctionData(NAME_FUNC_AddSpace, ValueArgs.Type.Value,
                     new List<ArgsInputType>() { ArgsInputType.Int },
                     (ILogicObject target, ValueArgs args, int count, FunctionEntry buf) => {
                         ((GoodsPack) target).maxStoreCount += (int)args.value;
@@ -584,7 +584,7 @@ public class GoodsPack : GameLogic.ILogicObject {
                     })
             },
             {
-                NAME_FUNC_AddItem, new FunctionData(NAME_FUNC_AddItem, ValueArgs.Type.Boolean,
+                NAME_FUNC_AddItem, new FunctionData(NAME_FUNC_AddItem, ValueArgs.Type.Index,
                     new List<ArgsInputType>(){ ArgsInputType.Item }, 
                     (ILogicObject target, ValueArgs args, int count, FunctionEntry buf) => {
                         return ((GoodsPack)target).create(args.index) != null;
@@ -598,7 +598,7 @@ public class GoodsPack : GameLogic.ILogicObject {
                     }, "添加道具[0]([1]%)")
             },
             {
-                NAME_FUNC_RemoveItem, new FunctionData(NAME_FUNC_RemoveItem, ValueArgs.Type.Boolean,
+                NAME_FUNC_RemoveItem, new FunctionData(NAME_FUNC_RemoveItem, ValueArgs.Type.Index,
                     new List<ArgsInputType>(){ ArgsInputType.Item }, 
                     (ILogicObject target, ValueArgs args, int count, FunctionEntry buf) => {
                         return ((GoodsPack)target).destroyItem(args.index, 1);

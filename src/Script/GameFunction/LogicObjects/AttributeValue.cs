@@ -102,35 +102,35 @@ public class AttributeValue : AttributeObject
 
 		// 等于
 		tCondDict.Add(NAME_COND_Equal, new ConditionData(NAME_COND_Equal,
-			ValueArgs.Type.ValueArg, new List<ArgsInputType>() { ArgsInputType.Double },
+			ValueArgs.Type.Value, new List<ArgsInputType>() { ArgsInputType.Double },
 			(ILogicObject target, ValueArgs args) => { return ((AttributeValue)target)._cur.value == args.value; }));
 		// 不等于
 		tCondDict.Add(NAME_COND_Unequal, new ConditionData(NAME_COND_Unequal,
-			ValueArgs.Type.ValueArg, new List<ArgsInputType>() { ArgsInputType.Double },
+			ValueArgs.Type.Value, new List<ArgsInputType>() { ArgsInputType.Double },
 			(ILogicObject target, ValueArgs args) => { return !(((AttributeValue)target)._cur.value == args.value); }));
 		// 大于
 		tCondDict.Add(NAME_COND_Greater, new ConditionData(NAME_COND_Greater,
-			ValueArgs.Type.ValueArg, new List<ArgsInputType>() { ArgsInputType.Double },
+			ValueArgs.Type.Value, new List<ArgsInputType>() { ArgsInputType.Double },
 			(ILogicObject target, ValueArgs args) => { return ((AttributeValue)target)._cur.value > args.value; }));
 		// 小于
 		tCondDict.Add(NAME_COND_Less, new ConditionData(NAME_COND_Less,
-			ValueArgs.Type.ValueArg, new List<ArgsInputType>() { ArgsInputType.Double },
+			ValueArgs.Type.Value, new List<ArgsInputType>() { ArgsInputType.Double },
 			(ILogicObject target, ValueArgs args) => { return ((AttributeValue)target)._cur.value < args.value; }));
 		// 大于等于
 		tCondDict.Add(NAME_COND_GreaterEqual, new ConditionData(NAME_COND_GreaterEqual,
-			ValueArgs.Type.ValueArg, new List<ArgsInputType>() { ArgsInputType.Double },
+			ValueArgs.Type.Value, new List<ArgsInputType>() { ArgsInputType.Double },
 			(ILogicObject target, ValueArgs args) => { return ((AttributeValue)target)._cur.value >= args.value; }));
 		// 小于等于
 		tCondDict.Add(NAME_COND_LessEqual, new ConditionData(NAME_COND_LessEqual,
-			ValueArgs.Type.ValueArg, new List<ArgsInputType>() { ArgsInputType.Double },
+			ValueArgs.Type.Value, new List<ArgsInputType>() { ArgsInputType.Double },
 			(ILogicObject target, ValueArgs args) => { return ((AttributeValue)target)._cur.value <= args.value; }));
 		// 范围内
 		tCondDict.Add(NAME_COND_InRange, new ConditionData(NAME_COND_InRange,
-			ValueArgs.Type.ListValueArg, new List<ArgsInputType>() { ArgsInputType.DoubleRange },
+			ValueArgs.Type.ValueArray, new List<ArgsInputType>() { ArgsInputType.DoubleRange },
 			(ILogicObject target, ValueArgs args) => { return ((AttributeValue)target)._cur.value >= args.valueList[0] && ((AttributeValue)target)._cur.value <= args.valueList[1]; }));
 		// 范围外
 		tCondDict.Add(NAME_COND_OutRange, new ConditionData(NAME_COND_OutRange,
-			ValueArgs.Type.ListValueArg, new List<ArgsInputType>() { ArgsInputType.DoubleRange },
+			ValueArgs.Type.ValueArray, new List<ArgsInputType>() { ArgsInputType.DoubleRange },
 			(ILogicObject target, ValueArgs args) => { return ((AttributeValue)target)._cur.value < args.valueList[0] || ((AttributeValue)target)._cur.value > args.valueList[1]; }));
 
 		_condDict = tCondDict;
@@ -140,7 +140,7 @@ public class AttributeValue : AttributeObject
 
 		// 增加
 		tFuncDict.Add(NAME_FUNC_AddValue, new FunctionData(NAME_FUNC_AddValue,
-			ValueArgs.Type.ValueArg, new List<ArgsInputType>() { ArgsInputType.Double },
+			ValueArgs.Type.Value, new List<ArgsInputType>() { ArgsInputType.Double },
 			// 方法体
 			(ILogicObject target, ValueArgs args, int count, FunctionEntry buf) =>
 			{
@@ -148,7 +148,7 @@ public class AttributeValue : AttributeObject
 			}));
 		// 临时增加
 		tFuncDict.Add(NAME_FUNC_AddValueBuf, new FunctionData(NAME_FUNC_AddValueBuf,
-			ValueArgs.Type.ValueArg, new List<ArgsInputType>() { ArgsInputType.Double },
+			ValueArgs.Type.Value, new List<ArgsInputType>() { ArgsInputType.Double },
 			// 方法体
 			(ILogicObject target, ValueArgs args, int count, FunctionEntry buf) =>
 			{
@@ -156,7 +156,7 @@ public class AttributeValue : AttributeObject
 			}));
 		// 置为
 		tFuncDict.Add(NAME_FUNC_SetValue, new FunctionData(NAME_FUNC_SetValue,
-			ValueArgs.Type.ValueArg, new List<ArgsInputType>() { ArgsInputType.Double },
+			ValueArgs.Type.Value, new List<ArgsInputType>() { ArgsInputType.Double },
 			// 方法体
 			(ILogicObject target, ValueArgs args, int count, FunctionEntry buf) =>
 			{
@@ -164,7 +164,7 @@ public class AttributeValue : AttributeObject
 			}));
 		// 随机置为
 		tFuncDict.Add(NAME_FUNC_RandomSetValue, new FunctionData(NAME_FUNC_RandomSetValue,
-			ValueArgs.Type.ListValueArg, new List<ArgsInputType>() { ArgsInputType.DoubleRange },
+			ValueArgs.Type.ValueArray, new List<ArgsInputType>() { ArgsInputType.DoubleRange },
 			// 方法体
 			(ILogicObject target, ValueArgs args, int count, FunctionEntry buf) =>
 			{
@@ -172,7 +172,7 @@ public class AttributeValue : AttributeObject
 			}));
 		// 按比增加
 		tFuncDict.Add(NAME_FUNC_AddValueRatio, new FunctionData(NAME_FUNC_AddValueRatio,
-			ValueArgs.Type.ValueArg, new List<ArgsInputType>() { ArgsInputType.Ratio },
+			ValueArgs.Type.Value, new List<ArgsInputType>() { ArgsInputType.Ratio },
 			// 方法体
 			(ILogicObject target, ValueArgs args, int count, FunctionEntry buf) =>
 			{

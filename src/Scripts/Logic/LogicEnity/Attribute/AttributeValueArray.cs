@@ -41,7 +41,7 @@ public class AttributeValueArray : AttributeObject
             { 
                 NAME_COND_Include, 
                 new ConditionData(NAME_COND_Include,
-                                     ValueArgs.Type.Double,
+                                     ValueArgs.Type.Value,
                                      new List<ArgsInputType> { ArgsInputType.Double }, 
                                      (target, args) =>
                                      {
@@ -52,7 +52,7 @@ public class AttributeValueArray : AttributeObject
             { 
                 NAME_COND_NotInclude, 
                 new ConditionData(NAME_COND_NotInclude,
-                                     ValueArgs.Type.Double,
+                                     ValueArgs.Type.Value,
                                      new List<ArgsInputType> { ArgsInputType.Double }, 
                                      (target, args) =>
                                      {
@@ -65,7 +65,7 @@ public class AttributeValueArray : AttributeObject
             { 
                 NAME_FUNC_SetValue, 
                 new FunctionData(   NAME_FUNC_SetValue,
-                                    ValueArgs.Type.UIntDouble,
+                                    ValueArgs.Type.IndexValue,
                                     new List<ArgsInputType> { ArgsInputType.UInt, ArgsInputType.Double }, 
                                     (target, args, count, buf) =>
                                     {
@@ -76,7 +76,7 @@ public class AttributeValueArray : AttributeObject
             { 
                 NAME_FUNC_AddValue, 
                 new FunctionData(   NAME_FUNC_AddValue,
-                                    ValueArgs.Type.UIntDouble,
+                                    ValueArgs.Type.IndexValue,
                                     new List<ArgsInputType> { ArgsInputType.UInt, ArgsInputType.Double }, 
                                     (target, args, count, buf) =>
                                     {
@@ -87,7 +87,7 @@ public class AttributeValueArray : AttributeObject
             { 
                 NAME_FUNC_AddValueBuf, 
                 new FunctionData(   NAME_FUNC_AddValueBuf,
-                                    ValueArgs.Type.UIntDouble,
+                                    ValueArgs.Type.IndexValue,
                                     new List<ArgsInputType> { ArgsInputType.UInt, ArgsInputType.Double }, 
                                     (target, args, count, buf) =>
                                     {
@@ -98,7 +98,7 @@ public class AttributeValueArray : AttributeObject
             { 
                 NAME_FUNC_SetDesc, 
                 new FunctionData(   NAME_FUNC_SetDesc,
-                                    ValueArgs.Type.UIntString,
+                                    ValueArgs.Type.IndexString,
                                     new List<ArgsInputType> { ArgsInputType.UInt, ArgsInputType.String }, 
                                     (target, args, count, buf) =>
                                     {
@@ -109,8 +109,8 @@ public class AttributeValueArray : AttributeObject
             { 
                 NAME_FUNC_SetValueDesc, 
                 new FunctionData(   NAME_FUNC_SetValueDesc,
-                                    ValueArgs.Type.UIntDoubleString,
-                                    new List<ArgsInputType> { ArgsInputType.UInt, ArgsInputType.Double, ArgsInputType.String }, 
+                                    ValueArgs.Type.IndexStringValue,
+                                    new List<ArgsInputType> { ArgsInputType.UInt, ArgsInputType.String, ArgsInputType.Double }, 
                                     (target, args, count, buf) =>
                                     {
                                         return (target as AttributeValueArray).set(args.index, args.str, args.value);

@@ -49,7 +49,7 @@ public class Player : Character
     {
         Dictionary<string, ConditionData> condDict = new Dictionary<string, ConditionData>();
 
-        condDict.Add(NAME_COND_AgeInRange, new ConditionData(NAME_COND_AgeInRange, ValueArgs.Type.ValueList,
+        condDict.Add(NAME_COND_AgeInRange, new ConditionData(NAME_COND_AgeInRange, ValueArgs.Type.ValueArray,
             new List<ArgsInputType>() { ArgsInputType.UIntRange },
             (ILogicObject target, ValueArgs args) =>
             {
@@ -81,7 +81,7 @@ public class Player : Character
                 return act != null && act.data.ClassId == args.index;
             }, string.Empty, false));
 
-        condDict.Add(NAME_COND_ActionLevelRange, new ConditionData(NAME_COND_ActionLevelRange, ValueArgs.Type.ValueList,
+        condDict.Add(NAME_COND_ActionLevelRange, new ConditionData(NAME_COND_ActionLevelRange, ValueArgs.Type.ValueArray,
             new List<ArgsInputType>() { ArgsInputType.UIntRange },
             (ILogicObject target, ValueArgs args) =>
             {
@@ -188,7 +188,7 @@ public class Player : Character
                 return true;
             }, string.Empty, false));
 
-        funcDict.Add(NAME_FUNC_MoveToSceneDoAction, new FunctionData(NAME_FUNC_MoveToSceneDoAction, ValueArgs.Type.IndexAndValueList,
+        funcDict.Add(NAME_FUNC_MoveToSceneDoAction, new FunctionData(NAME_FUNC_MoveToSceneDoAction, ValueArgs.Type.IndexValueArray,
             new List<ArgsInputType>() { ArgsInputType.Scene, ArgsInputType.GoodsClass, ArgsInputType.GoodsIndex, ArgsInputType.ActionClass },
             (ILogicObject target, ValueArgs args, int count, FunctionEntry buf) =>
             {

@@ -27,49 +27,49 @@ public class AttributeGradeValue : AttributeValue
     {   //根据格式创建条件等于
         _condDictEx = new Dictionary<string, ConditionData>()
         {
-            { NAME_COND_Equal, new ConditionData(NAME_COND_Equal, ValueArgs.Type.Single, new List<ArgsInputType>()
+            { NAME_COND_Equal, new ConditionData(NAME_COND_Equal, ValueArgs.Type.Value, new List<ArgsInputType>()
                 { ArgsInputType.Double }, (target, args) => (target as AttributeGradeValue)._cur.value == args.value) },
-            { NAME_COND_Unequal, new ConditionData(NAME_COND_Unequal, ValueArgs.Type.Single, new List<ArgsInputType>()
+            { NAME_COND_Unequal, new ConditionData(NAME_COND_Unequal, ValueArgs.Type.Value, new List<ArgsInputType>()
                 { ArgsInputType.Double }, (target, args) => (target as AttributeGradeValue)._cur.value != args.value) },   
-            { NAME_COND_Greater, new ConditionData(NAME_COND_Greater, ValueArgs.Type.Single, new List<ArgsInputType>()
+            { NAME_COND_Greater, new ConditionData(NAME_COND_Greater, ValueArgs.Type.Value, new List<ArgsInputType>()
                 { ArgsInputType.Double }, (target, args) => (target as AttributeGradeValue)._cur.value > args.value) },
-            { NAME_COND_Less, new ConditionData(NAME_COND_Less, ValueArgs.Type.Single, new List<ArgsInputType>()
+            { NAME_COND_Less, new ConditionData(NAME_COND_Less, ValueArgs.Type.Value, new List<ArgsInputType>()
                 { ArgsInputType.Double }, (target, args) => (target as AttributeGradeValue)._cur.value < args.value) },
-            { NAME_COND_GreaterEqual, new ConditionData(NAME_COND_GreaterEqual, ValueArgs.Type.Single, new List<ArgsInputType>()
+            { NAME_COND_GreaterEqual, new ConditionData(NAME_COND_GreaterEqual, ValueArgs.Type.Value, new List<ArgsInputType>()
                 { ArgsInputType.Double }, (target, args) => (target as AttributeGradeValue)._cur.value >= args.value) },
-            { NAME_COND_LessEqual, new ConditionData(NAME_COND_LessEqual, ValueArgs.Type.Single, new List<ArgsInputType>()
+            { NAME_COND_LessEqual, new ConditionData(NAME_COND_LessEqual, ValueArgs.Type.Value, new List<ArgsInputType>()
                 { ArgsInputType.Double }, (target, args) => (target as AttributeGradeValue)._cur.value <= args.value) },
-            { NAME_COND_InRange, new ConditionData(NAME_COND_InRange, ValueArgs.Type.Range, new List<ArgsInputType>()
+            { NAME_COND_InRange, new ConditionData(NAME_COND_InRange, ValueArgs.Type.ValueArray, new List<ArgsInputType>()
                 { ArgsInputType.DoubleRange }, (target, args) => (target as AttributeGradeValue)._cur.value >= args.valueList[0] && (target as AttributeGradeValue)._cur.value <= args.valueList[1]) },
-            { NAME_COND_OutRange, new ConditionData(NAME_COND_OutRange, ValueArgs.Type.Range, new List<ArgsInputType>()
+            { NAME_COND_OutRange, new ConditionData(NAME_COND_OutRange, ValueArgs.Type.ValueArray, new List<ArgsInputType>()
                 { ArgsInputType.DoubleRange }, (target, args) => (target as AttributeGradeValue)._cur.value < args.valueList[0] || (target as AttributeGradeValue)._cur.value > args.valueList[1]) },
-            { NAME_COND_GradeEqual, new ConditionData(NAME_COND_GradeEqual, ValueArgs.Type.Single, new List<ArgsInputType>()
+            { NAME_COND_GradeEqual, new ConditionData(NAME_COND_GradeEqual, ValueArgs.Type.Value, new List<ArgsInputType>()
                 { ArgsInputType.Int }, (target, args) => (target as AttributeGradeValue)._grade.value == args.value) },
-            { NAME_COND_GradeGreaterEqual, new ConditionData(NAME_COND_GradeGreaterEqual, ValueArgs.Type.Single, new List<ArgsInputType>()
+            { NAME_COND_GradeGreaterEqual, new ConditionData(NAME_COND_GradeGreaterEqual, ValueArgs.Type.Value, new List<ArgsInputType>()
                 { ArgsInputType.Int }, (target, args) => (target as AttributeGradeValue)._grade.value >= args.value) },
-            { NAME_COND_GradeLessEqual, new ConditionData(NAME_COND_GradeLessEqual, ValueArgs.Type.Single, new List<ArgsInputType>()
+            { NAME_COND_GradeLessEqual, new ConditionData(NAME_COND_GradeLessEqual, ValueArgs.Type.Value, new List<ArgsInputType>()
                 { ArgsInputType.Int }, (target, args) => (target as AttributeGradeValue)._grade.value <= args.value) },
-            { NAME_COND_GradeInRange, new ConditionData(NAME_COND_GradeInRange, ValueArgs.Type.Range, new List<ArgsInputType>()
+            { NAME_COND_GradeInRange, new ConditionData(NAME_COND_GradeInRange, ValueArgs.Type.ValueArray, new List<ArgsInputType>()
                 { ArgsInputType.IntRange }, (target, args) => (target as AttributeGradeValue)._grade.value >= args.valueList[0] && (target as AttributeGradeValue)._grade.value <= args.valueList[1]) },
-            { NAME_COND_GradeOutRange, new ConditionData(NAME_COND_GradeOutRange, ValueArgs.Type.Range, new List<ArgsInputType>()
+            { NAME_COND_GradeOutRange, new ConditionData(NAME_COND_GradeOutRange, ValueArgs.Type.ValueArray, new List<ArgsInputType>()
                 { ArgsInputType.IntRange }, (target, args) => (target as AttributeGradeValue)._grade.value < args.valueList[0] || (target as AttributeGradeValue)._grade.value > args.valueList[1]) },
         };
         //根据格式创建方法
         _funcDictEx = new Dictionary<string, FunctionData>()
         {
-            { NAME_FUNC_AddValue, new FunctionData(NAME_FUNC_AddValue, ValueArgs.Type.Single, new List<ArgsInputType>()
+            { NAME_FUNC_AddValue, new FunctionData(NAME_FUNC_AddValue, ValueArgs.Type.Value, new List<ArgsInputType>()
                 { ArgsInputType.Double }, (target, args, count, buf) => (target as AttributeGradeValue).addValue(args.value * count, true)) },
-            { NAME_FUNC_AddValueBuf, new FunctionData(NAME_FUNC_AddValueBuf, ValueArgs.Type.Single, new List<ArgsInputType>()
+            { NAME_FUNC_AddValueBuf, new FunctionData(NAME_FUNC_AddValueBuf, ValueArgs.Type.Value, new List<ArgsInputType>()
                 { ArgsInputType.Double }, (target, args, count, buf) => (target as AttributeGradeValue).addDynamicValue(args.value * count, buf)) },
-            { NAME_FUNC_SetValue, new FunctionData(NAME_FUNC_SetValue, ValueArgs.Type.Single, new List<ArgsInputType>()
+            { NAME_FUNC_SetValue, new FunctionData(NAME_FUNC_SetValue, ValueArgs.Type.Value, new List<ArgsInputType>()
                 { ArgsInputType.Double }, (target, args, count, buf) => (target as AttributeGradeValue).setValue(args.value)) },
-            { NAME_FUNC_RandomSetValue, new FunctionData(NAME_FUNC_RandomSetValue, ValueArgs.Type.Range, new List<ArgsInputType>()
+            { NAME_FUNC_RandomSetValue, new FunctionData(NAME_FUNC_RandomSetValue, ValueArgs.Type.ValueArray, new List<ArgsInputType>()
                 { ArgsInputType.DoubleRange }, (target, args, count, buf) => (target as AttributeValue).setRandomValue((int)args.valueList[0], (int)args.valueList[1])) },
-            { NAME_FUNC_AddValueRatio, new FunctionData(NAME_FUNC_AddValueRatio, ValueArgs.Type.Single, new List<ArgsInputType>()
+            { NAME_FUNC_AddValueRatio, new FunctionData(NAME_FUNC_AddValueRatio, ValueArgs.Type.Value, new List<ArgsInputType>()
                 { ArgsInputType.Ratio }, (target, args, count, buf) => (target as AttributeGradeValue).addRatio(args.value * count, buf)) },
-            { NAME_FUNC_AddGradeRange, new FunctionData(NAME_FUNC_AddGradeRange, ValueArgs.Type.ListMix, new List<ArgsInputType>()
+            { NAME_FUNC_AddGradeRange, new FunctionData(NAME_FUNC_AddGradeRange, ValueArgs.Type.IndexValue, new List<ArgsInputType>()
                 { ArgsInputType.UInt, ArgsInputType.Double }, (target, args, count, buf) => (target as AttributeGradeValue).addRange(args.index, args.value * count)) },
-            { NAME_FUNC_AddGradeRangeBuf, new FunctionData(NAME_FUNC_AddGradeRangeBuf, ValueArgs.Type.ListMix, new List<ArgsInputType>()
+            { NAME_FUNC_AddGradeRangeBuf, new FunctionData(NAME_FUNC_AddGradeRangeBuf, ValueArgs.Type.IndexValue, new List<ArgsInputType>()
                 { ArgsInputType.UInt, ArgsInputType.Double }, (target, args, count, buf) => (target as AttributeGradeValue).addDynamicRange(args.index, args.value * count, buf)) },
         };
     }

@@ -46,7 +46,7 @@ public class AttributeLevel : AttributeObject
     {
         {
         NAME_COND_Equal, 
-        new ConditionData(NAME_COND_Equal, ValueArgs.Type.Integer, new List<ArgsInputType>() {ArgsInputType.Int},
+        new ConditionData(NAME_COND_Equal, ValueArgs.Type.Value, new List<ArgsInputType>() {ArgsInputType.Int},
             delegate(ILogicObject target, ValueArgs args)
             {
                 return (target as AttributeLevel)._level.value == args.value;
@@ -54,7 +54,7 @@ public class AttributeLevel : AttributeObject
         },
         {
         NAME_COND_Unequal, 
-        new ConditionData(NAME_COND_Unequal, ValueArgs.Type.Integer, new List<ArgsInputType>() {ArgsInputType.Int},
+        new ConditionData(NAME_COND_Unequal, ValueArgs.Type.Value, new List<ArgsInputType>() {ArgsInputType.Int},
             delegate(ILogicObject target, ValueArgs args)
             {
                 return (target as AttributeLevel)._level.value != args.value;
@@ -62,7 +62,7 @@ public class AttributeLevel : AttributeObject
         },
         {
         NAME_COND_Greater, 
-        new ConditionData(NAME_COND_Greater, ValueArgs.Type.Integer, new List<ArgsInputType>() {ArgsInputType.Int},
+        new ConditionData(NAME_COND_Greater, ValueArgs.Type.Value, new List<ArgsInputType>() {ArgsInputType.Int},
             delegate(ILogicObject target, ValueArgs args)
             {
                 return (target as AttributeLevel)._level.value > args.value;
@@ -70,7 +70,7 @@ public class AttributeLevel : AttributeObject
         },
         {
         NAME_COND_Less, 
-        new ConditionData(NAME_COND_Less, ValueArgs.Type.Integer, new List<ArgsInputType>() {ArgsInputType.Int},
+        new ConditionData(NAME_COND_Less, ValueArgs.Type.Value, new List<ArgsInputType>() {ArgsInputType.Int},
             delegate(ILogicObject target, ValueArgs args)
             {
                 return (target as AttributeLevel)._level.value < args.value;
@@ -78,7 +78,7 @@ public class AttributeLevel : AttributeObject
         },
         {
         NAME_COND_GreaterEqual, 
-        new ConditionData(NAME_COND_GreaterEqual, ValueArgs.Type.Integer, new List<ArgsInputType>() {ArgsInputType.Int},
+        new ConditionData(NAME_COND_GreaterEqual, ValueArgs.Type.Value, new List<ArgsInputType>() {ArgsInputType.Int},
             delegate(ILogicObject target, ValueArgs args)
             {
                 return (target as AttributeLevel)._level.value >= args.value;
@@ -86,7 +86,7 @@ public class AttributeLevel : AttributeObject
         },
         {
         NAME_COND_LessEqual, 
-        new ConditionData(NAME_COND_LessEqual, ValueArgs.Type.Integer, new List<ArgsInputType>() {ArgsInputType.Int},
+        new ConditionData(NAME_COND_LessEqual, ValueArgs.Type.Value, new List<ArgsInputType>() {ArgsInputType.Int},
             delegate(ILogicObject target, ValueArgs args)
             {
                 return (target as AttributeLevel)._level.value <= args.value;
@@ -95,7 +95,7 @@ public class AttributeLevel : AttributeObject
 
         {
         NAME_COND_InRange, 
-        new ConditionData(NAME_COND_InRange, ValueArgs.Type.List, new List<ArgsInputType>() {ArgsInputType.UIntRange},
+        new ConditionData(NAME_COND_InRange, ValueArgs.Type.ValueArray, new List<ArgsInputType>() {ArgsInputType.UIntRange},
             delegate(ILogicObject target, ValueArgs args)
             {
                 return (target as AttributeLevel)._level.value >= args.valueList[0]
@@ -104,7 +104,7 @@ public class AttributeLevel : AttributeObject
         },
         {
         NAME_COND_OutRange, 
-        new ConditionData(NAME_COND_OutRange, ValueArgs.Type.List, new List<ArgsInputType>() {ArgsInputType.UIntRange},
+        new ConditionData(NAME_COND_OutRange, ValueArgs.Type.ValueArray, new List<ArgsInputType>() {ArgsInputType.UIntRange},
             delegate(ILogicObject target, ValueArgs args)
             {
                 return (target as AttributeLevel)._level.value < args.valueList[0]
@@ -116,7 +116,7 @@ public class AttributeLevel : AttributeObject
     {
         {
         NAME_FUNC_AddExp, 
-        new FunctionData(NAME_FUNC_AddExp, ValueArgs.Type.Integer, new List<ArgsInputType>() {ArgsInputType.Int},
+        new FunctionData(NAME_FUNC_AddExp, ValueArgs.Type.Value, new List<ArgsInputType>() {ArgsInputType.Int},
             delegate(ILogicObject target, ValueArgs args, int count, FunctionEntry buf)
             {
                 return (target as AttributeLevel).addExp((int)args.value * count);
@@ -124,7 +124,7 @@ public class AttributeLevel : AttributeObject
         },
         {
         NAME_FUNC_AddLevel, 
-        new FunctionData(NAME_FUNC_AddLevel, ValueArgs.Type.Integer, new List<ArgsInputType>() {ArgsInputType.Int},
+        new FunctionData(NAME_FUNC_AddLevel, ValueArgs.Type.Value, new List<ArgsInputType>() {ArgsInputType.Int},
             delegate(ILogicObject target, ValueArgs args, int count, FunctionEntry buf)
             {
                 return (target as AttributeLevel)._addLevel((int)args.value * count);
@@ -132,7 +132,7 @@ public class AttributeLevel : AttributeObject
         },
         {
         NAME_FUNC_AddLevelBuf, 
-        new FunctionData(NAME_FUNC_AddLevelBuf, ValueArgs.Type.Integer, new List<ArgsInputType>() {ArgsInputType.Int},
+        new FunctionData(NAME_FUNC_AddLevelBuf, ValueArgs.Type.Value, new List<ArgsInputType>() {ArgsInputType.Int},
             delegate(ILogicObject target, ValueArgs args, int count, FunctionEntry buf)
             {
                 return (target as AttributeLevel).addDynamicLevel((int)args.value * count, buf);
@@ -140,7 +140,7 @@ public class AttributeLevel : AttributeObject
         },
         {
         NAME_FUNC_SetLevel, 
-        new FunctionData(NAME_FUNC_SetLevel, ValueArgs.Type.Integer, new List<ArgsInputType>() {ArgsInputType.Int},
+        new FunctionData(NAME_FUNC_SetLevel, ValueArgs.Type.Value, new List<ArgsInputType>() {ArgsInputType.Int},
             delegate(ILogicObject target, ValueArgs args, int count, FunctionEntry buf)
             {
                 return (target as AttributeLevel)._setLevel((int)args.value);
