@@ -21,6 +21,13 @@ public static class Func
 		CONTAINS,
 	}
 
+	//射线类型，isRayIntersect的type参数
+	public static class Road
+	{
+		public const int NONE = 0;
+		public const int MAIN = 1;
+	}
+
 	//curve
 
 	//三角余弦(Cosine)函数曲线，从大到小

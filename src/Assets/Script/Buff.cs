@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using System.Xml;
 using GameLogic;
-using ConfigData;                           // 表格数据模块
 
 /// <summary>
 ///  Buff

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using GameTable;
 
 [AddComponentMenu("场景/可使用物件")]
 public class Goods : Part,IGoodsPackOwner

@@ -1,9 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
-using LitJson;
 using System.IO;
 using System;
-using Road = Func.Road;
 
 public class Map {
 
@@ -188,7 +186,7 @@ public class Map {
         Vector2 pos = new Vector2();
         bool result = false;
         foreach (Path p in m_paths) {
-            if (Func.isRayIntersect(verticalLineOrigin, Vector2.down, 4, Road.MAIN, p.nodeA.position, p.nodeB.position, ref pos)) {
+            if (Func.isRayIntersect(verticalLineOrigin, Vector2.down, 4, Func.Road.MAIN, p.nodeA.position, p.nodeB.position, ref pos)) {
                 distance = verticalLineOrigin.y - pos.y;
                 if (distance < minDistance) {
                     minDistance = distance;
@@ -206,7 +204,7 @@ public class Map {
         Vector2 pos = new Vector2();
         bool result = false;
         foreach (Path p in m_paths) {
-            if (Func.isRayIntersect(verticalLineOrigin, Vector2.down, 0.3f, Road.NONE, p.nodeA.position, p.nodeB.position, ref pos)) {
+            if (Func.isRayIntersect(verticalLineOrigin, Vector2.down, 0.3f, Func.Road.NONE, p.nodeA.position, p.nodeB.position, ref pos)) {
                 distance = verticalLineOrigin.y - pos.y;
                 if (distance < minDistance) {
                     minDistance = distance;

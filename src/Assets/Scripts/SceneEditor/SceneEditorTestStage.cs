@@ -1,5 +1,5 @@
 using UnityEngine;
-using StageManager;
+using static StageManager;
 using UnityEngine.UI;
 using System.Collections.Generic;
 using UnityEngine.EventSystems;

@@ -1,5 +1,5 @@
 using UnityEngine;
-using StageManager;
+using static StageManager;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 
-using Kit;
 
 using UnityEngine;
 using UnityEngine.UI;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Windows.Forms;
 
-namespace GameEditor
+namespace Scene_Editor
 {
 	public class PictureLoader : MonoBehaviour
 	{

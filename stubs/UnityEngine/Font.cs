@@ -1,0 +1,28 @@
+// Stand-in for the Unity engine: Font (a named blank) and the text layout enums, with Unity's values.
+namespace UnityEngine
+{
+    public sealed class Font : Object
+    {
+        public Font() { }
+
+        public Font(string name)
+        {
+            this.name = name;
+        }
+    }
+
+    public enum TextAlignment { Left = 0, Center = 1, Right = 2 }
+
+    public enum TextAnchor
+    {
+        UpperLeft = 0, UpperCenter = 1, UpperRight = 2,
+        MiddleLeft = 3, MiddleCenter = 4, MiddleRight = 5,
+        LowerLeft = 6, LowerCenter = 7, LowerRight = 8
+    }
+
+    public enum HorizontalWrapMode { Wrap = 0, Overflow = 1 }
+
+    public enum VerticalWrapMode { Truncate = 0, Overflow = 1 }
+
+    public enum FontStyle { Normal = 0, Bold = 1, Italic = 2, BoldAndItalic = 3 }
+}
