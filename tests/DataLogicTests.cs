@@ -1,0 +1,125 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using GameLogic;
+using UnityEngine;
+using Xunit;
+
+// The data and logic layer on the shipped data, each test in a game of its own (the layer keeps its state in statics).
+public class DataLogicTests
+{
+    // The player's attributes as the game builds them: the data folders, attribute.dat, registered with the logic
+    // manager (Player.init), the needs bound to their coefficients (Player.initAttributes), reset for a new game.
+    static Dictionary<string, AttributeObject> attributes(string saveFolder)
+    {
+        typeof(Application).GetProperty("persistentDataPath").SetValue(null, saveFolder);
+        DataPathManager.init();
+        Dictionary<string, AttributeObject> atts = AttributeObject.CreateByConfig(DataPathManager.logicData + "attribute.dat");
+        LogicManager lm = LogicManager.instance;
+        foreach (AttributeObject att in atts.Values)
+        {
+            lm.registerLogicObject(att);
+            att.onLogicDataInit(lm);
+        }
+        (atts["饱食度"] as AttributeGradeValue).bindCoeff(atts["饱食效率系数"] as AttributeValueArray);
+        foreach (AttributeObject att in atts.Values)
+            att.reset();
+        ExpressionCalculator.setVarObjDict(lm.logicVariateDist);
+        return atts;
+    }
+
+    [Fact]
+    public void attributesChangeClampAndReportGradeAndLevelAsConfigured()
+    {
+        using (Game game = Game.bare())
+        {
+            string result = game.eval(folder =>
+            {
+                var atts = attributes(folder);
+                var age = atts["年龄"] as AttributeValue;
+                var hunger = atts["饱食度"] as AttributeGradeValue;
+                var job = atts["岗位等级"] as AttributeLevel;
+                string r = "";
+                age.value = 3.6;
+                r += age.value + " ";
+                age.addValue(500);
+                r += age.value + " ";
+                hunger.value = 500;
+                r += hunger.grade + ":" + hunger.getCoeff() + " ";
+                hunger.addValue(2000);
+                r += hunger.value + ":" + hunger.grade + ":" + hunger.getCoeff() + " ";
+                hunger.value = -5;
+                r += hunger.value + ":" + hunger.grade + " ";
+                job.addExp(150);
+                r += job.level + ":" + job.exp + " ";
+                job.addExp(1000);
+                r += job.level + ":" + job.exp;
+                return r;
+            }, game.saveFolder);
+            Assert.Equal("4 100 2:1 1000:3:1.2 0:1 1:50 2:299", result);
+        }
+    }
+
+    [Fact]
+    public void aFunctionFromABuffRowAndAConditionFromTheMethodListRunOnTheAttributes()
+    {
+        using (Game game = Game.bare())
+        {
+            string result = game.eval(folder =>
+            {
+                var atts = attributes(folder);
+                LogicManager lm = LogicManager.instance;
+                lm.loadLobjMethodEx(Application.streamingAssetsPath + "/Config/" + "LobjMethodEx.cfg");
+                atts["年龄"].createIndexNode().setParent(lm.root);
+                (atts["年龄"] as AttributeValue).value = 3;
+
+                // 有玩具: 心情值 临时增加, as BuffData builds it
+                TableReader reader = new TableReader(File.ReadAllBytes(DataPathManager.tbls + "Buff.tbl"));
+                Table tbl = new Table();
+                tbl.load(reader);
+                TBL_Buff buff;
+                tbl.loadRow(0, out buff);
+                AttributeObject feeling = atts["心情值"];
+                FunctionEntry fe = LogicManager.buildFunctionEntry(feeling.titleName, LogicObjectMethodEnum.getMethodNameByEnum(feeling, buff.T_ReviseMode1), buff.T_ReviseDesc1);
+                ConditionEntry feelingHigh = LogicManager.buildConditionEntry(feeling.titleName, "大于等于", "50");
+                ConditionEntry ageRange = LogicManager.buildConditionEntry(new List<string> { "年龄" }, "年龄段", "3,5");
+                FunctionEntry growUp = LogicManager.buildFunctionEntry(new List<string> { "年龄" }, "长大", "3");
+
+                string r = feelingHigh.check() + " ";
+                FunctionEntry undo = new FunctionEntry();
+                fe.operate(2, undo);
+                r += feeling.value + ":" + feelingHigh.check() + " ";
+                undo.operate();
+                r += feeling.value + ":" + feelingHigh.check() + " ";
+                r += ageRange.check() + ":" + ageRange.desc + " ";
+                growUp.operate();
+                r += atts["年龄"].value + ":" + ageRange.check();
+                return r;
+            }, game.saveFolder);
+            Assert.Equal("False 100:True 0:False True:年龄在3~5岁 6:False", result);
+        }
+    }
+
+    [Fact]
+    public void anExpressionOverLogicVariablesComputes()
+    {
+        using (Game game = Game.bare())
+        {
+            string result = game.eval(folder =>
+            {
+                var atts = attributes(folder);
+                (atts["年龄"] as AttributeValue).value = 4;
+                (atts["内向-外向"] as AttributeValue).value = -30;
+
+                FunctionEntry fe = LogicManager.buildFunctionEntry("饱食度", "置为", "饱食度Max/2-(年龄+1)*-20/2");
+                fe.operate();
+                string r = atts["饱食度"].value + " ";
+                r += ExpressionCalculator.Calucate("内向-外向-内向-外向Min") + " ";
+                try { ExpressionCalculator.Calucate("年龄*(2+"); }
+                catch (FormatException) { r += "bad"; }
+                return r;
+            }, game.saveFolder);
+            Assert.Equal("550 70 bad", result);
+        }
+    }
+}
