@@ -227,11 +227,12 @@ namespace UnityEngine
             stopCoroutine(co);
         }
 
-        // The end of the program: OnApplicationQuit on every live script, then everything is destroyed.
+        // The end of the program: OnApplicationQuit on every live script of an active object (Unity sends it to no
+        // inactive one), then everything is destroyed.
         internal static void quit()
         {
             foreach (Component c in liveComponents().ToArray())
-                if (c is MonoBehaviour && c.m_awoken) send(c, "OnApplicationQuit");
+                if (c is MonoBehaviour && c.m_awoken && c.gameObject.activeInHierarchy) send(c, "OnApplicationQuit");
             clear();
         }
 

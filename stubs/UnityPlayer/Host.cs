@@ -7,8 +7,9 @@
 //   tap <x> <y>           a touch (and the mouse) at a screen point, down for a frame, then up
 //   drag <x> <y> <x2> <y2> a touch that goes down at one point, moves to the other and goes up there
 //   type <object> <text>  text typed into an InputField, then its end of editing
+//   slide <object> <value> a Slider dragged to a value
 //   wait <seconds>        the frames of that much time
-//   show                  the current stage, the active texts, input fields and buttons on screen
+//   show                  the current stage, the active texts, input fields, sliders, toggles and buttons on screen
 //   quit                  the end of the program
 using System;
 using System.Collections.Generic;
@@ -134,6 +135,15 @@ namespace UnityPlayer
                         frames(1);
                         return "";
                     }
+                case "slide":
+                    {
+                        if (args.Length < 2) throw new ArgumentException("slide <object> <value>");
+                        Slider slider = find(args[0]).GetComponent<Slider>();
+                        if (slider == null) throw new ArgumentException(args[0] + " is no slider");
+                        slider.value = number(args, 1);
+                        frames(1);
+                        return "";
+                    }
                 case "wait":
                     frames(Mathf.Max(1, Mathf.RoundToInt(number(args, 0) / frameTime)));
                     return "";
@@ -212,7 +222,11 @@ namespace UnityPlayer
                 if (input != null) sb.Append("input ").Append(path(go)).Append(": ").Append(input.text).Append('\n');
                 else if (text != null && text.enabled && !string.IsNullOrEmpty(text.text) && go.GetComponentInParent<InputField>() == null)
                     sb.Append("text ").Append(path(go)).Append(": ").Append(text.text.Replace("\n", "\\n")).Append('\n');
-                if (go.GetComponent<Selectable>() != null || go.GetComponent<EventTrigger>() != null)
+                Slider slider = go.GetComponent<Slider>();
+                Toggle toggle = go.GetComponent<Toggle>();
+                if (slider != null) sb.Append("slider ").Append(path(go)).Append(": ").Append(slider.value.ToString(CultureInfo.InvariantCulture)).Append('\n');
+                else if (toggle != null) sb.Append("toggle ").Append(path(go)).Append(": ").Append(toggle.isOn ? "on" : "off").Append('\n');
+                else if (go.GetComponent<Selectable>() != null || go.GetComponent<EventTrigger>() != null)
                     sb.Append("button ").Append(path(go)).Append('\n');
             }
             return sb.ToString();
