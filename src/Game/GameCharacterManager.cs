@@ -51,7 +51,7 @@ public class GameCharacterManager : MonoBehaviour
 					asc.transform.SetParent(this.transform);
 					asc.cId = npc.NpcId;
 					asc.faceId = npc.FaceId;
-					asc.faceAgeType = (Character.FaceImageAgeType)npc.FaceAgeType;
+					asc.faceAgeType = npc.FaceAgeType;
 					asc.name = npc.Name;
 
 					m_npcDict[npc.NpcId] = asc;

@@ -175,6 +175,7 @@ public class MainGame : StageManager
         TableDataManager<TBL_Skill>.instance.load(DataPathManager.tbls + "Skill.tbl", Language.Null);
         TableDataManager<TBL_ZealReaction>.instance.load(DataPathManager.tbls + "ZealReAction.tbl", Language.Null);
         TableDataManager<TBL_ZealRevise>.instance.load(DataPathManager.tbls + "ZealRevise.tbl", Language.Null);
+        TableDataManager<TBL_HumanRealTimeUpdater>.instance.load(DataPathManager.tbls + "HumanRealTimeUpdater.tbl", Language.Null);
         PrefabFactory.instance.load();
 
         Dictionary<int, TBL_Item> itemTbls = new Dictionary<int, TBL_Item>();

@@ -875,7 +875,7 @@ public class GameWorldManager : MonoBehaviour, ILogicObject
     {
         m_player.resetInfo();
         m_player.cId = 1;
-        m_player.faceAgeType = Player.FaceAgeType.CHILDREN;
+        m_player.faceAgeType = 0; // 幼年
 
         m_player.initAttributes();
         m_player.info.HomeRelationship.value = UnityEngine.Random.Range(0, 101);
