@@ -226,7 +226,7 @@ public class GameStoreUIBase : MonoBehaviour
 
             world.system.speedUpLock = true;
 
-            player.setActionUIState(player.currentEnterGoods.userPackActionEnabled ? Player.ActionUIState.Pack : Player.ActionUIState.WalkAround);
+            player.setActionUIState(player.currentEnterGoods.userPackActionEnabled ? Player.ActionUIState.Pack : Player.ActionUIState.Goods);
         }
 
         Destroy(gameObject);

@@ -579,7 +579,7 @@ public class GameScene : MonoBehaviour, ILogicObject, IGoodsPackOwner
             //fill goods' in pack.
             foreach (Goods g in m_goods)
             {
-                if(g.storeType == Goods.StoreType.Normal || g.storeType == Goods.StoreType.Storage)
+                if(g.storeType == Goods.StoreType.Null || g.storeType == Goods.StoreType.Storage)
                 {
                     foreach (int itemId in g.itemIdList)
                     {

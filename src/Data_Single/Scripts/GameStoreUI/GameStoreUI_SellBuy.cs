@@ -143,7 +143,7 @@ public class GameStoreUI_SellBuy:  GameStoreUIBase {
         var uiItemScript= uiItem.GetComponent<GameStoreUI_Item>();
 
         uiItemScript.init(ig
-                        , this.m_pack_storage.checkGoodsClass(ig.itemData.ClassId) ? GameStoreUI_Item.ShowCostType.PlayerSell : GameStoreUI_Item.ShowCostType.Default  
+                        , this.m_pack_storage.checkGoodsClass(ig.itemData.ClassId) ? GameStoreUI_Item.ShowCostType.PlayerSell : GameStoreUI_Item.ShowCostType.Visible  
                         , this.m_pack_pack.freshKeepingRate);
         EventTriggerListener.Get(uiItem).onClick += () => this._onItemBtnClicked_Pack(ig);
     }

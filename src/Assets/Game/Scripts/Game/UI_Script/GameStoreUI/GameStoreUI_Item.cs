@@ -76,7 +76,7 @@ public class GameStoreUI_Item : MonoBehaviour
 		{
 			return;
 		}
-		if (this.m_itemGoods.lifeData.type == ItemGoods.LifeDataType.Stable)
+		if (this.m_itemGoods.lifeData.type == LifeData.LifeType.Perpetual)
 		{
 			if (this.m_itemGoods.itemData.StackNum > 0)
 			{
