@@ -1,37 +1,32 @@
+using System;
 using System.IO;
 using Xunit;
 
 public class TableTests
 {
-    static Table load(out TableReader reader)
+    static readonly string file = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data/Item.tbl");
+
+    [Fact]
+    public void aTableLoadsByKeyWithoutTheRowsOfKeyZero()
     {
-        reader = new TableReader(File.ReadAllBytes(Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "Data/Item.tbl")));
-        Table tbl = new Table();
-        Assert.True(tbl.load(reader));
-        return tbl;
+        using (Game game = Game.bare())
+        {
+            string names = game.eval(path =>
+            {
+                if (!TableDataManager<TBL_Item>.instance.load(path)) return "refused";
+                var items = TableDataManager<TBL_Item>.instance.getTbls();
+                return string.Join(",", new[] { items.ContainsKey(0) ? "0" : "", items[101].Name, items[102].Name });
+            }, file);
+            Assert.Equal(",面包,牛奶", names);
+        }
     }
 
     [Fact]
-    public void rowsLoadIntoTheirStruct()
+    public void aTableWhoseColumnsDoNotMatchTheStructIsRefused()
     {
-        TableReader reader;
-        Table tbl = load(out reader);
-        Assert.Equal(3, tbl.Data.Count);
-        TBL_Item item;
-        Assert.True(tbl.loadRow(1, out item));
-        Assert.Equal(101, item.ItemId);
-        Assert.Equal("面包", item.Name);
-        Assert.Equal(30f, item.Time);
-        reader.Close();
-    }
-
-    [Fact]
-    public void aStructWhoseFieldsDoNotMatchTheColumnsIsRefused()
-    {
-        TableReader reader;
-        Table tbl = load(out reader);
-        TBL_Buff buff;
-        Assert.False(tbl.loadRow(1, out buff));
-        reader.Close();
+        using (Game game = Game.bare())
+        {
+            Assert.True(game.eval(path => !TableDataManager<TBL_Buff>.instance.load(path) && TableDataManager<TBL_Buff>.instance.getTbls() == null, file));
+        }
     }
 }
