@@ -153,7 +153,7 @@ public class LightManager : MonoBehaviour {
         GameWorldManager.GameTime gt = GameWorldManager.instance.gameTime;
 
         // 查询所有的灯
-        LightController[] lights = GetComponentsInChildren<LightController>();
+        LightController[] lights = GetComponentsInChildren<LightController>(true);
         foreach (LightController lc in lights) {
             if (!m_lightDict.ContainsKey(lc.groupId)) {
                 m_lightDict[lc.groupId] = new List<LightController>();

@@ -131,7 +131,9 @@ namespace UnityPlayer
                         if (field == null) throw new ArgumentException(args[0] + " is no input field");
                         string text = rest(line, 2);
                         field.text = text;
-                        field.onEndEdit.Invoke(text);
+                        // the end of editing comes from the event system, which logs a handler's exception, as Unity does
+                        try { field.onEndEdit.Invoke(text); }
+                        catch (Exception e) { Debug.LogException(e); }
                         frames(1);
                         return "";
                     }

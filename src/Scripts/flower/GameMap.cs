@@ -38,7 +38,7 @@ public class GameMap : MonoBehaviour
     {
         _instance = this;
 
-        GameSite[] sites = uiGroup.GetComponentsInChildren<GameSite>();
+        GameSite[] sites = uiGroup.GetComponentsInChildren<GameSite>(true);
         foreach (GameSite site in sites)
         {
             GameSite gs = m_siteDict[site.sceneId] = site;
