@@ -114,6 +114,7 @@ public class AsideCurtain : MonoBehaviour
 		foreach (Text text in m_textList)
 			UnityEngine.Object.Destroy(text.gameObject);
 		m_textList.Clear();
+		m_state = State.Null;
 	}
 	
 	public void setText(int idx, string text)

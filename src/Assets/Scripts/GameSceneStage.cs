@@ -1847,7 +1847,7 @@ public class GameSceneStage : StageManager.Stage
 
     public void onSaveButtonClicked()
     {
-        m_mainGame.changeStage("GameStartupStage");
+        m_mainGame.exit();
         Debug.Log("Save GameData Ok.");
     }
 
