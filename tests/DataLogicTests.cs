@@ -8,6 +8,24 @@ using Xunit;
 // The data and logic layer on the shipped data, each test in a game of its own (the layer keeps its state in statics).
 public class DataLogicTests
 {
+    static string s_log = "";
+
+    [Fact]
+    public void theGameLoadsTheShippedDataAtItsStartWithoutAnErrorLogged()
+    {
+        using (Game game = Game.bare())
+        {
+            game.eval(() =>
+            {
+                // warnings, errors, exceptions, and a table that does not load ("Load <file>failed!")
+                Application.logMessageReceived += (text, stack, type) => { if (type != LogType.Log || text.Contains("failed")) s_log += type + ": " + text + "\n"; };
+                return 0;
+            });
+            game.startScene();
+            Assert.Equal("", game.eval(() => s_log));
+        }
+    }
+
     // The player's attributes as the game builds them: the data folders, attribute.dat, registered with the logic
     // manager (Player.init), the needs bound to their coefficients (Player.initAttributes), reset for a new game.
     static Dictionary<string, AttributeObject> attributes(string saveFolder)

@@ -33,6 +33,12 @@ public sealed class Game : IDisposable
         return new Game(null, null);
     }
 
+    // The scene started in a game made bare, after code of the test ran in it (to listen to the log, say).
+    public void startScene(string scene = "Main")
+    {
+        m_host.start(scene, saveFolder);
+    }
+
     public string run(params string[] commands)
     {
         string output = "";
