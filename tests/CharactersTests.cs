@@ -73,10 +73,11 @@ public class CharactersTests
             game.run("wait 1");
             game.eval(() =>
             {
-                player.goodsPack.findItemGoods(1003).durability = 0;
+                player.goodsPack.findItemGoods(1003).durability = 0; // the ball worn out, as a wear effect (AttributeFunction type 10) leaves it
                 return doPackAction(102);
             });
             game.run("wait 1");
+            // the logic's forced stop, as events and buffs call it
             game.eval(() => LogicManager.buildFunctionEntry(new List<string> { "主角" }, Player.NAME_FUNC_StopAction, "").operate());
             Assert.EndsWith("| start 玩球 end 玩球 GoodsUseUp start 看故事书 end 看故事书 Compel ", game.eval(() => acting()));
         }
