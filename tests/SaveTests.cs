@@ -58,12 +58,24 @@ public class SaveTests
     }
 
     [Fact]
-    public void theGameSavesAtEachSeasonAndAtQuit()
+    public void theGameSavesOnEachActionsStartAndEndAtEachSeasonAndAtQuit()
     {
         string folder = newFolder();
         using (Game game = newGame(folder))
         {
             Assert.False(File.Exists(save(folder)));
+            game.run("type Command item 1003");                          // a ball: playing stops when hunger is down to 200
+            Assert.True(game.eval(() =>
+            {
+                Player p = GameWorldManager.instance.player;
+                p.info.Hunger.value = 203;
+                return p.doAction(p.getPackEnabledActList().First(a => a.data.ActionId == 101));
+            }));
+            Assert.Contains("<item id=\"1003\" ", File.ReadAllText(save(folder)));
+            File.Delete(save(folder));
+            game.run("wait 4.5");
+            Assert.True(game.eval(() => GameWorldManager.instance.player.actController.currentAct == null));
+            Assert.True(File.Exists(save(folder)));
             game.run("type Command season 1");
             Assert.Contains(" season=\"1\" ", File.ReadAllText(save(folder)));
             game.run("type Command money 40", "quit");
