@@ -111,19 +111,21 @@ public class SaveTests
     }
 
     [Fact]
-    public void aSaveCutShortStartsANewGameInstead()
+    public void aSaveCutShortStartsANewGameWithoutAnythingOfTheSave()
     {
         string folder = newFolder();
         using (Game game = newGame(folder))
-            game.run("type Command season 2", "type Command exit");
+            game.run("type Command item 1003", "type Command item ~ 1003", "type Command season 2", "type Command exit");
         string text = File.ReadAllText(save(folder));
-        File.WriteAllText(save(folder), text.Substring(0, text.Length / 2));
+        Assert.Contains("<scenePackData num=\"1\">", text);           // the ball lies at home
+        File.WriteAllText(save(folder), text.Substring(0, text.Length - 20));
         using (Game game = Game.start("Main", folder))
         {
             string screen = game.run("click Continue", "show");
             Assert.StartsWith("stage: GameSceneStage\n", screen);
             Assert.Contains(": 你三岁了。\n", screen);                     // the narration of a new game
-            Assert.Equal(0, game.eval(() => GameWorldManager.instance.gameTime.season));
+            Assert.Equal("0 0", game.eval(() => GameWorldManager.instance.gameTime.season + " " +
+                GameWorldManager.instance.sceneManager.scenes.Values.Sum(s => s.goodsPack.itemList.Count)));
             Assert.False(File.Exists(save(folder)));
         }
         Directory.Delete(folder, true);

@@ -576,6 +576,7 @@ public class GameScene : MonoBehaviour, ILogicObject, IGoodsPackOwner
 
         if (newGame)
         {
+            m_scenePackSaveData.Clear(); // 新游戏不带存档里地上的物品
             //fill goods' in pack.
             foreach (Goods g in m_goods)
             {
