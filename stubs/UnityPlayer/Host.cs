@@ -3,6 +3,7 @@
 // first Update, Update, coroutines and OnGUI every frame, the deferred Destroy calls, OnApplicationQuit at the
 // end) and hands the user's commands to the engine, one a line:
 //   click <object>        pointer down, up and click on an active object, by name or by the end of its path
+//                         (<object>#n: the n-th of the objects of that name, in the order show lists them)
 //   key <KeyCode>         a key pressed for one frame, then released ("key Escape" is the Cancel button)
 //   tap <x> <y>           a touch (and the mouse) at a screen point, down for a frame, then up
 //   drag <x> <y> <x2> <y2> a touch that goes down at one point, moves to the other and goes up there
@@ -199,12 +200,17 @@ namespace UnityPlayer
             return p;
         }
 
-        // An active object by its name or by the end of its path, the last made first (what is on top).
+        // An active object by its name or by the end of its path, the last made first (what is on top);
+        // "name#n" is the n-th of those, in the order show lists them.
         static GameObject find(string name)
         {
             if (name.Length == 0) throw new ArgumentException("which object?");
-            GameObject go = Engine.liveObjects().Where(o => o.activeInHierarchy)
-                .LastOrDefault(o => o.name == name || ("/" + path(o)).EndsWith("/" + name, StringComparison.Ordinal));
+            int hash = name.LastIndexOf('#'), n;
+            if (hash < 0 || !int.TryParse(name.Substring(hash + 1), out n)) n = 0;
+            else name = name.Substring(0, hash);
+            GameObject[] found = Engine.liveObjects().Where(o => o.activeInHierarchy)
+                .Where(o => o.name == name || ("/" + path(o)).EndsWith("/" + name, StringComparison.Ordinal)).ToArray();
+            GameObject go = n == 0 ? found.LastOrDefault() : n <= found.Length ? found[n - 1] : null;
             if (go == null) throw new ArgumentException("no active object " + name);
             return go;
         }

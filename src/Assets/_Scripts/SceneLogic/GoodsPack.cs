@@ -315,14 +315,11 @@ public class GoodsPack : GameLogic.ILogicObject {
         if (m_owner is Player) 
             ((Player)m_owner).AttributeRevise((int)ig.itemData.AttributeId, 1);
 
-        ig.itemUsed = true;
         if (Func.IsSomeValueInMask(ig.itemData.Flag, 4)) { //道具有“使用时保持状态”属性的情况
+            ig.itemUsed = true;
             return 1;
         }
 
-        itemList.Remove(ig);
-        m_owner.onRemoveItem(ig);
-        _onRemoveItem(ig);
         destroy(ig, 1);
         return 0;
     }
