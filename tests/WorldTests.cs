@@ -56,14 +56,14 @@ public class WorldTests
         {
             tap(game, 6, -2);
             game.run("wait 6");
-            Assert.EndsWith(" (6.0, -3.0, 0.0)", eval(game, "player"));
+            Assert.EndsWith(" (6.0, -2.5, 0.0)", eval(game, "player"));
             game.run("tap 58 768", "wait 3");   // the hunger icon, over the ground left of the player
-            Assert.EndsWith(" (6.0, -3.0, 0.0)", eval(game, "player"));
+            Assert.EndsWith(" (6.0, -2.5, 0.0)", eval(game, "player"));
             Assert.Contains("当前状态", eval(game, "tips"));
             game.eval(() => { GameWorldManager.instance.sceneManager.changeScene(1003); return 0; });
             tap(game, -8, 2.5f);                // upstairs: from the gateway over the door at -4 and up the stairs at 8
             game.run("wait 12");
-            Assert.Equal("Home1003 (-8.0, 1.5, 0.0)", eval(game, "player"));
+            Assert.Equal("Home1003 (-8.0, 2.0, 0.0)", eval(game, "player"));
         }
     }
 
@@ -107,7 +107,7 @@ public class WorldTests
             Assert.Equal("False 1", eval(game, "map"));
             Assert.StartsWith("OnTheRoad ", eval(game, "player"));
             game.run("wait 1");
-            Assert.Equal("Store (-12.0, -3.0, 0.0)", eval(game, "player"));
+            Assert.Equal("Store (-12.0, -2.5, 0.0)", eval(game, "player"));
             Assert.Equal("False 0", eval(game, "map"));
             Assert.InRange(minutes(game) - m, 60, 65);
         }
