@@ -121,9 +121,23 @@ namespace UnityEngine
             return dst;
         }
 
+        // Unity keeps no null in a serialized field of a string, array, List or serializable class: it loads an
+        // empty one (nested classes down to its depth limit of 7).
+        static object emptyValue(Type t, int depth)
+        {
+            if (t == typeof(string)) return "";
+            if (t.IsArray) return Array.CreateInstance(t.GetElementType(), 0);
+            if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(t);
+            if (depth >= 7 || t.IsValueType || typeof(Object).IsAssignableFrom(t) || !isSerializable(t)) return null;
+            object o = Activator.CreateInstance(t, true);
+            foreach (FieldInfo f in serializedFields(t))
+                if (f.GetValue(o) == null) f.SetValue(o, emptyValue(f.FieldType, depth + 1));
+            return o;
+        }
+
         static object copyValue(object v, Type declared, Dictionary<Object, Object> map, int depth, bool copyTop)
         {
-            if (v == null) return null;
+            if (v == null) return emptyValue(declared, depth);
             Type t = v.GetType();
             Object o = v as Object;
             if (o != null && !copyTop)
