@@ -37,7 +37,8 @@ public class SaveTests
         return game;
     }
 
-    // What a save keeps: the scene and the player's place, the clock, attributes, money, the NPCs, each scene's lights.
+    // What a save keeps: the scene and the player's place, the clock, attributes, money, pack, buffs, skills and event
+    // counts, the NPCs, and each scene's lights, floor items and goods' packs.
     static string world(Game game)
     {
         return game.eval(() =>
@@ -45,10 +46,15 @@ public class SaveTests
             GameWorldManager w = GameWorldManager.instance;
             Player p = w.player;
             GameWorldManager.GameTime t = w.gameTime;
+            System.Func<GoodsPack, string> pack = k => string.Join(",", k.itemList.Select(i => i.itemName + i.count + "@" + i.durability).ToArray());
             return string.Join(" ", w.sceneManager.currentScene.name, p.transform.position, t.year, t.season, t.day, t.hour, t.minute,
-                p.info.Age.value, p.money, p.info.Constitution.value, p.info.Wisdom.value,
-                string.Join(",", w.characterManager.npcList.Select(n => n.name + n.transform.position + n.info.EI + "/" + n.info.PJ).ToArray()),
-                string.Join(",", w.sceneManager.scenes.Values.Select(s => s.name + ":" + s.GetComponent<LightManager>().powerOnLightData).ToArray()));
+                p.info.Age.value, p.money, p.info.Constitution.value, p.info.Wisdom.value, pack(p.goodsPack),
+                string.Join(",", p.buffController.buffs.Select(b => b.tblData.Name + b.count + ":" + b.timer).ToArray()),
+                string.Join(",", p.skillManager.skillDict.Values.Select(k => k.skillName + k.currentExp).ToArray()),
+                string.Join(",", p.flagData.eventCount.Select(e => e.Key + ":" + e.Value.count).ToArray()),
+                string.Join(",", w.characterManager.npcList.Select(n => n.name + n.info.EI + "/" + n.info.PJ).ToArray()),
+                string.Join("|", w.sceneManager.scenes.Values.Select(s => s.name + ":" + s.GetComponent<LightManager>().powerOnLightData + " "
+                    + pack(s.goodsPack) + " " + string.Join(" ", s.goods.Select(g => g.uId + ":" + pack(g.goodsPack)).ToArray())).ToArray()));
         });
     }
 
@@ -64,13 +70,12 @@ public class SaveTests
         using (Game game = newGame(folder))
         {
             Assert.False(File.Exists(save(folder)));
-            game.run("type Command item 1003");                          // a ball: playing stops when hunger is down to 200
-            Assert.True(game.eval(() =>
+            game.run("type Command item 1003", "type Command 饱食度 203");   // a ball: playing stops when hunger is down to 200
+            game.run("tap " + game.eval(() =>                           // a tap on the player: his items' actions
             {
-                Player p = GameWorldManager.instance.player;
-                p.info.Hunger.value = 203;
-                return p.doAction(p.getPackEnabledActList().First(a => a.data.ActionId == 101));
-            }));
+                Vector3 s = Camera.main.WorldToScreenPoint(GameWorld.Player.transform.position + new Vector3(0, 0.5f, 0));
+                return s.x + " " + s.y;
+            }), "click ActIcon(Clone)");
             Assert.Contains("<item id=\"1003\" ", File.ReadAllText(save(folder)));
             File.Delete(save(folder));
             game.run("wait 4.5");
@@ -92,7 +97,9 @@ public class SaveTests
         using (Game game = newGame(folder))
         {
             game.run("type Command scene 2", "wait 2", "type Command hour 20", "type Command age 5", "type Command money 50",
-                "type Command 体质 300", "wait 0.5");
+                "type Command 体质 300", "type Command item 1003", "type Command item 1001", "type Command item ~ 1001",
+                "type Command buff 3", "type Command 阅读 30", "wait 0.5");
+            game.eval(() => (GameWorld.Player.flagData.eventCount["1"] = new CharacterFlagData.EventTriggerCount(2)).count);
             game.eval(() => GameWorldManager.instance.gameTime.second = 0);
             before = world(game);
             Assert.Contains("Store:0,", before);                        // the lights of the evening
