@@ -122,7 +122,7 @@ public class GameEventManager : GameLogic.ILogicObject
 			switch(ed.checkType)
 			{
 				case EventCheckType.Year:
-					if (ed.weightUnit == 0) { ed.probability = 1 / ed.weight; }
+					if (ed.weightUnit == 0) { ed.probability = 1.0 / ed.weight; }
 					else { Debug.LogWarning("事件检测频率单位不符！:" + ed.id); }
 					m_eventDataList_Year.Add(ed);
 					break;
@@ -133,7 +133,7 @@ public class GameEventManager : GameLogic.ILogicObject
 							ed.probability = 1 / (ed.weight * 4.0);
 							break;
 						case 1:
-							ed.probability = 1 / ed.weight;
+							ed.probability = 1.0 / ed.weight;
 							break;
 						default:
 							Debug.LogWarning("事件检测频率单位不符！:" + ed.id);
@@ -150,13 +150,13 @@ public class GameEventManager : GameLogic.ILogicObject
 					switch(ed.weightUnit)
 					{
 						case 0:
-							ed.probability = 1 / (ed.weight * 96);
+							ed.probability = 1.0 / (ed.weight * 96);
 							break;
 						case 1:
-							ed.probability = 1 / (ed.weight * 24);
+							ed.probability = 1.0 / (ed.weight * 24);
 							break;
 						case 2:
-							ed.probability = 1 / ed.weight;
+							ed.probability = 1.0 / ed.weight;
 							break;
 						default:
 							Debug.LogWarning("事件检测频率单位不符！:" + ed.id);
@@ -182,16 +182,16 @@ public class GameEventManager : GameLogic.ILogicObject
 					switch(ed.weightUnit)
 					{
 						case 0:
-							ed.probability = 1 / (ed.weight * 5760);
+							ed.probability = 1.0 / (ed.weight * 5760);
 							break;
 						case 1:
-							ed.probability = 1 / (ed.weight * 1440);
+							ed.probability = 1.0 / (ed.weight * 1440);
 							break;
 						case 2:
-							ed.probability = 1 / (ed.weight * 60);
+							ed.probability = 1.0 / (ed.weight * 60);
 							break;
 						case 3:
-							ed.probability = 1 / ed.weight;
+							ed.probability = 1.0 / ed.weight;
 							break;
 						default:
 							Debug.LogWarning("事件检测频率单位不符！:" + ed.id);
@@ -217,16 +217,16 @@ public class GameEventManager : GameLogic.ILogicObject
 					switch(ed.weightUnit)
 					{
 						case 0:
-							ed.probability = 1 / (ed.weight * 5760);
+							ed.probability = 1.0 / (ed.weight * 5760);
 							break;
 						case 1:
-							ed.probability = 1 / (ed.weight * 1440);
+							ed.probability = 1.0 / (ed.weight * 1440);
 							break;
 						case 2:
-							ed.probability = 1 / (ed.weight * 60);
+							ed.probability = 1.0 / (ed.weight * 60);
 							break;
 						case 3:
-							ed.probability = 1 / ed.weight;
+							ed.probability = 1.0 / ed.weight;
 							break;
 						default:
 							Debug.LogWarning("事件检测频率单位不符！:" + ed.id);
@@ -238,16 +238,16 @@ public class GameEventManager : GameLogic.ILogicObject
 					switch(ed.weightUnit)
 					{
 						case 0:
-							ed.probability = 1 / (ed.weight * 5760);
+							ed.probability = 1.0 / (ed.weight * 5760);
 							break;
 						case 1:
-							ed.probability = 1 / (ed.weight * 1440);
+							ed.probability = 1.0 / (ed.weight * 1440);
 							break;
 						case 2:
-							ed.probability = 1 / (ed.weight * 60);
+							ed.probability = 1.0 / (ed.weight * 60);
 							break;
 						case 3:
-							ed.probability = 1 / ed.weight;
+							ed.probability = 1.0 / ed.weight;
 							break;
 						default:
 							Debug.LogWarning("事件检测频率单位不符！:" + ed.id);

@@ -176,6 +176,7 @@ public class Npc : Character
     #region Update
     protected override void _onUpdate(float deltaTime)
     {
+        _updateReaction(m_motionList[m_currentMotionIdx]);
     }
 
     protected override void _onGameTimeUpdate(float gameDeltaTime)
