@@ -3,18 +3,18 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
+using Act = Action;
 
 // Random events, buffs, skills, the people of the world, thinking and speech, as the host runs the game (the Main
 // scene, a new game past its narration and guide, the user's commands).
 public class EventsTests
 {
-    // A new game in its first scene, the world's time running.
+    // A new game (no narration, no guide) at home at 05:18, the world's time running.
     static Game play()
     {
         Game game = Game.start();
-        game.run("click NewGame", "wait 1", "click AsideCurtain(Clone)", "click AsideCurtain(Clone)", "wait 2",
-            "click AsideCurtain(Clone)", "click AsideCurtain(Clone)", "wait 6", "click Page1", "wait 1", "click Page2",
-            "wait 1", "click Page3", "wait 1");
+        game.eval(() => { MainGame.instance.OnOffTextList = false; MainGame.instance.setNewGameGuideEnabled(false); return 0; });
+        game.run("click NewGame", "wait 0.5");
         return game;
     }
 
@@ -26,10 +26,10 @@ public class EventsTests
     static Player player { get { return GameWorldManager.instance.player; } }
     static GameEventManager events { get { return GameWorldManager.instance.eventManager; } }
 
-    // The buffs on the player: name x count.
+    // The buffs of these tests on the player (not the hunger's): name x count.
     static string buffs()
     {
-        return string.Join(" ", player.buffController.buffs.Select(b => b.tblData.Name + "x" + b.count).ToArray());
+        return string.Join(" ", player.buffController.buffs.Where(b => b.tblData.BuffId >= 10).Select(b => b.tblData.Name + "x" + b.count).ToArray());
     }
 
     [Fact]
@@ -46,15 +46,19 @@ public class EventsTests
             Assert.Equal("07:00 True 500", game.eval(() => GameWorldManager.instance.gameTime.hour.ToString("00") + ":"
                 + GameWorldManager.instance.gameTime.minute.ToString("00") + " " + events.onEvent + " " + player.info.Feeling.value));
             // the second option's condition fails: a tap on it does nothing
-            Assert.DoesNotContain("Event/Result", game.run("tap 960 300", "show"));
-            screen = game.run("tap 960 390", "show");
+            Assert.DoesNotContain("Event/Result", game.run("tap 960 228", "show"));
+            screen = game.run("tap 960 345", "show");
             Assert.Contains("Event/Result/Story: 新的一天开始了，精神饱满。\n", screen);
             game.run("click Result/Close", "wait 1");
             Assert.Equal("False 650 精神饱满x1 1", game.eval(() => events.onEvent + " " + player.info.Feeling.value + " " + buffs()
                 + " " + events.getTriggerCount("1")));
-            // a day later at the same hour: its count is used up
-            command(game, "season 1");
-            Assert.Equal("False 1", game.run("wait 1") + game.eval(() => events.onEvent + " " + events.getTriggerCount("1")));
+            // its count is used up: the next check at seven opens nothing
+            Assert.Equal("False 1", game.eval(() =>
+            {
+                events.onHourUpdate(1);
+                events.update(0);
+                return events.onEvent + " " + events.getTriggerCount("1");
+            }));
         }
     }
 
@@ -70,7 +74,7 @@ public class EventsTests
             game.eval(() => { events.clear(); return 0; });
             game.run("wait 10");
             Assert.Contains("Event/Main/Name: 零花钱\n", game.run("show"));
-            game.run("tap 960 390", "click Result/Close", "wait 1");
+            game.run("tap 960 345", "click Result/Close", "wait 1");
             Assert.Equal("10 True 1", game.eval(() => player.money + " " + (events.CDTimer > 0) + " " + events.getTriggerCount("2")));
             // in the cooldown with no money again: no event; an unknown id opens nothing, a known one opens at once
             command(game, "money 0");
@@ -119,5 +123,148 @@ public class EventsTests
                 return rich + " " + events.onEvent;
             }));
         }
+    }
+
+    // The player's feeling (心情值) and energy rate (精力系数) and his buffs.
+    static string feel()
+    {
+        return player.info.Feeling.value + " " + player.info.EnergyRate.value + " " + buffs();
+    }
+
+    [Fact]
+    public void aBuffStacksUpToItsMostOrGivesWayToAHigherLevelOfItsClassAndARemovalTakesItsLayers()
+    {
+        using (Game game = play())
+        {
+            foreach (string c in new[] { "buff 11", "buff 11", "buff 11", "buff 11" }) command(game, c);
+            Assert.Equal("560 100 开心x3", game.eval(feel));
+            command(game, "buff -11 2");
+            Assert.Equal("520 100 开心x1", game.eval(feel));
+            command(game, "buff 12");
+            Assert.Equal("600 100 非常开心x1", game.eval(feel));
+            command(game, "buff 11");
+            Assert.Equal("600 100 非常开心x1", game.eval(feel));
+            Assert.Contains("BuffBtnGroup/非常开心\n", game.run("show"));
+            command(game, "buff -c 11");
+            Assert.Equal("500 100 ", game.eval(feel));
+        }
+    }
+
+    [Fact]
+    public void anItemsBuffWorksWhileItsConditionHoldsAndGoesByItsRemovalConditionAndATimedBuffEndsOnTime()
+    {
+        using (Game game = play())
+        {
+            command(game, "money 100");
+            command(game, "hour 9");
+            command(game, "item 1201");
+            Assert.Equal("500 100 戴小红花x1", game.eval(feel));
+            command(game, "心情值 700");
+            Assert.Equal("700 120 戴小红花x1", game.run("wait 1") + game.eval(feel));
+            command(game, "心情值 300");
+            Assert.Equal("300 100 戴小红花x1", game.run("wait 1") + game.eval(feel));
+            command(game, "心情值 50");
+            Assert.Equal("50 100 ", game.run("wait 1") + game.eval(feel));
+            // half an hour: one cycle; two hours: the end, its lift gone
+            command(game, "buff 10");
+            command(game, "speed 30");
+            game.run("wait 1.1");
+            Assert.Equal("155 100 精神饱满x1", game.eval(feel));
+            game.run("wait 3");
+            Assert.Equal("70 ", game.eval(() => player.info.Feeling.value + " " + buffs()));
+        }
+    }
+
+    [Fact]
+    public void aBuffsStateBitsStopWalkingOrLeavingTheHomeUntilItEndsByDaysOrYears()
+    {
+        using (Game game = play())
+        {
+            command(game, "buff 14");
+            tap(game, 6, -2);
+            Assert.EndsWith("(-12.0, -3.0, 0.0)", game.run("wait 3") + game.eval(() => player.transform.position.ToString()));
+            command(game, "buff -14");
+            tap(game, 6, -2);
+            Assert.EndsWith("(6.0, -3.0, 0.0)", game.run("wait 6") + game.eval(() => player.transform.position.ToString()));
+            game.eval(() => player.addScene(2));
+            command(game, "buff 13");
+            command(game, "buff 15");
+            Assert.Contains("SpeakFrame/Text: 现在哪也不能去,还是算了...\n", game.run("key M", "show"));
+            Assert.Equal("感冒x1 长高了x1 100", game.eval(() => buffs() + " " + player.info.Constitution.bufferValue));
+            command(game, "season 2");
+            Assert.Equal("长高了x1 100", game.eval(() => buffs() + " " + player.info.Constitution.bufferValue));
+            command(game, "year 1");
+            Assert.Equal(" 0", game.eval(() => buffs() + " " + player.info.Constitution.bufferValue));
+        }
+    }
+
+    [Fact]
+    public void aSkillRisesALevelAtEachThresholdStopsAtItsTopAndDecaysByTheYearsWithoutEnoughPractice()
+    {
+        using (Game game = play())
+        {
+            Assert.Equal("0:49 1:0 1:99 2:0 2:149 1:49", game.eval(() =>
+            {
+                Skill sk = player.skillManager.getSkill(2002);
+                string r = "";
+                foreach (int exp in new[] { 49, 1, 99, 1, 1000, -200 })
+                {
+                    sk.levelObj.addExp(exp);
+                    r += " " + sk.level + ":" + sk.currentExp;
+                }
+                return r.Trim();
+            }));
+            // level 1 keeps with 20 exp gathered in the year and loses 30 a year short of it; at level 0 nothing decays
+            Assert.Equal("1:49 1:19 0:39 0:39", game.eval(() =>
+            {
+                Skill sk = player.skillManager.getSkill(2002);
+                string r = "";
+                foreach (int years in new[] { 1, 1, 1, 3 })
+                {
+                    sk.onTimeNodeChanged(years);
+                    r += " " + sk.level + ":" + sk.currentExp;
+                }
+                return r.Trim();
+            }));
+        }
+    }
+
+    [Fact]
+    public void theNeighboursChildComesAtNoonPlaysAtTheBedItBringsGreetsThePlayerAndLeavesThroughTheGatewayAtFive()
+    {
+        using (Game game = play())
+        {
+            command(game, "money 100");
+            command(game, "speed 30");
+            game.run("wait 3.5", "tap 960 345", "click Result/Close", "wait 9.6");
+            command(game, "speed 1");
+            Assert.Equal("True 小明 嗨！我是小明，住在隔壁。 400", game.run("wait 12") + game.eval(() => npc()));
+            game.run("wait 10");
+            Assert.Matches("^True 小明 8 跳绳 (我来找你玩啦！|一起跳绳吧！) 400$", game.eval(() => npc(true)));
+            command(game, "speed 30");
+            game.run("wait 9.7");
+            command(game, "speed 1");
+            Assert.Matches("^False 小明 -12 离开 .* $", game.run("wait 12") + game.eval(() => npc(true)));
+        }
+    }
+
+    // The child of the timetable: shown, [position, action,] what he said last, and the actions of the bed at home.
+    static string npc(bool where = false)
+    {
+        Npc n = GameWorldManager.instance.characterManager.findNpc(1010);
+        Act act = n.actController.currentAct;
+        return n.gameObject.activeSelf + " " + n.name + " " + (where ? Mathf.RoundToInt(n.transform.position.x) + " " + (act == null ? "-" : act.data.Name) + " " : "")
+            + n.uiSpeakText.text + " "
+            + string.Join(",", GameWorldManager.instance.sceneManager.findScene(1001).findGoods(2010, 1).actionIDList.Select(i => i.ToString()).ToArray());
+    }
+
+    // A tap on a point of the world where the camera shows it now.
+    static void tap(Game game, float x, float y)
+    {
+        game.run("tap " + game.eval((float[] p) =>
+        {
+            Vector3 s = Camera.main.WorldToScreenPoint(new Vector3(p[0], p[1], 0));
+            return s.x + " " + s.y;
+        }, new[] { x, y }));
     }
 }
