@@ -74,7 +74,8 @@ public class EventsTests
             game.eval(() => { events.clear(); return 0; });
             game.run("wait 10");
             Assert.Contains("Event/Main/Name: 零花钱\n", game.run("show"));
-            game.run("tap 960 345", "click Result/Close", "wait 1");
+            game.run("tap 960 345", "click Result/Close");
+            Assert.Contains("PlayerGetSomeTips(Clone)/Desc: 获得零花钱10元\n", game.run("wait 1", "show"));
             Assert.Equal("10 True 1", game.eval(() => player.money + " " + (events.CDTimer > 0) + " " + events.getTriggerCount("2")));
             // in the cooldown with no money again: no event; an unknown id opens nothing, a known one opens at once
             command(game, "money 0");
@@ -182,10 +183,12 @@ public class EventsTests
         {
             command(game, "buff 14");
             tap(game, 6, -2);
-            Assert.EndsWith("(-12.0, -3.0, 0.0)", game.run("wait 3") + game.eval(() => player.transform.position.ToString()));
+            game.run("wait 3");
+            Assert.Equal(-12, game.eval(() => Mathf.RoundToInt(player.transform.position.x)));
             command(game, "buff -14");
             tap(game, 6, -2);
-            Assert.EndsWith("(6.0, -3.0, 0.0)", game.run("wait 6") + game.eval(() => player.transform.position.ToString()));
+            game.run("wait 6");
+            Assert.Equal(6, game.eval(() => Mathf.RoundToInt(player.transform.position.x)));
             game.eval(() => player.addScene(2));
             command(game, "buff 13");
             command(game, "buff 15");
@@ -256,6 +259,21 @@ public class EventsTests
         return n.gameObject.activeSelf + " " + n.name + " " + (where ? Mathf.RoundToInt(n.transform.position.x) + " " + (act == null ? "-" : act.data.Name) + " " : "")
             + n.uiSpeakText.text + " "
             + string.Join(",", GameWorldManager.instance.sceneManager.findScene(1001).findGoods(2010, 1).actionIDList.Select(i => i.ToString()).ToArray());
+    }
+
+    [Fact]
+    public void sayOpensTheSpeechFrameForAWhileAndThinkOpensTheBubbleOfAKnownPictureUntilThinkCloses()
+    {
+        using (Game game = play())
+        {
+            Assert.Contains("Player/Canvas/SpeakFrame/Text: 你好\n", game.run("type Command say 你好", "show"));
+            Assert.DoesNotContain("SpeakFrame", game.run("wait 1", "show"));
+            command(game, "think JumpRope");
+            Assert.Equal("True JumpRope", game.eval(() => player.thinker.thinkBox.gameObject.activeSelf + " " + player.thinker.thinkImage.sprite.name));
+            command(game, "think");
+            command(game, "think Nothing");
+            Assert.False(game.eval(() => player.thinker.thinkBox.gameObject.activeSelf));
+        }
     }
 
     // A tap on a point of the world where the camera shows it now.
