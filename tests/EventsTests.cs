@@ -9,12 +9,13 @@ using Act = Action;
 // scene, a new game past its narration and guide, the user's commands).
 public class EventsTests
 {
-    // A new game (no narration, no guide) at home at 05:18, the world's time running.
+    // A new game (no narration, no guide) at home at 05:18, the world's time running, the player four (the events'
+    // age).
     static Game play()
     {
         Game game = Game.start();
         game.eval(() => { MainGame.instance.OnOffTextList = false; MainGame.instance.setNewGameGuideEnabled(false); return 0; });
-        game.run("click NewGame", "wait 0.5");
+        game.run("click NewGame", "wait 0.5", "type Command age 4");
         return game;
     }
 
@@ -45,9 +46,9 @@ public class EventsTests
             Assert.Contains("Condition:     <color=red>睡眠值低于600</color>\n", screen);
             Assert.Equal("07:00 True 500", game.eval(() => GameWorldManager.instance.gameTime.hour.ToString("00") + ":"
                 + GameWorldManager.instance.gameTime.minute.ToString("00") + " " + events.onEvent + " " + player.info.Feeling.value));
-            // the second option's condition fails: a tap on it does nothing
-            Assert.DoesNotContain("Event/Result", game.run("tap 960 228", "show"));
-            screen = game.run("tap 960 345", "show");
+            // the second option's condition fails: a click on it does nothing
+            Assert.DoesNotContain("Event/Result", game.run("click EventOption(Clone)#2", "show"));
+            screen = game.run("click EventOption(Clone)#1", "show");
             Assert.Contains("Event/Result/Story: 新的一天开始了，精神饱满。\n", screen);
             game.run("click Result/Close", "wait 1");
             Assert.Equal("False 650 精神饱满x1 1", game.eval(() => events.onEvent + " " + player.info.Feeling.value + " " + buffs()
@@ -74,7 +75,7 @@ public class EventsTests
             game.eval(() => { events.clear(); return 0; });
             game.run("wait 10");
             Assert.Contains("Event/Main/Name: 零花钱\n", game.run("show"));
-            game.run("tap 960 345", "click Result/Close");
+            game.run("click EventOption(Clone)#1", "click Result/Close");
             Assert.Contains("PlayerGetSomeTips(Clone)/Desc: 获得零花钱10元\n", game.run("wait 1", "show"));
             Assert.Equal("10 True 1", game.eval(() => player.money + " " + (events.CDTimer > 0) + " " + events.getTriggerCount("2")));
             // in the cooldown with no money again: no event; an unknown id opens nothing, a known one opens at once
@@ -104,16 +105,26 @@ public class EventsTests
                 events.update(0);
                 return early + " " + events.onEvent;
             }));
-            Assert.Equal("False", game.eval(() =>
+            Assert.Equal("False False", game.eval(() =>
             {
                 events.clear();
+                player.info.Age.value = 3;
+                events.pushEvent("1");
+                events.update(0);
+                bool young = events.onEvent;
+                player.info.Age.value = 4;
                 player.changeHome(1002);
                 events.pushEvent("1");
                 events.update(0);
-                return events.onEvent.ToString();
+                return young + " " + events.onEvent;
             }));
-            Assert.Equal("False True", game.eval(() =>
+            Assert.Equal("False False True", game.eval(() =>
             {
+                player.info.Age.value = 3;
+                events.pushEvent("2");
+                events.update(0);
+                bool young = events.onEvent;
+                player.info.Age.value = 4;
                 player.money = 10;
                 events.pushEvent("2");
                 events.update(0);
@@ -121,7 +132,7 @@ public class EventsTests
                 player.money = 9;
                 events.pushEvent("2");
                 events.update(0);
-                return rich + " " + events.onEvent;
+                return young + " " + rich + " " + events.onEvent;
             }));
         }
     }
@@ -233,13 +244,41 @@ public class EventsTests
     }
 
     [Fact]
+    public void jumpingRopeFromThePackGivesSkillExperienceLevelsWithTheNoticeAndStarsAndThePracticeOfAYearKeepsIt()
+    {
+        using (Game game = play())
+        {
+            command(game, "item 1200");
+            tap(game, -12, -2.3f);
+            game.run("wait 0.2", "click ActIcon(Clone)", "wait 5.5");
+            Assert.Equal("跳绳 True 1:0 开心x3 1", game.eval(() => player.actController.currentAct.data.Name + " "
+                + player.thinker.thinkBox.gameObject.activeSelf + " " + skill() + " " + buffs() + " "
+                + player.canvas.GetComponentsInChildren<Transform>().Count(t => t.name == "SkillLvUp(Clone)")));
+            game.run("key S");
+            Assert.Contains("Skill/Grid/SkillItem(Clone)/UI_Text_SkillName: 运动\n", game.run("show"));
+            Assert.Equal(1, game.eval(() => MainGame.instance.GetComponentInChildren<SkillUI>().GetComponentsInChildren<Image>().Count(i => i.name == "Star1(Clone)")));
+            tap(game, 6, -2);
+            Assert.Equal("False 1:0", game.run("wait 1") + game.eval(() => player.thinker.thinkBox.gameObject.activeSelf + " " + skill()));
+            command(game, "year 1");
+            command(game, "year 2");
+            Assert.Equal("0:20", game.eval(() => skill()));
+        }
+    }
+
+    static string skill()
+    {
+        Skill sk = player.skillManager.getSkill(2002);
+        return sk.level + ":" + sk.currentExp;
+    }
+
+    [Fact]
     public void theNeighboursChildComesAtNoonPlaysAtTheBedItBringsGreetsThePlayerAndLeavesThroughTheGatewayAtFive()
     {
         using (Game game = play())
         {
             command(game, "money 100");
             command(game, "speed 30");
-            game.run("wait 3.5", "tap 960 345", "click Result/Close", "wait 9.6");
+            game.run("wait 3.5", "click EventOption(Clone)#1", "click Result/Close", "wait 9.6");
             command(game, "speed 1");
             Assert.Equal("True 小明 嗨！我是小明，住在隔壁。 400", game.run("wait 12") + game.eval(() => npc()));
             game.run("wait 10");

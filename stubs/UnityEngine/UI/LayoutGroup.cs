@@ -1,6 +1,4 @@
-// Stand-in for the Unity engine: UnityEngine.UI layout groups; they keep their settings, and the grid lays its
-// children out in cells (the horizontal and vertical groups lay nothing out).
-using System.Collections.Generic;
+// Stand-in for the Unity engine: UnityEngine.UI layout groups; they keep their settings and lay nothing out.
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
@@ -48,26 +46,5 @@ namespace UnityEngine.UI
         public Vector2 spacing { get { return m_Spacing; } set { m_Spacing = value; } }
         public Constraint constraint { get { return m_Constraint; } set { m_Constraint = value; } }
         public int constraintCount { get { return m_ConstraintCount; } set { m_ConstraintCount = Mathf.Max(1, value); } }
-
-        // At the end of the frame, as Unity's layout pass: the active children take the cell size, anchored at the upper
-        // left corner, row by row from there (as many columns as fit the width, unless the constraint fixes them).
-        void LateUpdate()
-        {
-            List<RectTransform> children = new List<RectTransform>();
-            foreach (Transform t in transform)
-                if (t is RectTransform && t.gameObject.activeSelf) children.Add((RectTransform)t);
-            float width = ((RectTransform)transform).rect.width;
-            int columns = m_Constraint == Constraint.FixedColumnCount ? m_ConstraintCount
-                : m_Constraint == Constraint.FixedRowCount ? Mathf.Max(1, (children.Count + m_ConstraintCount - 1) / m_ConstraintCount)
-                : Mathf.Max(1, Mathf.FloorToInt((width + m_Spacing.x) / (m_CellSize.x + m_Spacing.x)));
-            for (int i = 0; i < children.Count; i++)
-            {
-                RectTransform c = children[i];
-                c.anchorMin = c.anchorMax = new Vector2(0, 1);
-                c.sizeDelta = m_CellSize;
-                c.anchoredPosition = new Vector2((i % columns) * (m_CellSize.x + m_Spacing.x) + m_CellSize.x * c.pivot.x,
-                    -(i / columns) * (m_CellSize.y + m_Spacing.y) - m_CellSize.y * (1 - c.pivot.y));
-            }
-        }
     }
 }
