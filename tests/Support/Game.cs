@@ -18,6 +18,7 @@ public sealed class Game : IDisposable
         Directory.CreateDirectory(saveFolder);
         m_domain = AppDomain.CreateDomain("game", null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory });
         m_host = (Host)m_domain.CreateInstanceAndUnwrap(typeof(Host).Assembly.FullName, typeof(Host).FullName);
+        eval(() => UnityEngine.Random.seed = 1); // the same chances in every run
         if (scene != null) m_host.start(scene, saveFolder);
     }
 
