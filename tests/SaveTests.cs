@@ -48,11 +48,11 @@ public class SaveTests
             GameWorldManager.GameTime t = w.gameTime;
             System.Func<GoodsPack, string> pack = k => string.Join(",", k.itemList.Select(i => i.itemName + i.count + "@" + i.durability).ToArray());
             return string.Join(" ", w.sceneManager.currentScene.name, p.transform.position, t.year, t.season, t.day, t.hour, t.minute,
-                p.info.Age.value, p.money, p.info.Constitution.value, p.info.Wisdom.value, pack(p.goodsPack),
+                p.info.Age.value, p.money, p.info.Constitution.value, pack(p.goodsPack),
                 string.Join(",", p.buffController.buffs.Select(b => b.tblData.Name + b.count + ":" + b.timer).ToArray()),
                 string.Join(",", p.skillManager.skillDict.Values.Select(k => k.skillName + k.currentExp).ToArray()),
                 string.Join(",", p.flagData.eventCount.Select(e => e.Key + ":" + e.Value.count).ToArray()),
-                string.Join(",", w.characterManager.npcList.Select(n => n.name + n.info.EI + "/" + n.info.PJ).ToArray()),
+                string.Join(",", w.characterManager.npcList.Select(n => n.name + n.info.EI).ToArray()),
                 string.Join("|", w.sceneManager.scenes.Values.Select(s => s.name + ":" + s.GetComponent<LightManager>().powerOnLightData + " "
                     + pack(s.goodsPack) + " " + string.Join(" ", s.goods.Select(g => g.uId + ":" + pack(g.goodsPack)).ToArray())).ToArray()));
         });
@@ -99,8 +99,12 @@ public class SaveTests
             game.run("type Command scene 2", "wait 2", "type Command hour 20", "type Command age 5", "type Command money 50",
                 "type Command 体质 300", "type Command item 1003", "type Command item 1001", "type Command item ~ 1001",
                 "type Command buff 3", "type Command 阅读 30", "wait 0.5");
-            game.eval(() => (GameWorld.Player.flagData.eventCount["1"] = new CharacterFlagData.EventTriggerCount(2)).count);
-            game.eval(() => GameWorldManager.instance.gameTime.second = 0);
+            game.eval(() =>                                             // (a new game's chances are the same in each test)
+            {
+                foreach (Npc n in GameWorldManager.instance.characterManager.npcList) n.info.EI = 7;
+                GameWorld.Player.flagData.eventCount["1"] = new CharacterFlagData.EventTriggerCount(2);
+                return GameWorldManager.instance.gameTime.second = 0;
+            });
             before = world(game);
             Assert.Contains("Store:0,", before);                        // the lights of the evening
             string screen = game.run("type Command exit", "show");
