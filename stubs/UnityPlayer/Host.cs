@@ -3,11 +3,13 @@
 // first Update, Update, coroutines and OnGUI every frame, the deferred Destroy calls, OnApplicationQuit at the
 // end) and hands the user's commands to the engine, one a line:
 //   click <object>        pointer down, up and click on an active object, by name or by the end of its path
-//   key <KeyCode>         a key pressed for one frame, then released ("key Escape" is the Cancel button)
+//   key <KeyCode> [down|up] a key pressed for one frame, then released ("key Escape" is the Cancel button);
+//                         down: pressed and held until "key <KeyCode> up"
 //   tap <x> <y>           a touch (and the mouse) at a screen point, down for a frame, then up
 //   drag <x> <y> <x2> <y2> a touch that goes down at one point, moves to the other and goes up there
 //   type <object> <text>  text typed into an InputField, then its end of editing
 //   slide <object> <value> a Slider dragged to a value
+//   choose <object> <option> the option of a Dropdown with that text chosen from its list
 //   wait <seconds>        the frames of that much time
 //   show                  the current stage, the active texts, input fields, sliders, toggles and buttons on screen
 //   quit                  the end of the program
@@ -97,8 +99,13 @@ namespace UnityPlayer
                 case "key":
                     {
                         KeyCode key = (KeyCode)Enum.Parse(typeof(KeyCode), args[0], true);
-                        Input.pressKey(key);
-                        frames(1);
+                        string hold = args.Length > 1 ? args[1] : "";
+                        if (hold != "up")
+                        {
+                            Input.pressKey(key);
+                            frames(1);
+                        }
+                        if (hold == "down") return "";
                         Input.releaseKey(key);
                         frames(1);
                         return "";
@@ -141,6 +148,18 @@ namespace UnityPlayer
                         Slider slider = find(args[0]).GetComponent<Slider>();
                         if (slider == null) throw new ArgumentException(args[0] + " is no slider");
                         slider.value = number(args, 1);
+                        frames(1);
+                        return "";
+                    }
+                case "choose":
+                    {
+                        if (args.Length < 2) throw new ArgumentException("choose <object> <option>");
+                        Dropdown dropdown = find(args[0]).GetComponent<Dropdown>();
+                        if (dropdown == null) throw new ArgumentException(args[0] + " is no dropdown");
+                        string option = rest(line, 2);
+                        int index = dropdown.options.FindIndex(o => o.text == option);
+                        if (index < 0) throw new ArgumentException("no option " + option);
+                        dropdown.value = index;
                         frames(1);
                         return "";
                     }

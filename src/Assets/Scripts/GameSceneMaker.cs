@@ -30,6 +30,8 @@ public class GameSceneMaker : MonoBehaviour {
         //很重要的一个初始化，直接加载本地数据，而不是数据库数据。
         DataPathManager.init();
         PrefabFactory.instance.load();
+        TableDataManager<TBL_Item>.instance.load(DataPathManager.tbls + "Item.tbl", MainGame.Language.Null);
+        TableDataManager<TBL_HumanRealTimeUpdater>.instance.load(DataPathManager.tbls + "HumanRealTimeUpdater.tbl", MainGame.Language.Null);
 
         //游戏世界管理器.
         GameWorldManager gwm = GameObject.Instantiate<GameWorldManager>(Resources.Load<GameWorldManager>(gameWorldManagerPath));

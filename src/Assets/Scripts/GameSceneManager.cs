@@ -248,6 +248,7 @@ public class GameSceneManager : MonoBehaviour, ILogicObject {
                 m_scenes[s.name] = s;
                 s.transform.parent = transform;
                 s.loadLocalData();
+                s.buildScene(true);
                 s.gameObject.SetActive(false);
             }
         }

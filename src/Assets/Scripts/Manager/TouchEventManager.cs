@@ -123,9 +123,7 @@ public class TouchEventManager : MonoBehaviour {
         if (GetComponent<GameSceneMaker>() != null) return false;
 
         if (Input.GetTouch(0).phase == TouchPhase.Ended) {
-            if (EventSystem.current.IsPointerOverGameObject(Input.GetTouch(0).fingerId) == false) {
-                return true;
-            }
+            return true;
         }
         return false;
     }
@@ -188,6 +186,8 @@ public class TouchEventManager : MonoBehaviour {
                         }
                     }
                 }
+            } else if (part == null) {
+                part = p;
             }
         }
 

@@ -77,6 +77,7 @@ public class SceneEditorTestStage : Stage
         {
             return;
         }
+        m_player.update(Time.deltaTime);
         if ((Input.GetMouseButtonDown(0) || Input.touchCount > 0 && Input.GetTouch(0).phase == TouchPhase.Began))
         {
             if (!EventSystem.current.IsPointerOverGameObject())

@@ -49,6 +49,8 @@ public class SceneTestStageEx : Stage
     private float m_onScreenMovementTimer = 0;
     protected override void _onUpdate(float deltaTime)
     {
+        if (m_sceneEditor.player != null)
+            m_sceneEditor.player.update(deltaTime);
 
         if ((Input.GetMouseButtonDown(0) || Input.touchCount > 0 && Input.GetTouch(0).phase == TouchPhase.Began))
         {
@@ -80,7 +82,7 @@ public class SceneTestStageEx : Stage
     //Golbs
     public void onEditButtonClicked()
     {
-        m_sceneEditor.changeStage("SceneEditStage");
+        m_sceneEditor.changeStage("SceneEditStageEx");
     }
 
     //func

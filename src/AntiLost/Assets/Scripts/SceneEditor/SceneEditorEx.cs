@@ -56,7 +56,8 @@ public class SceneEditorEx: EditorStage
     protected override bool _onInit()
     {
         DataPathManager.init();
-        PartLibrary.instance.load();
+        DataPathManager.sceneData = DataPathManager.saveData; // 编辑器的场景文件存放在存档目录
+        PrefabFactory.instance.load();
 
         m_camSize = Camera.main.ScreenToWorldPoint(Camera.main.pixelRect.size);
 
@@ -66,6 +67,7 @@ public class SceneEditorEx: EditorStage
             Debug.LogError("Not found Parts Group!");
             return false;
         }
+        m_player = GetComponentInChildren<Player>();
 
         //load data
         if (!loadData(DataPathManager.sceneData, "NewScene"))
@@ -350,7 +352,7 @@ public class SceneEditorEx: EditorStage
                                 }
                         }
                         m_allParts.Add(pt);
-                        pt.transform.parent = transform;
+                        pt.transform.parent = m_partsGroup;
                     }
                 }
                 catch

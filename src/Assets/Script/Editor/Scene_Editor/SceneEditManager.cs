@@ -18,6 +18,7 @@ namespace Scene_Editor
 		// Use this for initialization
 		void Start()
 		{
+			DataPathManager.init();
 		}
 
 		// Update is called once per frame

@@ -111,7 +111,7 @@ public class SceneEditStageEx : StageManager.Stage
 
   public void onTestButtonClicked()
   {
-    m_sceneEditor.changeStage("SceneTestStage");
+    m_sceneEditor.changeStage("SceneTestStageEx");
   }
 
   public void onSaveButtonClicked()

@@ -57,7 +57,9 @@ public class SceneEditor : StageManager
   protected override bool _onInit()
   {
     DataPathManager.init();
+    DataPathManager.sceneData = DataPathManager.saveData; // 编辑器导出的场景文件存放在存档目录
     PrefabFactory.instance.load();
+    TableDataManager<TBL_Item>.instance.load(DataPathManager.tbls + "Item.tbl", MainGame.Language.Null);
 
     m_player = gameObject.GetComponentInChildren<Player>();
     if (m_player == null)

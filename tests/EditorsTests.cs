@@ -1,0 +1,213 @@
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using Forms = System.Windows.Forms;
+
+// The scene editors and the authoring tools, each started by the host from its own scene view.
+// Screen points: 100 pixels a world unit, (960, 540) under the camera.
+public class EditorsTests
+{
+    // SceneEditorEx with a save folder holding its sample scene: the roads Floor (0, -4), 36 long, and Ledge (4, 0), 4 long.
+    static void sceneEditorEx(System.Action<Game> test)
+    {
+        string folder = Path.Combine(Path.GetTempPath(), "editor-test-" + Path.GetRandomFileName());
+        Directory.CreateDirectory(Path.Combine(folder, "Save"));
+        File.Copy("Data/SceneEditorEx/default.scene", Path.Combine(folder, "Save", "default.scene"));
+        using (Game game = Game.start("SceneEditorEx", folder))
+            test(game);
+        Directory.Delete(folder, true);
+    }
+
+    // A copy of src/Assets (views and shipped data) for a tool that writes the shipped data.
+    static string assetsCopy()
+    {
+        string src = Path.GetFullPath("../../../../src/Assets"), dst = Path.Combine(Path.GetTempPath(), "assets-test-" + Path.GetRandomFileName());
+        foreach (string dir in new[] { "Resources", "StreamingAssets" })
+            foreach (string file in Directory.GetFiles(Path.Combine(src, dir), "*", SearchOption.AllDirectories))
+            {
+                string to = dst + file.Substring(src.Length);
+                Directory.CreateDirectory(Path.GetDirectoryName(to));
+                File.Copy(file, to);
+            }
+        return dst;
+    }
+
+    static string parts(Game game)
+    {
+        return game.eval(() => string.Join(" ", Object.FindObjectOfType<SceneEditorEx>().parts.Select(p => p.name + p.transform.position)));
+    }
+
+    static string at(Game game, string name)
+    {
+        return game.eval((string n) => (n == "Player" ? (Component)Object.FindObjectOfType<Player>() : Camera.main).transform.position.ToString(), name);
+    }
+
+    [Fact]
+    public void sceneEditorExSavesAPartMovedByDragUnderANameAndOpensItFromTheList()
+    {
+        sceneEditorEx(game =>
+        {
+            game.run("drag 1360 540 1360 740", "click Save", "type SceneName Moved", "click SaveOk");
+            Assert.Equal("Floor(0.0, -4.0, 0.0) Ledge(4.0, 2.0, 0.0)", parts(game));
+            Assert.True(File.Exists(Path.Combine(game.saveFolder, "Save", "Moved.scene")));
+            game.run("click Open", "choose SceneList default", "click LoadOk");
+            Assert.Equal("Floor(0.0, -4.0, 0.0) Ledge(4.0, 0.0, 0.0)", parts(game));
+            game.run("click Open", "choose SceneList Moved", "click LoadOk");
+            Assert.Equal("Floor(0.0, -4.0, 0.0) Ledge(4.0, 2.0, 0.0)", parts(game));
+            Assert.Equal(2, game.eval(() => GameObject.Find("PartsGroup").transform.childCount));
+        });
+    }
+
+    [Fact]
+    public void sceneEditorExDeletesAPartDraggedOntoTheRecycleBin()
+    {
+        sceneEditorEx(game =>
+        {
+            game.run("drag 1360 540 1820 100");
+            Assert.Equal("Floor(0.0, -4.0, 0.0)", parts(game));
+            Assert.Equal(1, game.eval(() => GameObject.Find("PartsGroup").transform.childCount));
+        });
+    }
+
+    [Fact]
+    public void sceneEditorExPansWithLeftControlHeldAndADoubleTapCentresOnThePlayer()
+    {
+        sceneEditorEx(game =>
+        {
+            game.run("key LeftControl down", "drag 960 300 760 300", "key LeftControl up");
+            Assert.Equal("(2.0, 0.0, -10.0)", at(game, "MainCamera"));
+            Assert.Equal("Floor(0.0, -4.0, 0.0) Ledge(4.0, 0.0, 0.0)", parts(game));
+            game.run("tap 960 800", "tap 960 800", "wait 0.5");
+            Assert.Equal("(-4.0, -0.6, -10.0)", at(game, "MainCamera"));
+        });
+    }
+
+    [Fact]
+    public void sceneEditorExShowsThePathMapOfItsRoads()
+    {
+        sceneEditorEx(game =>
+        {
+            game.run("click ShowPath");
+            Assert.Equal("True 2 4", game.eval(() =>
+            {
+                PathsViewer pv = Object.FindObjectOfType<SceneEditorEx>().pathsViewer;
+                return pv.gameObject.activeSelf + " " + pv.GetComponentsInChildren<LineRenderer>().Length + " " + pv.GetComponentsInChildren<SpriteRenderer>().Length;
+            }));
+        });
+    }
+
+    [Fact]
+    public void sceneEditorExTestStageWalksThePlayerWhereTheGroundIsTappedThenGoesBackToEditing()
+    {
+        sceneEditorEx(game =>
+        {
+            Assert.StartsWith("stage: SceneTestStageEx\n", game.run("click Test", "wait 0.5", "show"));
+            game.run("tap 1560 340", "wait 4");
+            Assert.Equal("(2.0, -4.0, 0.0)", at(game, "Player"));
+            Assert.Equal("(2.0, -0.6, -10.0)", at(game, "MainCamera"));
+            Assert.StartsWith("stage: SceneEditStageEx\n", game.run("click Edit", "show"));
+        });
+    }
+
+    [Fact]
+    public void sceneEditorSavesTheScenesOfItsSceneManagerInTheGamesFormatWhichTheGameLoads()
+    {
+        string assets = assetsCopy(), scenes = Path.Combine(assets, "StreamingAssets/Scene");
+        Directory.Delete(scenes, true);
+        using (Game editor = Game.start("SceneEditor"))
+        {
+            editor.eval(() => { Object.FindObjectOfType<SceneEditor>().sceneManager.saveDataFileNameDict(); return true; });
+            Directory.Move(Path.Combine(editor.saveFolder, "Save"), scenes);
+        }
+        using (Game game = Game.start("Main", null, assets))
+            Assert.Equal("Room 2901 房间 1,Yard 2902 院子 2", game.eval(() => string.Join(",",
+                GameWorldManager.instance.sceneManager.scenes.Values.Select(gs => gs.name + " " + gs.sceneID + " " + gs.sceneName + " " + (gs.buildScene(true) ? gs.roads.Count : 0)))));
+        Directory.Delete(assets, true);
+    }
+
+    [Fact]
+    public void sceneEditorSwitchesScenesFromTheListAndWalksThePlayerByClick()
+    {
+        using (Game game = Game.start("SceneEditor"))
+        {
+            Assert.Equal("(-10.0, -4.0, 0.0)", at(game, "Player"));
+            game.run("tap 1460 340", "wait 4");
+            Assert.Equal("(-1.4, -4.0, 0.0)", at(game, "Player"));
+            game.run("choose SceneList Yard");
+            Assert.Equal("Yard (12.0, -4.0, 0.0)", game.eval(() => Object.FindObjectOfType<SceneEditor>().sceneManager.currentScene.name + " " + Object.FindObjectOfType<Player>().transform.position));
+        }
+    }
+
+    // In the game: once the open file dialog shows, its file name is typed in and Open pressed.
+    static bool answerFileDialog(string file)
+    {
+        Forms.Timer timer = new Forms.Timer { Interval = 100 };
+        timer.Tick += (s, e) =>
+        {
+            foreach (Forms.Form f in Forms.Application.OpenForms)
+            {
+                timer.Stop();
+                f.Controls.OfType<Forms.ComboBox>().First(c => c.GetType() == typeof(Forms.ComboBox) && c.Text == "").Text = file;
+                f.BeginInvoke((System.Action)(() => ((Forms.IButtonControl)f.AcceptButton).PerformClick()));
+                return;
+            }
+        };
+        timer.Start();
+        return true;
+    }
+
+    [Fact]
+    public void pictureLoaderShowsThePictureChosenInTheFileDialogAndSavesItAsAJpegInTheEventPictures()
+    {
+        string assets = assetsCopy();
+        Directory.CreateDirectory(Path.Combine(assets, "StreamingAssets/Event/res"));
+        using (Game game = Game.start("PictureLoader", null, assets))
+        {
+            string picture = Path.Combine(game.saveFolder, "1.png");
+            game.eval((string p) => { File.WriteAllBytes(p, new Texture2D(8, 4).EncodeToJPG()); return answerFileDialog(p); }, picture);
+            game.run("click Load", "wait 0.1", "click Save");
+            Assert.Equal("8x4", game.eval(() => { Sprite s = Object.FindObjectOfType<Scene_Editor.PictureLoader>().image.sprite; return s.texture.width + "x" + s.texture.height; }));
+            byte[] saved = File.ReadAllBytes(Path.Combine(assets, "StreamingAssets/Event/res/1.png"));
+            Assert.Equal(new byte[] { 0xFF, 0xD8 }, saved.Take(2));
+        }
+        Directory.Delete(assets, true);
+    }
+
+    [Fact]
+    public void gameSceneMakerRebuildsItsSceneFromThePrefabsSavesItForTheGameAndShowsItsPaths()
+    {
+        string assets = assetsCopy();
+        using (Game game = Game.start("GameSceneMaker", null, assets))
+        {
+            Assert.Equal("NewGameScene 2999 新场景 True 2, paths 2 lines 2", game.eval((string file) =>
+            {
+                GameScene gs = Object.Instantiate(Resources.Load<GameScene>("Prefabs/Scenes/BaseGameScene"));
+                bool ok = gs.loadConfigData("NewGameScene", File.ReadAllBytes(file)) && gs.buildScene(true);
+                return gs.name + " " + gs.sceneID + " " + gs.sceneName + " " + ok + " " + gs.roads.Count + ", paths " + Map.instance.paths.Count
+                    + " lines " + Object.FindObjectOfType<PathsViewer>().GetComponentsInChildren<LineRenderer>().Length;
+            }, Path.Combine(assets, "StreamingAssets/Scene/NewGameScene.scene")));
+            Assert.Equal("(-12.0, -4.0, 0.0)", at(game, "Player"));
+            game.run("tap 1560 340", "wait 5");
+            Assert.Equal("(-0.4, -4.0, 0.0)", at(game, "Player"));
+        }
+        Directory.Delete(assets, true);
+    }
+
+    [Fact]
+    public void gameLogicObjDictWritesTheNameDictionariesTheGameLoads()
+    {
+        string assets = assetsCopy();
+        foreach (string dict in Directory.GetFiles(Path.Combine(assets, "StreamingAssets/Dict")))
+            File.WriteAllBytes(dict, new byte[4]);
+        using (Game game = Game.start("GameLogicObjDict", null, assets))
+            Assert.Equal("-1 自己家,-2 自己学校,1001 贫困家庭,1002 普通家庭,1003 富有家庭 | 4 3 True", game.eval(() =>
+            {
+                GameLogic.LogicManager lm = GameLogic.LogicManager.instance;
+                lm.loadDicts(DataPathManager.dict);
+                return string.Join(",", lm.sceneNameDict.Values.Select(d => d.id + " " + d.name)) + " | " + lm.itemNameDict.Count + " " + lm.buffNameDict.Count
+                    + " " + (lm.actionNameDict.Count == TableDataManager<TBL_Action>.instance.getTbls(0).Values.Select(a => a.ClassId).Distinct().Count());
+            }));
+        Directory.Delete(assets, true);
+    }
+}
