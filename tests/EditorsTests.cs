@@ -33,6 +33,15 @@ public class EditorsTests
         return dst;
     }
 
+    // A tool started on a copy of src/Assets.
+    static Game start(string scene, string assets)
+    {
+        Game game = Game.bare();
+        game.eval((string a) => typeof(Application).GetProperty("dataPath").GetSetMethod(true).Invoke(null, new object[] { a }) == null, assets);
+        game.startScene(scene);
+        return game;
+    }
+
     static string parts(Game game)
     {
         return game.eval(() => string.Join(" ", Object.FindObjectOfType<SceneEditorEx>().parts.Select(p => p.name + p.transform.position)));
@@ -120,7 +129,7 @@ public class EditorsTests
             editor.eval(() => { Object.FindObjectOfType<SceneEditor>().sceneManager.saveDataFileNameDict(); return true; });
             Directory.Move(Path.Combine(editor.saveFolder, "Save"), scenes);
         }
-        using (Game game = Game.start("Main", null, assets))
+        using (Game game = start("Main", assets))
             Assert.Equal("Room 2901 房间 1,Yard 2902 院子 2", game.eval(() => string.Join(",",
                 GameWorldManager.instance.sceneManager.scenes.Values.Select(gs => gs.name + " " + gs.sceneID + " " + gs.sceneName + " " + (gs.buildScene(true) ? gs.roads.Count : 0)))));
         Directory.Delete(assets, true);
@@ -162,13 +171,13 @@ public class EditorsTests
     {
         string assets = assetsCopy();
         Directory.CreateDirectory(Path.Combine(assets, "StreamingAssets/Event/res"));
-        using (Game game = Game.start("PictureLoader", null, assets))
+        using (Game game = start("PictureLoader", assets))
         {
-            string picture = Path.Combine(game.saveFolder, "1.png");
+            string picture = Path.Combine(game.saveFolder, "1.jpg");
             game.eval((string p) => { File.WriteAllBytes(p, new Texture2D(8, 4).EncodeToJPG()); return answerFileDialog(p); }, picture);
             game.run("click Load", "wait 0.1", "click Save");
             Assert.Equal("8x4", game.eval(() => { Sprite s = Object.FindObjectOfType<Scene_Editor.PictureLoader>().image.sprite; return s.texture.width + "x" + s.texture.height; }));
-            byte[] saved = File.ReadAllBytes(Path.Combine(assets, "StreamingAssets/Event/res/1.png"));
+            byte[] saved = File.ReadAllBytes(Path.Combine(assets, "StreamingAssets/Event/res/1.jpg"));
             Assert.Equal(new byte[] { 0xFF, 0xD8 }, saved.Take(2));
         }
         Directory.Delete(assets, true);
@@ -178,7 +187,7 @@ public class EditorsTests
     public void gameSceneMakerRebuildsItsSceneFromThePrefabsSavesItForTheGameAndShowsItsPaths()
     {
         string assets = assetsCopy();
-        using (Game game = Game.start("GameSceneMaker", null, assets))
+        using (Game game = start("GameSceneMaker", assets))
         {
             Assert.Equal("NewGameScene 2999 新场景 True 2, paths 2 lines 2", game.eval((string file) =>
             {
@@ -200,13 +209,16 @@ public class EditorsTests
         string assets = assetsCopy();
         foreach (string dict in Directory.GetFiles(Path.Combine(assets, "StreamingAssets/Dict")))
             File.WriteAllBytes(dict, new byte[4]);
-        using (Game game = Game.start("GameLogicObjDict", null, assets))
-            Assert.Equal("-1 自己家,-2 自己学校,1001 贫困家庭,1002 普通家庭,1003 富有家庭 | 4 3 True", game.eval(() =>
+        using (Game game = start("GameLogicObjDict", assets))
+            Assert.Equal("-1 自己家 -2 自己学校 1 路上: True True True True", game.eval(() =>
             {
                 GameLogic.LogicManager lm = GameLogic.LogicManager.instance;
                 lm.loadDicts(DataPathManager.dict);
-                return string.Join(",", lm.sceneNameDict.Values.Select(d => d.id + " " + d.name)) + " | " + lm.itemNameDict.Count + " " + lm.buffNameDict.Count
-                    + " " + (lm.actionNameDict.Count == TableDataManager<TBL_Action>.instance.getTbls(0).Values.Select(a => a.ClassId).Distinct().Count());
+                return string.Join(" ", new[] { "-1", "-2", "1" }.Select(id => id + " " + lm.sceneNameDict[id].name)) + ": "
+                    + (lm.sceneNameDict.Count == 2 + GameWorldManager.instance.sceneManager.scenes.Count) + " "
+                    + (lm.itemNameDict.Count == TableDataManager<TBL_Item>.instance.getTbls(0).Count) + " "
+                    + (lm.buffNameDict.Count == BuffFactory.instance.buffDataDict.Count && lm.buffNameDict.Count > 0) + " "
+                    + (lm.actionNameDict.Count == TableDataManager<TBL_Action>.instance.getTbls(0).Values.Select(a => a.ClassId).Distinct().Count());
             }));
         Directory.Delete(assets, true);
     }

@@ -11,33 +11,26 @@ public sealed class Game : IDisposable
     readonly bool m_ownFolder;
     public readonly string saveFolder;
 
-    Game(string scene, string folder, string assets)
+    Game(string scene, string folder)
     {
         m_ownFolder = folder == null;
         saveFolder = folder ?? Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(saveFolder);
         m_domain = AppDomain.CreateDomain("game", null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory });
         m_host = (Host)m_domain.CreateInstanceAndUnwrap(typeof(Host).Assembly.FullName, typeof(Host).FullName);
-        if (assets != null) m_host.invoke(new Func<string, object>(setDataPath), new object[] { assets });
         if (scene != null) m_host.start(scene, saveFolder);
     }
 
-    // The scene started as the host starts it; a folder given keeps the saves of an earlier game; assets, a copy
-    // of src/Assets for a tool that writes the shipped data.
-    public static Game start(string scene = "Main", string saveFolder = null, string assets = null)
+    // The scene started as the host starts it; a folder given keeps the saves of an earlier game.
+    public static Game start(string scene = "Main", string saveFolder = null)
     {
-        return new Game(scene, saveFolder, assets);
-    }
-
-    static object setDataPath(string assets)
-    {
-        return typeof(UnityEngine.Application).GetProperty("dataPath").GetSetMethod(true).Invoke(null, new object[] { assets });
+        return new Game(scene, saveFolder);
     }
 
     // No scene: only the game's code, for tests of its parts.
     public static Game bare()
     {
-        return new Game(null, null, null);
+        return new Game(null, null);
     }
 
     // The scene started in a game made bare, after code of the test ran in it (to listen to the log, say).
