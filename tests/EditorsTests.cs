@@ -113,7 +113,7 @@ public class EditorsTests
         {
             Assert.StartsWith("stage: SceneTestStageEx\n", game.run("click Test", "wait 0.5", "show"));
             game.run("tap 1560 340", "wait 4");
-            Assert.Equal("(2.0, -4.0, 0.0)", at(game, "Player"));
+            Assert.Equal("(2.0, -3.5, 0.0)", at(game, "Player"));
             Assert.Equal("(2.0, -0.6, -10.0)", at(game, "MainCamera"));
             Assert.StartsWith("stage: SceneEditStageEx\n", game.run("click Edit", "show"));
         });
@@ -140,27 +140,29 @@ public class EditorsTests
     {
         using (Game game = Game.start("SceneEditor"))
         {
-            Assert.Equal("(-10.0, -4.0, 0.0)", at(game, "Player"));
+            Assert.Equal("(-10.0, -3.5, 0.0)", at(game, "Player"));
             game.run("tap 1460 340", "wait 4");
-            Assert.Equal("(-1.4, -4.0, 0.0)", at(game, "Player"));
+            Assert.Equal("(-1.4, -3.5, 0.0)", at(game, "Player"));
             game.run("choose SceneList Yard");
-            Assert.Equal("Yard (12.0, -4.0, 0.0)", game.eval(() => Object.FindObjectOfType<SceneEditor>().sceneManager.currentScene.name + " " + Object.FindObjectOfType<Player>().transform.position));
+            Assert.Equal("Yard (12.0, -3.5, 0.0)", game.eval(() => Object.FindObjectOfType<SceneEditor>().sceneManager.currentScene.name + " " + Object.FindObjectOfType<Player>().transform.position));
         }
     }
 
-    // In the game: once the open file dialog shows, its file name is typed in and Open pressed.
+    // In the game: the open file dialog, once shown, is given the picture's folder, then its name, with Open pressed each time
+    // (the timer runs on while the dialog's loop does, which wakes it to take the presses).
     static bool answerFileDialog(string file)
     {
-        Forms.Timer timer = new Forms.Timer { Interval = 100 };
+        Forms.Timer timer = new Forms.Timer { Interval = 200 };
+        string[] answers = { Path.GetDirectoryName(file), Path.GetFileName(file) };
+        int step = 0;
         timer.Tick += (s, e) =>
         {
             foreach (Forms.Form f in Forms.Application.OpenForms)
-            {
-                timer.Stop();
-                f.Controls.OfType<Forms.ComboBox>().First(c => c.GetType() == typeof(Forms.ComboBox) && c.Text == "").Text = file;
-                f.BeginInvoke((System.Action)(() => ((Forms.IButtonControl)f.AcceptButton).PerformClick()));
-                return;
-            }
+                if (f.AcceptButton != null && step < answers.Length)
+                {
+                    f.Controls.OfType<Forms.ComboBox>().First(c => c.GetType() == typeof(Forms.ComboBox) && c.DropDownStyle == Forms.ComboBoxStyle.DropDown).Text = answers[step++];
+                    f.BeginInvoke((System.Action)(() => ((Forms.IButtonControl)f.AcceptButton).PerformClick()));
+                }
         };
         timer.Start();
         return true;
@@ -196,9 +198,9 @@ public class EditorsTests
                 return gs.name + " " + gs.sceneID + " " + gs.sceneName + " " + ok + " " + gs.roads.Count + ", paths " + Map.instance.paths.Count
                     + " lines " + Object.FindObjectOfType<PathsViewer>().GetComponentsInChildren<LineRenderer>().Length;
             }, Path.Combine(assets, "StreamingAssets/Scene/NewGameScene.scene")));
-            Assert.Equal("(-12.0, -4.0, 0.0)", at(game, "Player"));
+            Assert.Equal("(-12.0, -3.5, 0.0)", at(game, "Player"));
             game.run("tap 1560 340", "wait 5");
-            Assert.Equal("(-0.4, -4.0, 0.0)", at(game, "Player"));
+            Assert.Equal("(-0.4, -3.5, 0.0)", at(game, "Player"));
         }
         Directory.Delete(assets, true);
     }
