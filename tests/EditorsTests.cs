@@ -211,7 +211,7 @@ public class EditorsTests
         string assets = assetsCopy();
         foreach (string dict in Directory.GetFiles(Path.Combine(assets, "StreamingAssets/Dict")))
             File.WriteAllBytes(dict, new byte[4]);
-        using (Game game = start("GameLogicObjDict", assets))
+        using (Game game = start("Main+GameLogicObjDict", assets))
             Assert.Equal("-1 自己家 -2 自己学校 1 路上: True True True True", game.eval(() =>
             {
                 GameLogic.LogicManager lm = GameLogic.LogicManager.instance;

@@ -38,14 +38,18 @@ namespace UnityPlayer
             return null;
         }
 
-        // Loads the game's scripts and makes the scene's objects; the first frame runs at once.
+        // Loads the game's scripts and makes the scene's objects; scenes joined by '+' are loaded together, in
+        // their order (as Unity's additive loading). The first frame runs at once.
         public void start(string scene, string persistentDataPath)
         {
             Assembly.Load("Assembly-CSharp");
             if (persistentDataPath != null) Application.persistentDataPath = persistentDataPath;
-            GameObject[] roots = UnityEngine.Resources.loadView("Scenes/" + scene);
-            if (roots == null) throw new ArgumentException("no scene view Scenes/" + scene + " under " + Application.dataPath + "/Resources");
-            Cloner.instantiateAll(roots);
+            foreach (string name in scene.Split('+'))
+            {
+                GameObject[] roots = UnityEngine.Resources.loadView("Scenes/" + name);
+                if (roots == null) throw new ArgumentException("no scene view Scenes/" + name + " under " + Application.dataPath + "/Resources");
+                Cloner.instantiateAll(roots);
+            }
             frames(1);
         }
 

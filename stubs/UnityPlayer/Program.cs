@@ -1,5 +1,5 @@
 // The host's command line: UnityPlayer.exe [scene] [--data <folder>]
-// The scene is Main (the game) by default; --data is where the game keeps its saves (Application.persistentDataPath).
+// The scene is Main (the game) by default; scenes joined by '+' are loaded together; --data is where the game keeps its saves (Application.persistentDataPath).
 // Commands are read from standard input, one a line (see Host.cs); the end of the input quits.
 using System;
 
