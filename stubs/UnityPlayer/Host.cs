@@ -4,11 +4,13 @@
 // end) and hands the user's commands to the engine, one a line:
 //   click <object>        pointer down, up and click on an active object, by name or by the end of its path
 //                         (<object>#n: the n-th of the objects of that name, in the order show lists them)
-//   key <KeyCode>         a key pressed for one frame, then released ("key Escape" is the Cancel button)
+//   key <KeyCode> [down|up] a key pressed for one frame, then released ("key Escape" is the Cancel button);
+//                         down: pressed and held until "key <KeyCode> up"
 //   tap <x> <y>           a touch (and the mouse) at a screen point, down for a frame, then up
 //   drag <x> <y> <x2> <y2> a touch that goes down at one point, moves to the other and goes up there
 //   type <object> <text>  text typed into an InputField, then its end of editing
 //   slide <object> <value> a Slider dragged to a value
+//   choose <object> <option> the option of a Dropdown with that text chosen from its list
 //   wait <seconds>        the frames of that much time
 //   show                  the current stage, the active texts, input fields, sliders, toggles and buttons on screen
 //   quit                  the end of the program
@@ -36,14 +38,18 @@ namespace UnityPlayer
             return null;
         }
 
-        // Loads the game's scripts and makes the scene's objects; the first frame runs at once.
+        // Loads the game's scripts and makes the scene's objects; scenes joined by '+' are loaded together, in
+        // their order (as Unity's additive loading). The first frame runs at once.
         public void start(string scene, string persistentDataPath)
         {
             Assembly.Load("Assembly-CSharp");
             if (persistentDataPath != null) Application.persistentDataPath = persistentDataPath;
-            GameObject[] roots = UnityEngine.Resources.loadView("Scenes/" + scene);
-            if (roots == null) throw new ArgumentException("no scene view Scenes/" + scene + " under " + Application.dataPath + "/Resources");
-            Cloner.instantiateAll(roots);
+            foreach (string name in scene.Split('+'))
+            {
+                GameObject[] roots = UnityEngine.Resources.loadView("Scenes/" + name);
+                if (roots == null) throw new ArgumentException("no scene view Scenes/" + name + " under " + Application.dataPath + "/Resources");
+                Cloner.instantiateAll(roots);
+            }
             frames(1);
         }
 
@@ -98,8 +104,13 @@ namespace UnityPlayer
                 case "key":
                     {
                         KeyCode key = (KeyCode)Enum.Parse(typeof(KeyCode), args[0], true);
-                        Input.pressKey(key);
-                        frames(1);
+                        string hold = args.Length > 1 ? args[1] : "";
+                        if (hold != "up")
+                        {
+                            Input.pressKey(key);
+                            frames(1);
+                        }
+                        if (hold == "down") return "";
                         Input.releaseKey(key);
                         frames(1);
                         return "";
@@ -144,6 +155,18 @@ namespace UnityPlayer
                         Slider slider = find(args[0]).GetComponent<Slider>();
                         if (slider == null) throw new ArgumentException(args[0] + " is no slider");
                         slider.value = number(args, 1);
+                        frames(1);
+                        return "";
+                    }
+                case "choose":
+                    {
+                        if (args.Length < 2) throw new ArgumentException("choose <object> <option>");
+                        Dropdown dropdown = find(args[0]).GetComponent<Dropdown>();
+                        if (dropdown == null) throw new ArgumentException(args[0] + " is no dropdown");
+                        string option = rest(line, 2);
+                        int index = dropdown.options.FindIndex(o => o.text == option);
+                        if (index < 0) throw new ArgumentException("no option " + option);
+                        dropdown.value = index;
                         frames(1);
                         return "";
                     }
