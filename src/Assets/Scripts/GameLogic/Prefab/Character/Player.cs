@@ -2812,19 +2812,19 @@ public class Player : Character
                 }
             case 5:
                 {
-                    return getAttribute("EI");
+                    return getAttribute("内向-外向");
                 }
             case 6:
                 {
-                    return getAttribute("SN");
+                    return getAttribute("现实-理想");
                 }
             case 7:
                 {
-                    return getAttribute("FT");
+                    return getAttribute("感性-理性");
                 }
             case 8:
                 {
-                    return getAttribute("PJ");
+                    return getAttribute("随性-决断");
                 }
             case 9:
                 {
