@@ -12,9 +12,8 @@ public class EventsTests
     // age).
     static Game play()
     {
-        Game game = Game.start();
-        game.eval(() => { MainGame.instance.OnOffTextList = false; MainGame.instance.setNewGameGuideEnabled(false); return 0; });
-        game.run("click NewGame", "wait 0.5", "type Command age 4");
+        Game game = Game.newGame();
+        game.run("type Command age 4");
         return game;
     }
 

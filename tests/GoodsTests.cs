@@ -9,9 +9,8 @@ public class GoodsTests
     // A new game without its narration and guide, in the given scene (1001: a home, 2: the store).
     static Game newGame(string scene)
     {
-        Game game = Game.start();
-        game.eval(() => { MainGame.instance.OnOffTextList = false; MainGame.instance.setNewGameGuideEnabled(false); return 0; });
-        game.run("click NewGame", "wait 0.5", "type Command scene " + scene, "wait 2");
+        Game game = Game.newGame();
+        game.run("type Command scene " + scene, "wait 2");
         return game;
     }
 

@@ -9,15 +9,6 @@ public class WorldTests
 {
     static string s_log;
 
-    // A new game without its narration and guide, standing in the player's home.
-    static Game newGame()
-    {
-        Game game = Game.start();
-        game.eval(() => { MainGame.instance.OnOffTextList = false; MainGame.instance.setNewGameGuideEnabled(false); return 0; });
-        game.run("click NewGame", "wait 0.5");
-        return game;
-    }
-
     static string eval(Game game, string what)
     {
         return game.eval((string w) =>
@@ -52,7 +43,7 @@ public class WorldTests
     [Fact]
     public void aTapOnTheGroundWalksThroughTheDoorAndUpTheStairsButATapOnTheScreenDoesNot()
     {
-        using (Game game = newGame())
+        using (Game game = Game.newGame())
         {
             tap(game, 6, -2);
             game.run("wait 6");
@@ -70,7 +61,7 @@ public class WorldTests
     [Fact]
     public void theClockRunsAMinuteASecondStopsInThePauseAndTheSeasonNarrationAndSpeedsUp()
     {
-        using (Game game = newGame())
+        using (Game game = Game.newGame())
         {
             int m = minutes(game);
             game.run("wait 10");
@@ -96,7 +87,7 @@ public class WorldTests
     [Fact]
     public void theMapTakesThePlayerOverTheRoadToAnotherSceneOnceHeMayGoThere()
     {
-        using (Game game = newGame())
+        using (Game game = Game.newGame())
         {
             game.run("key M");
             Assert.StartsWith("False", eval(game, "map"));     // only his home: the map stays shut
@@ -116,7 +107,7 @@ public class WorldTests
     [Fact]
     public void theGameScreenShowsAgeTimeAttributesNeedsAndBuffsWithTheirTipsAndOpensItsPanels()
     {
-        using (Game game = newGame())
+        using (Game game = Game.newGame())
         {
             string screen = game.run("type Command buff 3", "type Command 体质 3000", "wait 0.1", "show");
             foreach (string s in new[] { "Age: 3岁\n", "Season: 春\n", "Time: 05:", "Constitution: 1\n", "BuffBtnGroup/饥饿\n" })
@@ -139,7 +130,7 @@ public class WorldTests
     [Fact]
     public void eachCommandDoesItsJobAndAnUnknownOneOrABadArgumentChangesNothing()
     {
-        using (Game game = newGame())
+        using (Game game = Game.newGame())
         {
             game.run("type Command speed 0");   // the world's time stands
             System.Func<string> state = () => game.eval(() =>
@@ -193,7 +184,7 @@ public class WorldTests
     [Fact]
     public void theClockRollsDaysIntoSeasonsAndFourSeasonsIntoAYear()
     {
-        using (Game game = newGame())
+        using (Game game = Game.newGame())
             Assert.Equal("0 0 1 0:0 day+1|0 1 0 0:0 season+1 day+1|1 0 0 0:0 year+1 season+3 day+6", game.eval(() =>
             {
                 GameWorldManager world = GameWorldManager.instance;

@@ -28,6 +28,15 @@ public sealed class Game : IDisposable
         return new Game(scene, saveFolder);
     }
 
+    // A new game from the title, without its narration and its guide.
+    public static Game newGame()
+    {
+        Game game = start();
+        game.eval(() => { MainGame.instance.OnOffTextList = false; MainGame.instance.setNewGameGuideEnabled(false); return 0; });
+        game.run("click NewGame", "wait 0.5");
+        return game;
+    }
+
     // No scene: only the game's code, for tests of its parts.
     public static Game bare()
     {
