@@ -70,6 +70,19 @@ public class GoodsTests
     }
 
     [Fact]
+    public void walkingAwayWithoutActingLeavesTheGoodsSoATapOnThemOffersTheirActionsAgain()
+    {
+        using (Game game = newGame("1001"))
+        {
+            tapGoods(game, "桌子");
+            tap(game, game.eval(() => GameWorld.Player.transform.position + new Vector3(-3, 0, 0)));
+            game.run("wait 2");
+            tapGoods(game, "桌子");
+            Assert.Contains("ActIcon(Clone)/Text: 吃点心\n", game.run("show"));
+        }
+    }
+
+    [Fact]
     public void theShopTurnsItsCataloguePagesAndSellsWhatMoneyAndRoomAllow()
     {
         using (Game game = newGame("2"))

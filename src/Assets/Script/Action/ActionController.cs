@@ -73,7 +73,11 @@ public abstract class ActionController
   public void stopAction(InterruptType type, bool leaveGoods = true)
   {
     if (m_currentAct == null)
+    {
+      if (leaveGoods)
+        character.leaveGoods();
       return;
+    }
 
     Action act = m_currentAct;
     _onEnd(type);
