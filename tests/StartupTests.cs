@@ -1,5 +1,6 @@
 using System.IO;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 // The start of the game as the host runs it (the Main scene, the user's commands): the title screen, a new game with
@@ -53,6 +54,34 @@ public class StartupTests
             game.run("click Page1", "wait 1", "click Page2", "wait 1");
             Assert.DoesNotContain("GameGuide", game.run("click Page3", "wait 1", "show"));
             Assert.False(game.eval(() => GameWorldManager.instance.system.pause || GameWorldManager.instance.system.ui_newGameGuide));
+        }
+    }
+
+    // The title's show on screen: its alpha, or none.
+    static string startupShow()
+    {
+        GameStartupShow show = Object.FindObjectOfType<GameStartupShow>();
+        return show == null ? "none" : show.GetComponent<Image>().color.a.ToString();
+    }
+
+    [Fact]
+    public void leftOnTheTitleTheShowFadesInAfterItsWaitEndsAfterItsPlayTimeComesAgainAndGoesWithTheTitle()
+    {
+        using (Game game = Game.start())
+        {
+            game.run("wait 11.5");
+            Assert.Equal("none", game.eval(() => startupShow()));
+            game.run("wait 1.5");
+            Assert.Equal("1", game.eval(() => startupShow()));
+            game.run("wait 98.5");
+            Assert.Equal("1", game.eval(() => startupShow()));
+            game.run("wait 1.5");
+            Assert.Equal("none", game.eval(() => startupShow()));
+            game.run("wait 12");
+            Assert.NotEqual("none", game.eval(() => startupShow()));
+            Assert.StartsWith("stage: GameSceneStage\n", game.run("click NewGame", "show"));
+            game.run("type Command exit");
+            Assert.Equal("none", game.eval(() => startupShow()));
         }
     }
 

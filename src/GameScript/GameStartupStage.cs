@@ -69,7 +69,10 @@ public class GameStartupStage : StageManager.Stage
 
     protected override void _onLeave()
     {
-
+        if (m_startupShow != null)
+        {
+            Destroy(m_startupShow.gameObject);
+        }
     }
 
     protected override void _onUpdate(float deltaTime)
