@@ -1,6 +1,5 @@
 using System.Linq;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 using Act = Action;
 
@@ -252,9 +251,10 @@ public class EventsTests
             Assert.Equal("跳绳 True 1:0 开心x3 1", game.eval(() => player.actController.currentAct.data.Name + " "
                 + player.thinker.thinkBox.gameObject.activeSelf + " " + skill() + " " + buffs() + " "
                 + player.canvas.GetComponentsInChildren<Transform>().Count(t => t.name == "SkillLvUp(Clone)")));
-            game.run("key S");
-            Assert.Contains("Skill/Grid/SkillItem(Clone)/UI_Text_SkillName: 运动\n", game.run("show"));
-            Assert.Equal(1, game.eval(() => MainGame.instance.GetComponentInChildren<SkillUI>().GetComponentsInChildren<Image>().Count(i => i.name == "Star1(Clone)")));
+            string screen = game.run("key S", "show");
+            Assert.Contains("Skill/Grid/SkillItem(Clone)/UI_Text_SkillName: 运动\n", screen);
+            Assert.Contains("image MainGame/GameWorldManager/Player/Canvas/Thinker/ThinkBox: JumpRope\n", screen);
+            Assert.Single(screen.Split('\n'), l => l.Contains("/UI_StarArea/Star1(Clone): Star1"));
             tap(game, 6, -2);
             Assert.Equal("False 1:0", game.run("wait 1") + game.eval(() => player.thinker.thinkBox.gameObject.activeSelf + " " + skill()));
             command(game, "year 1");

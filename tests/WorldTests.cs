@@ -128,6 +128,19 @@ public class WorldTests
     }
 
     [Fact]
+    public void aTipShowsWhileItsIconIsHeldAndATapAnywhereInsideAButtonHitsThatButton()
+    {
+        using (Game game = Game.newGame())
+        {
+            Assert.Contains("GameSceneUI/Tips/Text(Clone): 饱食度\n", game.run("tap 58 768 down", "show"));
+            Assert.DoesNotContain("GameSceneUI/Tips/", game.run("tap 58 768 up", "show"));
+            string screen = game.run("tap 1790 985", "show");  // the lower left corner of SettingBtn, just above SaveBtn
+            Assert.StartsWith("stage: GameSceneStage\n", screen);
+            Assert.Contains("slider GameSetting(Clone)/Bgm: ", screen);
+        }
+    }
+
+    [Fact]
     public void eachCommandDoesItsJobAndAnUnknownOneOrABadArgumentChangesNothing()
     {
         using (Game game = Game.newGame())

@@ -6,13 +6,15 @@
 //                         (<object>#n: the n-th of the objects of that name, in the order show lists them)
 //   key <KeyCode> [down|up] a key pressed for one frame, then released ("key Escape" is the Cancel button);
 //                         down: pressed and held until "key <KeyCode> up"
-//   tap <x> <y>           a touch (and the mouse) at a screen point, down for a frame, then up
+//   tap <x> <y> [down|up] a touch (and the mouse) at a screen point, down for a frame, then up; down: held
+//                         until "tap <x> <y> up", which releases it there
 //   drag <x> <y> <x2> <y2> a touch that goes down at one point, moves to the other and goes up there
 //   type <object> <text>  text typed into an InputField, then its end of editing
 //   slide <object> <value> a Slider dragged to a value
 //   choose <object> <option> the option of a Dropdown with that text chosen from its list
 //   wait <seconds>        the frames of that much time
-//   show                  the current stage, the active texts, input fields, sliders, toggles and buttons on screen
+//   show                  the current stage, the active texts, input fields, sliders, toggles and buttons on screen,
+//                         and the active images (UI Image, SpriteRenderer) that have a sprite, with its name
 //   quit                  the end of the program
 using System;
 using System.Collections.Generic;
@@ -118,8 +120,9 @@ namespace UnityPlayer
                 case "tap":
                     {
                         Vector2 p = new Vector2(number(args, 0), number(args, 1));
-                        press(p);
-                        release(p);
+                        string hold = args.Length > 2 ? args[2] : "";
+                        if (hold != "up") press(p);
+                        if (hold != "down") release(p);
                         return "";
                     }
                 case "drag":
@@ -259,6 +262,10 @@ namespace UnityPlayer
                 else if (toggle != null) sb.Append("toggle ").Append(path(go)).Append(": ").Append(toggle.isOn ? "on" : "off").Append('\n');
                 else if (go.GetComponent<Selectable>() != null || go.GetComponent<EventTrigger>() != null)
                     sb.Append("button ").Append(path(go)).Append('\n');
+                Image image = go.GetComponent<Image>();
+                SpriteRenderer renderer = go.GetComponent<SpriteRenderer>();
+                Sprite sprite = image != null && image.enabled ? image.sprite : renderer != null && renderer.enabled ? renderer.sprite : null;
+                if (sprite != null) sb.Append("image ").Append(path(go)).Append(": ").Append(sprite.name).Append('\n');
             }
             return sb.ToString();
         }
