@@ -87,6 +87,20 @@ public class EventsTests
     }
 
     [Fact]
+    public void thePocketMoneyEventsThanksGrantTheStoreSoTheMapOpensWithIt()
+    {
+        using (Game game = play())
+        {
+            Assert.DoesNotContain("Map/Sites", game.run("key M", "show"));   // only his home: the map stays shut
+            command(game, "event 2");
+            game.run("wait 0.1", "click EventOption(Clone)#1", "click Result/Close", "wait 1");
+            string screen = game.run("key M", "show");
+            Assert.Contains("PlayerGetSomeTips(Clone)/Desc: 解锁场景商店\n", screen);
+            Assert.Contains("Map/Sites/Store/Text: 商店\n", screen);
+        }
+    }
+
+    [Fact]
     public void anEventsSceneTimeAndConditionsAreCheckedWhenItComesAndItsProbabilityFollowsItsWeight()
     {
         using (Game game = play())
