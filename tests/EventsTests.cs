@@ -125,7 +125,7 @@ public class EventsTests
                 events.update(0);
                 bool young = events.onEvent;
                 player.info.Age.value = 4;
-                player.changeHome(1002);
+                player.changeHome(player.subInfo.homeId == 1001 ? 1002 : 1001);   // a home other than the one he stands in
                 events.pushEvent("1");
                 events.update(0);
                 return young + " " + events.onEvent;
@@ -288,6 +288,7 @@ public class EventsTests
     {
         using (Game game = play())
         {
+            game.eval(() => { player.changeHome(1001); GameWorldManager.instance.sceneManager.changeScene(1001); return 0; });   // the home he visits
             command(game, "money 100");
             command(game, "speed 30");
             game.run("wait 3.5", "click EventOption(Clone)#1", "click Result/Close", "wait 9.6");
