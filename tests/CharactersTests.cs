@@ -101,4 +101,19 @@ public class CharactersTests
             Assert.Equal("90 饥饿", game.eval(() => needs()));
         }
     }
+
+    [Fact]
+    public void aChildLeftHungryLosesASurvivalPointEachGameMinuteAndDiesOfHunger()
+    {
+        using (Game game = newGame())
+        {
+            game.run("type Command 生命值 5", "wait 2");
+            Assert.Equal(5, game.eval(() => player.info.Survival.value));   // hunger in its second grade: no loss
+            game.run("type Command 饱食度 150", "wait 2");
+            Assert.Equal(3, game.eval(() => player.info.Survival.value));
+            string screen = game.run("wait 3", "show");
+            Assert.StartsWith("stage: GameStartupStage\n", screen);
+            Assert.Contains("DeathAside(Clone)/AsideCurtain/Cause: 饥饿\n", screen);
+        }
+    }
 }

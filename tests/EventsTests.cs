@@ -271,6 +271,7 @@ public class EventsTests
             Assert.Equal(1, game.eval(() => MainGame.instance.GetComponentInChildren<SkillUI>().GetComponentsInChildren<Image>().Count(i => i.name == "Star1(Clone)")));
             tap(game, 6, -2);
             Assert.Equal("False 1:0", game.run("wait 1") + game.eval(() => player.thinker.thinkBox.gameObject.activeSelf + " " + skill()));
+            command(game, "饱食度消耗 0");   // not hungry over the two years, or he dies of it
             command(game, "year 1");
             command(game, "year 2");
             Assert.Equal("0:20", game.eval(() => skill()));
