@@ -172,7 +172,6 @@ public class EditorsTests
     public void pictureLoaderShowsThePictureChosenInTheFileDialogAndSavesItAsAJpegInTheEventPictures()
     {
         string assets = assetsCopy();
-        Directory.CreateDirectory(Path.Combine(assets, "StreamingAssets/Event/res"));
         using (Game game = start("PictureLoader", assets))
         {
             string picture = Path.Combine(game.saveFolder, "1.jpg");
@@ -181,6 +180,7 @@ public class EditorsTests
             Assert.Equal("8x4", game.eval(() => { Sprite s = Object.FindObjectOfType<Scene_Editor.PictureLoader>().image.sprite; return s.texture.width + "x" + s.texture.height; }));
             byte[] saved = File.ReadAllBytes(Path.Combine(assets, "StreamingAssets/Event/res/1.jpg"));
             Assert.Equal(new byte[] { 0xFF, 0xD8 }, saved.Take(2));
+            Assert.Equal("8x4", game.eval((byte[] b) => { Texture2D t = new Texture2D(1, 1); t.LoadImage(b); return t.width + "x" + t.height; }, saved));   // over the shipped blank
         }
         Directory.Delete(assets, true);
     }
