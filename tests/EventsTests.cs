@@ -86,6 +86,20 @@ public class EventsTests
     }
 
     [Fact]
+    public void thePocketMoneyEventsThanksGrantTheStoreSoTheMapOpensWithIt()
+    {
+        using (Game game = play())
+        {
+            Assert.DoesNotContain("Map/Sites", game.run("key M", "show"));   // only his home: the map stays shut
+            command(game, "event 2");
+            game.run("wait 0.1", "click EventOption(Clone)#1", "click Result/Close", "wait 1");
+            string screen = game.run("key M", "show");
+            Assert.Contains("PlayerGetSomeTips(Clone)/Desc: 解锁场景商店\n", screen);
+            Assert.Contains("Map/Sites/Store/Text: 商店\n", screen);
+        }
+    }
+
+    [Fact]
     public void anEventsSceneTimeAndConditionsAreCheckedWhenItComesAndItsProbabilityFollowsItsWeight()
     {
         using (Game game = play())
@@ -110,7 +124,7 @@ public class EventsTests
                 events.update(0);
                 bool young = events.onEvent;
                 player.info.Age.value = 4;
-                player.changeHome(1002);
+                player.changeHome(player.subInfo.homeId == 1001 ? 1002 : 1001);   // a home other than the one he stands in
                 events.pushEvent("1");
                 events.update(0);
                 return young + " " + events.onEvent;
@@ -257,6 +271,7 @@ public class EventsTests
             Assert.Single(screen.Split('\n'), l => l.Contains("/UI_StarArea/Star1(Clone): Star1"));
             tap(game, 6, -2);
             Assert.Equal("False 1:0", game.run("wait 1") + game.eval(() => player.thinker.thinkBox.gameObject.activeSelf + " " + skill()));
+            command(game, "饱食度消耗 0");   // not hungry over the two years, or he dies of it
             command(game, "year 1");
             command(game, "year 2");
             Assert.Equal("0:20", game.eval(() => skill()));
@@ -274,6 +289,7 @@ public class EventsTests
     {
         using (Game game = play())
         {
+            game.eval(() => { player.changeHome(1001); GameWorldManager.instance.sceneManager.changeScene(1001); return 0; });   // the home he visits
             command(game, "money 100");
             command(game, "speed 30");
             game.run("wait 3.5", "click EventOption(Clone)#1", "click Result/Close", "wait 9.6");
