@@ -33,7 +33,8 @@ public class Background : Part {
             {
                 tag = bd.tag.Substring(beginIdx, endIdx - beginIdx);
                 string[] str = tag.Split(new char[] { ',' }, System.StringSplitOptions.RemoveEmptyEntries);
-                sr.color = new Color(float.Parse(str[0]), float.Parse(str[1]), float.Parse(str[2]), float.Parse(str[3]));
+                System.Globalization.CultureInfo ci = System.Globalization.CultureInfo.InvariantCulture;
+                sr.color = new Color(float.Parse(str[0], ci), float.Parse(str[1], ci), float.Parse(str[2], ci), float.Parse(str[3], ci));
             }
         }
     }
@@ -44,10 +45,11 @@ public class Background : Part {
         SpriteRenderer sr = GetComponent<SpriteRenderer>();
         if (sr != null)
         {
-            bd.tag += sr.color.r;
-            bd.tag += "," + sr.color.g;
-            bd.tag += "," + sr.color.b;
-            bd.tag += "," + sr.color.a;
+            System.Globalization.CultureInfo ci = System.Globalization.CultureInfo.InvariantCulture;
+            bd.tag += sr.color.r.ToString(ci);
+            bd.tag += "," + sr.color.g.ToString(ci);
+            bd.tag += "," + sr.color.b.ToString(ci);
+            bd.tag += "," + sr.color.a.ToString(ci);
         }
         bd.tag += "^";
     }

@@ -8,12 +8,13 @@ using Forms = System.Windows.Forms;
 // Screen points: 100 pixels a world unit, (960, 540) under the camera.
 public class EditorsTests
 {
-    // SceneEditorEx with a save folder holding its sample scene: the roads Floor (0, -4), 36 long, and Ledge (4, 0), 4 long.
-    static void sceneEditorEx(System.Action<Game> test)
+    // SceneEditorEx with a save folder holding its sample scene: the roads Floor (0, -4), 36 long, and Ledge (4, 0), 4 long
+    // (or, without the sample, no scene).
+    static void sceneEditorEx(System.Action<Game> test, bool sample = true)
     {
         string folder = Path.Combine(Path.GetTempPath(), "editor-test-" + Path.GetRandomFileName());
         Directory.CreateDirectory(Path.Combine(folder, "Save"));
-        File.Copy("Data/SceneEditorEx/default.scene", Path.Combine(folder, "Save", "default.scene"));
+        if (sample) File.Copy("Data/SceneEditorEx/default.scene", Path.Combine(folder, "Save", "default.scene"));
         using (Game game = Game.start("SceneEditorEx", folder))
             test(game);
         Directory.Delete(folder, true);
@@ -68,6 +69,29 @@ public class EditorsTests
         });
     }
 
+    // A scene saved under a name with a dot opens under the whole name, which a later save keeps.
+    [Fact]
+    public void sceneEditorExOpensASceneNamedWithADotUnderItsWholeName()
+    {
+        sceneEditorEx(game =>
+        {
+            game.run("click Save", "type SceneName Ledge.2", "click SaveOk", "click Open", "choose SceneList Ledge.2", "click LoadOk", "click Save");
+            Assert.Equal("Ledge.2", game.eval(() => GameObject.Find("SceneName").GetComponent<UnityEngine.UI.InputField>().text));
+        });
+    }
+
+    // With no scene in the save folder, OK in the open panel loads nothing and the editor still takes its input.
+    [Fact]
+    public void sceneEditorExOpenPanelWithNoSceneToChooseLeavesTheEditorWorking()
+    {
+        sceneEditorEx(game =>
+        {
+            Assert.DoesNotContain("Exception", game.run("click Open", "click LoadOk", "click LoadBack"));
+            game.run("key LeftControl down", "drag 960 300 760 300", "key LeftControl up");
+            Assert.Equal("(2.0, 0.0, -10.0)", at(game, "MainCamera"));
+        }, false);
+    }
+
     [Fact]
     public void sceneEditorExDeletesAPartDraggedOntoTheRecycleBin()
     {
@@ -117,6 +141,65 @@ public class EditorsTests
             Assert.Equal("(2.0, -0.6, -10.0)", at(game, "MainCamera"));
             Assert.StartsWith("stage: SceneEditStageEx\n", game.run("click Edit", "show"));
         });
+    }
+
+    // A road's and a background's colour, saved in the game's scene data and loaded again where the decimal separator is a comma.
+    [Fact]
+    public void roadAndBackgroundKeepTheirColourInTheSceneDataUnderACommaDecimalCulture()
+    {
+        using (Game game = Game.start())
+            Assert.Equal("0.5 0.25 1 0.75, 0.5 0.25 1 0.75", game.eval(() =>
+            {
+                System.Globalization.CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+                System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+                try
+                {
+                    return string.Join(", ", new[] { "Road", "Background" }.Select(n =>
+                    {
+                        Part part = Object.Instantiate(Resources.Load<Part>("Prefabs/Parts/" + n)), copy = Object.Instantiate(Resources.Load<Part>("Prefabs/Parts/" + n));
+                        part.GetComponent<SpriteRenderer>().color = new Color(0.5f, 0.25f, 1f, 0.75f);
+                        Part.BaseData bd = new Part.BaseData();
+                        part.saveData(ref bd);
+                        copy.loadData(bd);
+                        Color c = copy.GetComponent<SpriteRenderer>().color;
+                        return string.Join(" ", new[] { c.r, c.g, c.b, c.a }.Select(f => f.ToString(System.Globalization.CultureInfo.InvariantCulture)));
+                    }));
+                }
+                finally { System.Threading.Thread.CurrentThread.CurrentCulture = culture; }
+            }));
+    }
+
+    // An editor of the GameEditor kind, with no work of its own, to be opened on a stage.
+    class StagesEditor : GameEditor
+    {
+        public override string sName { get { return "StagesEditor"; } }
+        protected override bool onOpen(string stage) { return true; }
+        protected override bool _onInit() { return true; }
+        protected override void _onRelease() { }
+        protected override void _onUpdate(float deltaTime) { }
+        protected override void _onPause() { }
+        protected override void _onResume() { }
+        protected override void _onQuit() { }
+    }
+
+    // A GameEditor opens on the stage it is asked for, or on its default stage when none is named.
+    [Fact]
+    public void gameEditorOpensOnTheStageNamedOrItsDefaultStage()
+    {
+        using (Game game = Game.bare())
+            Assert.Equal("True SceneMenuStage, True SceneMenuStage", game.eval(() =>
+            {
+                StagesEditor editor = new GameObject("Editor").AddComponent<StagesEditor>();
+                editor.gameObject.AddComponent<Canvas>();
+                GameObject menu = new GameObject("Menu");
+                menu.transform.SetParent(editor.transform);
+                menu.AddComponent<Canvas>();
+                editor.defaultStage = menu.AddComponent<SceneMenuStage>();
+                editor.init();
+                editor.close();
+                string named = editor.open(0, "SceneMenuStage") + " " + editor.currentStage?.sName;
+                return named + ", " + editor.open(0) + " " + editor.currentStage?.sName;
+            }));
     }
 
     [Fact]

@@ -15,10 +15,10 @@ public abstract class GameEditor : StageManager
         }
 
         StageManager.Stage testStage;
-        bool ret = m_stages.TryGetValue(gameObject.name, out testStage);
+        bool ret = m_stages.TryGetValue(stage, out testStage);
         if (!ret)
         {
-            Debug.Log("Open " + sName + "error! not found " + gameObject.name + "!");
+            Debug.Log("Open " + sName + "error! not found " + stage + "!");
             return false;
         }
 

@@ -292,32 +292,32 @@ public class SceneEditorEx: EditorStage
             {
                 FileStream fs = new FileStream(path + name, FileMode.Open);
                 BinaryReader br = new BinaryReader(fs);
-
-                //file type
-                string fileType = br.ReadString();
-                if (fileType != "[SCEN]")
-                {
-                    Debug.Log("Bad SceneData! :" + path + name);
-                    br.Close();
-                    fs.Close();
-                    return false;
-                }
-                sceneName = name.Substring(0, name.IndexOf('.'));
-                sceneId = br.ReadInt32();
-                Vector2 ve = new Vector2();
-                ve.x = br.ReadSingle();
-                ve.y = br.ReadSingle();
-                sceneSize = ve;
-                ve.x = br.ReadSingle();
-                ve.y = br.ReadSingle();
-                sceneOffset = ve;
-
-                int partNum = br.ReadInt32();
-
-                //create parts
-                PrefabFactory pf = PrefabFactory.instance;
+                bool ok = true;
                 try
                 {
+                    //file type
+                    string fileType = br.ReadString();
+                    if (fileType != "[SCEN]")
+                    {
+                        Debug.Log("Bad SceneData! :" + path + name);
+                        br.Close();
+                        fs.Close();
+                        return false;
+                    }
+                    sceneName = name.Substring(0, name.LastIndexOf('.'));
+                    sceneId = br.ReadInt32();
+                    Vector2 ve = new Vector2();
+                    ve.x = br.ReadSingle();
+                    ve.y = br.ReadSingle();
+                    sceneSize = ve;
+                    ve.x = br.ReadSingle();
+                    ve.y = br.ReadSingle();
+                    sceneOffset = ve;
+
+                    int partNum = br.ReadInt32();
+
+                    //create parts
+                    PrefabFactory pf = PrefabFactory.instance;
                     for (int i = 0; i < partNum; ++i)
                     {
                         int partId = br.ReadInt32();
@@ -358,12 +358,14 @@ public class SceneEditorEx: EditorStage
                 catch
                 {
                     Debug.Log("Bad SceneData! :" + path + name);
+                    clearData();
+                    ok = false;
                 }
 
                 br.Close();
                 fs.Close();
                 fs.Dispose();
-                return true;
+                return ok;
             }
         }
         return false;

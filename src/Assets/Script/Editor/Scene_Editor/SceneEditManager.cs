@@ -35,7 +35,7 @@ namespace Scene_Editor
 
 			if (FilesSeclet.ShowDialog() == DialogResult.OK)
 			{
-				_fileName = FilesSeclet.SafeFileName;
+				_fileName = Path.ChangeExtension(FilesSeclet.SafeFileName, ".jpg");
 				StartCoroutine(GetTexture(("file://" + FilesSeclet.FileName)));
 			}
 			else
@@ -77,6 +77,7 @@ namespace Scene_Editor
 
 				_data = image.sprite.texture.EncodeToJPG();
 			}
+			www.Dispose();
 		}
 	}
 }

@@ -61,7 +61,8 @@ public class Road : Part
         tag = bd.tag.Substring(begin, end - begin);
 
         string[] cl = tag.Split(new char[] { ',' }, System.StringSplitOptions.RemoveEmptyEntries);
-        sr.color = new Color(float.Parse(cl[0]), float.Parse(cl[1]), float.Parse(cl[2]), float.Parse(cl[3]));
+        var ci = System.Globalization.CultureInfo.InvariantCulture;
+        sr.color = new Color(float.Parse(cl[0], ci), float.Parse(cl[1], ci), float.Parse(cl[2], ci), float.Parse(cl[3], ci));
       }
     }
   }
@@ -72,10 +73,11 @@ public class Road : Part
     var sr = GetComponent<SpriteRenderer>();
     if (sr != null)
     {
-      bd.tag += sr.color.r;
-      bd.tag += "," + sr.color.g;
-      bd.tag += "," + sr.color.b;
-      bd.tag += "," + sr.color.a;
+      var ci = System.Globalization.CultureInfo.InvariantCulture;
+      bd.tag += sr.color.r.ToString(ci);
+      bd.tag += "," + sr.color.g.ToString(ci);
+      bd.tag += "," + sr.color.b.ToString(ci);
+      bd.tag += "," + sr.color.a.ToString(ci);
     }
     bd.tag += "^";
   }

@@ -164,6 +164,8 @@ public class SceneEditStageEx : StageManager.Stage
 
   public void onLoadOkButtonClicked()
   {
+    if (sceneDataListUI.options.Count == 0)
+      return;
     _onLeave();
 
     m_sceneEditor.clearData();
