@@ -9,7 +9,7 @@ public class AudioPlayer : MonoBehaviour {
     {
         public float delayTime;
         public bool loop;
-        public AudioClip audioClip = new AudioClip();
+        public AudioClip audioClip;
         public float volume = 1.0f;
     }
 
@@ -112,6 +112,7 @@ public class AudioPlayer : MonoBehaviour {
         m_audioSource.Stop();
         m_audioSource.clip = null;
         m_fadeOutTimer = m_fadeOutTime = 0;
+        m_delayTimer = 0;
         m_next = -1;
     }
 

@@ -85,7 +85,7 @@ public class GameAside : MonoBehaviour
 					continue;
 				
 				AsideCurtain asideCurtain = UnityEngine.Object.Instantiate(prefabAsideCurtain);
-				asideCurtain.setGameAside(this, idx);  
+				asideCurtain.setGameAside(this, m_asideCurtainList.Count);  
 				asideCurtain.registerEvent(_onCurtainLeave, _onCurtainDestroy);
 				asideCurtain.color = asideCurtainData.color;
 				(asideCurtain.GetComponent<VerticalLayoutGroup>()).spacing = asideCurtainData.spacing;

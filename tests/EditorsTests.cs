@@ -79,6 +79,20 @@ public class EditorsTests
         });
     }
 
+    // A touch on a part that the device cancels ends its press: the part is let go, and the next touch is a new one.
+    [Fact]
+    public void sceneEditorExLetsGoOfAPartWhenItsTouchIsCancelled()
+    {
+        sceneEditorEx(game =>
+        {
+            game.run("tap 1360 540 down");
+            game.eval(() => typeof(Input).GetMethod("setTouches", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
+                .Invoke(null, new object[] { new[] { new Touch { position = new Vector2(1360, 540), phase = TouchPhase.Canceled } } }) == null);
+            game.run("wait 0.5", "drag 960 300 760 300");
+            Assert.Equal("Floor(0.0, -4.0, 0.0) Ledge(4.0, 0.0, 0.0)", parts(game));
+        });
+    }
+
     [Fact]
     public void sceneEditorExPansWithLeftControlHeldAndADoubleTapCentresOnThePlayer()
     {

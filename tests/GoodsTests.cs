@@ -105,6 +105,24 @@ public class GoodsTests
         }
     }
 
+    // The shop's buy and sell buttons pressed while no item is chosen (before a choice, after a sale) do nothing.
+    [Fact]
+    public void theShopBuysAndSellsNothingWhileNoItemIsChosen()
+    {
+        using (Game game = newGame("2"))
+        {
+            tapGoods(game, "小卖部");
+            game.run("click ActIcon(Clone)#2", "wait 0.5");
+            game.eval(() => { EventTriggerListener.Get(Object.FindObjectOfType<GameStoreUI_Buy>().uiBtnBuy.gameObject).onClick(); return 0; });
+            Assert.Equal(0, game.eval(() => GameWorld.Player.goodsPack.itemList.Count));
+            game.run("click GameStoreBuyFrame(Clone)/Close", "type Command item 1106");
+            tapGoods(game, "小卖部");
+            game.run("click ActIcon(Clone)#1", "click GameStoreSellFrame(Clone)/Items/StoreItem(Clone)#1", "click Sell");
+            game.eval(() => { EventTriggerListener.Get(Object.FindObjectOfType<GameStoreUI_Sell>().uiBtnSell.gameObject).onClick(); return 0; });
+            Assert.Equal("8 出售 ", player(game));
+        }
+    }
+
     [Fact]
     public void theShopAndTheStallBuyOnlyTheClassesTheyTakeAndTheStallSellsItsStock()
     {

@@ -85,6 +85,22 @@ public class StartupTests
         }
     }
 
+    // A page turned while the page before it still fades out takes its place at once (a fade that outlasts the turn).
+    [Fact]
+    public void aGuidePageTurnedWhileThePageBeforeStillFadesHidesThatPage()
+    {
+        using (Game game = Game.start())
+        {
+            game.run("key Escape", "click ReviewGuide", "click Back", "wait 1");
+            game.eval(() => Object.FindObjectOfType<UI_Book>().pageFadeOutTime = 1);
+            game.run("click Page1", "wait 1", "click Page2", "wait 1.5");
+            string screen = game.run("show");
+            Assert.DoesNotContain("Frame/Page1", screen);
+            Assert.DoesNotContain("Frame/Page2", screen);
+            Assert.Contains("Frame/Page3\n", screen);
+        }
+    }
+
     [Fact]
     public void escapeOpensTheSettingsWhoseValuesTakeEffectAndAreReadBackAtTheNextStart()
     {

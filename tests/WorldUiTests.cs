@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -18,6 +19,17 @@ public class WorldUiTests
             + " asides " + GameWorldManager.instance.gameAsideCount;
     }
 
+    // The opening narration with the world whose time it holds; its end counts in s_ended.
+    static GameAside newAside()
+    {
+        GameObject world = new GameObject("GameWorldManager");
+        new GameObject("MainLightAudioPlayer").AddComponent<AudioPlayer>().transform.SetParent(world.transform);
+        world.AddComponent<GameWorldManager>().system = new GameWorldManager.SystemConfig();
+        GameAside aside = Object.Instantiate(Resources.Load<GameAside>("Prefabs/GameElement/GameAside"));
+        aside.registerAsideEvent(() => s_ended++);
+        return aside;
+    }
+
     [Fact]
     public void aNarrationPlaysItsTextsInTurnThenEachCurtainLeavesOnAClickAndItEndsOnce()
     {
@@ -25,12 +37,7 @@ public class WorldUiTests
         {
             game.eval(() =>
             {
-                GameObject world = new GameObject("GameWorldManager");
-                new GameObject("MainLightAudioPlayer").AddComponent<AudioPlayer>().transform.SetParent(world.transform);
-                world.AddComponent<GameWorldManager>().system = new GameWorldManager.SystemConfig();
-                GameAside aside = Object.Instantiate(Resources.Load<GameAside>("Prefabs/GameElement/GameAside"));
-                aside.registerAsideEvent(() => s_ended++);
-                aside.start();
+                newAside().start();
                 return 0;
             });
             game.run("wait 2");
@@ -43,6 +50,49 @@ public class WorldUiTests
             Assert.Equal("照顾好自己，长大吧。:1 asides 0", game.eval(() => narration()));
             game.run("wait 2", "tap 960 540", "wait 1");
             Assert.Equal("ended 1", game.eval(() => narration()));
+        }
+    }
+
+    // A curtain whose data has no text is left out; the curtains after it still leave in turn and the narration ends once.
+    [Fact]
+    public void aNarrationLeavesOutACurtainWithoutTextsAndStillEndsOnce()
+    {
+        using (Game game = Game.bare())
+        {
+            game.eval(() =>
+            {
+                GameAside aside = newAside();
+                aside.asideCurtainDataList.Insert(1, new GameAside.AsideCurtainData { asideTextList = new List<GameAside.AsideTextData>() });
+                aside.start();
+                return 0;
+            });
+            game.run("wait 10", "tap 960 540", "wait 2", "tap 960 540", "tap 960 540");
+            Assert.Equal("照顾好自己，长大吧。:1 asides 0", game.eval(() => narration()));
+            game.run("wait 2");
+            Assert.Equal("ended 1", game.eval(() => narration()));
+        }
+    }
+
+    // A mover's callback at half its way runs when half the way is gone, going to its end and coming back.
+    [Fact]
+    public void aMoverCallsBackAtHalfItsWayThereAndBack()
+    {
+        using (Game game = Game.bare())
+        {
+            game.eval(() =>
+            {
+                UI_Mover mover = new GameObject("Mover").AddComponent<UI_Mover>();
+                mover.to = new Vector3(100, 0, 0);
+                mover.totalTime = 1;
+                mover.register(() => s_log += "there " + Mathf.Round(mover.transform.localPosition.x) + " ", 0.5f, false);
+                mover.register(() => s_log += "back " + Mathf.Round(mover.transform.localPosition.x), 0.5f, true);
+                mover.goTo();
+                return 0;
+            });
+            game.run("wait 1.5");
+            game.eval(() => { Object.FindObjectOfType<UI_Mover>().goBack(); return 0; });
+            game.run("wait 1.5");
+            Assert.Equal("there 50 back 50", game.eval(() => s_log));
         }
     }
 

@@ -19,7 +19,7 @@ public class Shaker : MonoBehaviour
     {
 
     }
-    void OnGUI()
+    void LateUpdate()
     {
         m_timer += Time.deltaTime;
         var euler = m_rot;

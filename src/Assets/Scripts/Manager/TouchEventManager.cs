@@ -122,7 +122,7 @@ public class TouchEventManager : MonoBehaviour {
     bool _isTouchUp() {
         if (GetComponent<GameSceneMaker>() != null) return false;
 
-        if (Input.GetTouch(0).phase == TouchPhase.Ended) {
+        if (Input.touchCount == 0 || Input.GetTouch(0).phase == TouchPhase.Ended || Input.GetTouch(0).phase == TouchPhase.Canceled) {
             return true;
         }
         return false;

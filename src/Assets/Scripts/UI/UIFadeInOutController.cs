@@ -35,7 +35,7 @@ public class UIFadeInOutController : MonoBehaviour {
     void Awake() {
     }
 
-    void OnGUI() {
+    void Update() {
         float t = Time.deltaTime;
 
         switch (m_state) {

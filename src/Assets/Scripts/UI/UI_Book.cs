@@ -106,6 +106,10 @@ public class UI_Book : MonoBehaviour {
             onTurnPageEvent(m_currentIdx);
         }
 
+        if (m_outPage != null) {
+            Func.setAlpha(0, m_outPage.gameObject);
+            m_outPage.gameObject.SetActive(false);
+        }
         m_outPage = pageList[m_currentIdx];
         ++m_currentIdx;
 

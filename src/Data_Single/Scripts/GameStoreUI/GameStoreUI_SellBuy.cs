@@ -203,6 +203,9 @@ public class GameStoreUI_SellBuy:  GameStoreUIBase {
 
     // 购买物品
     private void _onBtnBuyClicked() {
+        if (this.m_currentItem == null) {
+            return;
+        }
         if (!this.m_pack_pack.canAddItem(this.m_currentItem.itemData, this.m_currentItem.count)) {
             GameWorld.Player.say_system("东西太多拿不下啦!");
             return;
@@ -226,6 +229,9 @@ public class GameStoreUI_SellBuy:  GameStoreUIBase {
 
     // 出售物品
     private void _onBtnSellClicked() {
+        if (this.m_currentItem == null) {
+            return;
+        }
         if (!this.m_pack_storage.checkGoodsClass(this.m_currentItem.itemData.ClassId)) {
             GameWorld.Player.say_system("这家店不收这个...");
             return;

@@ -196,6 +196,9 @@ public class GameStoreUI_Storage:  GameStoreUIBase {
 
     // 放置物品
     private void _onBtnDepositClicked() {
+        if (this.m_currentItem == null) {
+            return;
+        }
         if (!this.m_pack_storage.checkGoodsClass(this.m_currentItem.itemData.ClassId)) {
             GameWorld.Player.say_system("不能放在这里.");
             return;
@@ -214,6 +217,9 @@ public class GameStoreUI_Storage:  GameStoreUIBase {
 
     // 拿取物品
     private void _onBtnFetchClicked() {
+        if (this.m_currentItem == null) {
+            return;
+        }
         if (!this.m_pack_pack.haveEmptySpace) {
             GameWorld.Player.say_system("东西太多拿不下啦!");
             return;

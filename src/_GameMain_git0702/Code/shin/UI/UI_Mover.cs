@@ -257,7 +257,7 @@ public class UI_Mover : MonoBehaviour
 				{
 					cb.callBackDel();
 				}
-				else if ((cb.dist >= oldDistFactor) && (!cb.falg))
+				else if ((cb.dist <= newDistFactor) && (!cb.falg))
 				{
 					cb.callBackDel();
 					cb.falg = true;
@@ -278,7 +278,7 @@ public class UI_Mover : MonoBehaviour
 				{
 					cb.callBackDel();
 				}
-				else if ((cb.dist >= oldDistFactor) && (!cb.falg))
+				else if ((cb.dist <= newDistFactor) && (!cb.falg))
 				{
 					cb.callBackDel();
 					cb.falg = true;

@@ -114,6 +114,10 @@ public class GameStoreUI_Buy : GameStoreUIBase
 
 	private void _onBuyBtnClicked ()
 	{
+		if (m_currentItem.ItemId == 0)
+		{
+			return;
+		}
 		Player player = GameWorld.Player;
 		if (!player.goodsPack.canAddItem(m_currentItem, 1))
 		{

@@ -164,6 +164,10 @@ public class GameStoreUI_Pack : GameStoreUIBase
 
 	private void _onUseBtnClicked ()
 	{
+		if (this.m_currentItem == null)
+		{
+			return;
+		}
 		int errCode = this.m_pack.use(m_currentItem);
 		if (errCode == 0)
 		{
@@ -174,6 +178,10 @@ public class GameStoreUI_Pack : GameStoreUIBase
 
 	private void _onDiscardBtnClicked ()
 	{
+		if (this.m_currentItem == null)
+		{
+			return;
+		}
 		if (this.m_pack.discard(m_currentItem, null))
 		{
 			this.m_currentItem = null;

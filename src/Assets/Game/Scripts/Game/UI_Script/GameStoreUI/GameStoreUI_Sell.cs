@@ -131,7 +131,7 @@ public class GameStoreUI_Sell : GameStoreUIBase
 
 	private void _onSellBtnClicked ()
 	{
-		if (!this.uiBtnSell.interactable)
+		if (m_currentItem == null || !this.uiBtnSell.interactable)
 		{
 			return;
 		}
