@@ -401,7 +401,8 @@ public class GameSceneManager : MonoBehaviour, ILogicObject {
                 return "幼儿园";
         }
 
-        return findScene(sceneId).sceneName;
+        GameScene scene = findScene(sceneId);
+        return scene != null ? scene.sceneName : string.Empty;
     }
 
     public string getSceneName(GameScene gs)

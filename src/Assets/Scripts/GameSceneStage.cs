@@ -1855,6 +1855,7 @@ public class GameSceneStage : StageManager.Stage
     {
         string[] args = text.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
         if (args == null || args.Length == 0) { gameUI.uiCommand.text = string.Empty; return; }
+        gameUI.uiCommand.text = string.Empty;
         string command = args[0];
         switch (command)
         {
@@ -2039,8 +2040,6 @@ public class GameSceneStage : StageManager.Stage
                 }
                 break;
         }
-
-        gameUI.uiCommand.text = string.Empty;
     }
 
     private void _addBuff(int buffId, int count)

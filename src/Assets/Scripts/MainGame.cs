@@ -656,6 +656,7 @@ public class MainGame : StageManager
                 catch (Exception e)
                 {
                     Debug.Log("Obj Data is Failed! :" + type.Name + "/" + e);
+                    throw;
                 }
             }
         }

@@ -25,9 +25,7 @@ public class Thinker : MonoBehaviour {
     }
 
     public void openThinkBox(string thinkImageName, float time = 0) {
-        if (time > 0) {
-            m_timer = time;        
-        }
+        m_timer = time;
 
         if (m_current == thinkImageName) {
             return;

@@ -60,9 +60,8 @@ public class GameEventUI_Frame : MonoBehaviour {
 			uiMain.gameObject.SetActive (true);
 			uiOptionsGrid.gameObject.SetActive (true);
 			m_audio.playAudio (1, false, 0);
-
-			www.Dispose();
 		}
+		www.Dispose();
 
 
 	}

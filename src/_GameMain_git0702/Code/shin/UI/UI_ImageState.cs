@@ -20,6 +20,8 @@ public class UI_ImageState : MonoBehaviour
 	
 	void Update ()
 	{
+		if (colorList.Count == 0)
+			return;
 		if (state >= colorList.Count)
 			state = (uint)(colorList.Count - 1);
 		if (state != m_curState)
