@@ -245,10 +245,10 @@ public static class Func
 				intersections = new Vector2[]{a, b};
 				return CrossType.CONTAINS;
 			} else if (isPointInLine(c, a, b)) {
-				intersections = new Vector2[]{c, b};
+				intersections = new Vector2[]{c, isPointInLine(b, c, d) ? b : a};
 				return CrossType.COLLINEAR;
 			} else if (isPointInLine(d, a, b)) {
-				intersections = new Vector2[]{d, a};
+				intersections = new Vector2[]{d, isPointInLine(a, c, d) ? a : b};
 				return CrossType.COLLINEAR;
 			}
 			intersections = null;
@@ -501,7 +501,7 @@ public static class Func
 	/// <param name="MaxRate">最大機率(例如100%時為100)</param>
 	public static bool ChancePass(float Chance, float MaxRate)
 	{
-		if(UnityEngine.Random.Range(0, MaxRate) + 1 <= Chance)
+		if(UnityEngine.Random.Range(0, (int)MaxRate) + 1 <= Chance)
 			return true;
 		
 		return false;
@@ -588,7 +588,7 @@ public static class Func
 		var r = new System.Random();
 		foreach (var element in list)
 		{
-			randomList.Insert(r.Next(randomList.Count), element);
+			randomList.Insert(r.Next(randomList.Count + 1), element);
 		}
 		return randomList;
 	}

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
+using System.Linq;
 using GameLogic;
 using UnityEngine;
 using Xunit;
@@ -138,6 +140,98 @@ public class DataLogicTests
                 return r;
             }, game.saveFolder);
             Assert.Equal("550 70 bad", result);
+        }
+    }
+
+    // Dotted numbers in arguments and expressions read alike where the decimal comma is the custom.
+    [Fact]
+    public void numbersInArgumentsAndExpressionsReadAlikeUnderACommaDecimalCulture()
+    {
+        using (Game game = Game.bare())
+        {
+            string result = game.eval(folder =>
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+                var atts = attributes(folder);
+                (atts["年龄"] as AttributeValue).value = 4;
+                LogicManager.buildFunctionEntry("饱食度", "置为", "年龄*2.5").operate();
+                string r = atts["饱食度"].value.ToString(CultureInfo.InvariantCulture) + " ";
+                LogicManager.buildFunctionEntry("饱食度", "置为", "0.5").operate();
+                return r + atts["饱食度"].value.ToString(CultureInfo.InvariantCulture);
+            }, game.saveFolder);
+            Assert.Equal("10 0.5", result);
+        }
+    }
+
+    // A method of no arguments keeps its whole description, and an extension of it builds and runs.
+    [Fact]
+    public void aMethodWithoutArgumentsKeepsItsWholeDescriptionAndAnExtensionOfItRuns()
+    {
+        using (Game game = Game.start())
+        {
+            string result = game.eval(folder =>
+            {
+                string cfg = Path.Combine(folder, "LobjMethodEx.cfg");
+                File.WriteAllText(cfg, "<Root><Item name=\"主角\"><Func name=\"别玩了\" method=\"中断行为\" showDesc=\"true\"/></Item></Root>");
+                LogicManager.instance.loadLobjMethodEx(cfg);
+                FunctionEntry stop = LogicManager.buildFunctionEntry(new List<string> { "主角" }, "中断行为", "");
+                FunctionEntry enough = LogicManager.buildFunctionEntry(new List<string> { "主角" }, "别玩了", "");
+                return stop.desc + " " + enough.desc + " " + enough.operate();
+            }, game.saveFolder);
+            Assert.Equal("主角中断行为 主角别玩了 True", result);
+        }
+    }
+
+    // A condition or function by an extension of the method list resolves alike each time: checked again when its object
+    // comes later, and when its event is written and read back.
+    [Fact]
+    public void anExtendedMethodResolvesAlikeWhenCheckedAgainAndWhenItsEventIsWrittenAndReadBack()
+    {
+        using (Game game = Game.start())
+        {
+            string result = game.eval(() =>
+            {
+                IndexNode<ILogicObject> later = new IndexNode<ILogicObject>("睡眠值");
+                ConditionEntry sleepy = new ConditionEntry(true, later, "困了", "600");
+                later.obj = GameWorldManager.instance.player.info.Sleep;
+                GameWorldManager.instance.player.info.Sleep.value = 500;
+                string r = "";
+                for (int i = 0; i < 2; i++)
+                    r += sleepy.check() + ":" + sleepy.desc + ":" + sleepy.showDesc + " ";
+                foreach (EventData ed in GameWorldManager.instance.eventManager.eventDataDict.Values)
+                {
+                    MemoryStream ms = new MemoryStream();
+                    ed.Write(new BinaryWriter(ms));
+                    EventData back = EventData.readData(ed.id, ms.ToArray());
+                    foreach (EventResult res in back.resultList)
+                        r += string.Join(" ", res.condList.Select(c => c.desc + ":" + c.showDesc).Concat(res.funcList.Select(f => f.desc + ":" + f.showDesc)).ToArray()) + " ";
+                }
+                return r.Trim();
+            });
+            Assert.Equal("True:睡眠值低于600:True True:睡眠值低于600:True 心情值增加50:False 添加1层精神饱满Buff:False 睡眠值低于600:True "
+                + "睡眠值增加100:False 心情值增加-20:False 获得零花钱10元:True 解锁场景商店:True 心情值增加20:False", result);
+        }
+    }
+
+    // The utilities' chance and shuffle, and the overlap of two roads on one line that run in opposite directions.
+    [Fact]
+    public void aFullChanceAlwaysPassesAShuffleCanKeepTheFirstInPlaceAndOppositeCollinearRoadsOverlapBetweenTheirInnerEnds()
+    {
+        using (Game game = Game.bare())
+        {
+            string result = game.eval(() =>
+            {
+                int passed = 0, firstKept = 0;
+                for (int i = 0; i < 1000; i++)
+                    if (Func.ChancePass(100, 100)) passed++;
+                for (int i = 0; i < 50; i++)
+                    if (Func.RandomList(new List<int> { 1, 2 })[0] == 1) firstKept++;
+                Vector2[] overlap;
+                Func.CrossType type = Func.isTwoLineIntersect(new Vector2(0, 0), new Vector2(10, 0), new Vector2(6, 0), new Vector2(-4, 0), out overlap);
+                Func.isTwoLineIntersect(new Vector2(0, 0), new Vector2(10, 0), new Vector2(14, 0), new Vector2(4, 0), out Vector2[] overlap2);
+                return passed + " " + (firstKept > 0) + " " + type + " " + overlap[0] + overlap[1] + " " + overlap2[0] + overlap2[1];
+            });
+            Assert.Equal("1000 True COLLINEAR (6.0, 0.0)(0.0, 0.0) (4.0, 0.0)(10.0, 0.0)", result);
         }
     }
 }

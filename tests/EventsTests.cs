@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -145,6 +147,55 @@ public class EventsTests
                 events.update(0);
                 return young + " " + rich + " " + events.onEvent;
             }));
+        }
+    }
+
+    // An event's chance by its check: a season list left empty is every season, and the hours of its time ranges count
+    // their parts.
+    [Fact]
+    public void anEventsChanceSpreadsOverEverySeasonWhenItNamesNoneAndOverThePartHoursOfItsTimes()
+    {
+        using (Game game = Game.newGame())
+            Assert.Equal("0.5 0.25 0.1667 0.5 0.0007", game.eval(folder =>
+            {
+                // by its check: weight, its unit, seasons (all four or none), time range in minutes from 7:00 (0: none)
+                EventCheckType[] checks = { EventCheckType.Season, EventCheckType.Hour, EventCheckType.Hour, EventCheckType.Hour, EventCheckType.Minute };
+                int[][] rows = { new[] { 2, 1, 0, 0 }, new[] { 4, 2, 0, 0 }, new[] { 1, 0, 4, 90 }, new[] { 1, 0, 4, 30 }, new[] { 1, 1, 0, 0 } };
+                List<string> names = new List<string>();
+                Directory.CreateDirectory(folder + "/Event");
+                for (int i = 0; i < rows.Length; i++)
+                {
+                    EventData ed = new EventData { id = "t" + i, checkType = checks[i], weight = rows[i][0], weightUnit = rows[i][1] };
+                    for (int season = 0; season < rows[i][2]; season++) ed.triggerCond.seasonList.Add(season);
+                    if (rows[i][3] > 0) ed.triggerCond.timeList.Add(new TimeRange(7, 0, 7 + rows[i][3] / 60, rows[i][3] % 60));
+                    ed.writeData(folder + "/Event/" + ed.id);
+                    names.Add(ed.id);
+                }
+                EventData.saveDataNameDict(folder + "/Event/EventName.dict", names);
+                DataPathManager.eventData = folder + "/Event/";
+                events.init();
+                return string.Join(" ", names.Select(n => events.eventDataDict[n].probability.ToString("0.####", System.Globalization.CultureInfo.InvariantCulture)).ToArray());
+            }, game.saveFolder));
+    }
+
+    // A save that holds buffs no longer in the table loads without them: the rest of the buffs come back, and their
+    // classes take new buffs.
+    [Fact]
+    public void aSavedBuffNoLongerInTheTableIsLeftOutAndTheOtherBuffsAndItsClassStillWork()
+    {
+        using (Game game = play())
+        {
+            command(game, "buff 11");
+            command(game, "buff 14");
+            command(game, "exit");
+            string save = Path.Combine(game.saveFolder, "Save", "data.sav");
+            string text = File.ReadAllText(save);
+            Assert.Contains("<buff id=\"11\" count=\"1\"", text);
+            File.WriteAllText(save, text.Replace("<buff id=\"11\"", "<buff id=\"99\""));   // 开心, with its effect kept
+            game.run("click Continue", "wait 0.1");
+            Assert.Equal("崴脚x1", game.eval(buffs));
+            command(game, "buff 12");
+            Assert.Equal("崴脚x1 非常开心x1", game.eval(buffs));
         }
     }
 

@@ -274,4 +274,25 @@ public class GoodsTests
                 return s + "|" + !stall.itemList.Contains(first);
             }));
     }
+
+    // The life of goods: an end reached is told once, and a life made again with no time or durability keeps neither.
+    [Fact]
+    public void aLifeEndsOnceAndALifeMadeAgainWithoutTimeOrDurabilityKeepsNeither()
+    {
+        using (Game game = Game.bare())
+            Assert.Equal("1 0 | 0 0 0", game.eval(() =>
+            {
+                int deaths = 0;
+                LifeData life = new LifeData();
+                life.registerOnDeadEvent(ld => deaths++);
+                life.init(1, 0, LifeData.LifeType.Durables, 100, 120);
+                for (int i = 0; i < 5; i++) life.update(60);
+                string s = deaths + " " + life.lifeTime + " | ";
+                deaths = 0;
+                life.init(2, 0, LifeData.LifeType.Durables, 0, 0);
+                life.update(60);
+                life.durability = 5;
+                return s + deaths + " " + life.lifeTime + " " + life.durability;
+            }));
+    }
 }

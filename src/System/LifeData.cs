@@ -157,10 +157,8 @@ public class LifeData {
     /// LifeData初始化完后，调用该方法初始化计时器
     /// </summary>
     public void init() {
-        if (0 < _durability)
-            _durabilityFlag = true;
-        if (0 < _lifeTimer)
-            _lifeTimeFlag = true;
+        _durabilityFlag = 0 < _durability;
+        _lifeTimeFlag = 0 < _lifeTimer;
     }
 
     /// <summary>
@@ -227,7 +225,7 @@ public class LifeData {
     /// </remarks>
     /// <param name="deltaTime">一个游戏时间的分钟时间</param>
     public void update(float deltaTime) {
-        if (_lifeTimeFlag) {
+        if (_lifeTimeFlag && _lifeTimer > 0f) {     // 已死亡的生命不再计时，直到被恢复
             lifeTime -= deltaTime;
         }
     }

@@ -273,6 +273,9 @@ public class Buff
         xWriter.WriteAttributeString("id", tbl.BuffId.ToString());
         xWriter.WriteAttributeString("count", m_count.ToString());
         xWriter.WriteAttributeString("timer", timer.ToString());
+        xWriter.WriteAttributeString("timerMinute", m_timerMinute.ToString());
+        xWriter.WriteAttributeString("timerDay", m_timerDay.ToString());
+        xWriter.WriteAttributeString("timerYear", m_timerYear.ToString());
         xWriter.WriteAttributeString("cycle", m_cycleCount.ToString());
         xWriter.WriteAttributeString("active", m_actived.ToString());
         xWriter.WriteAttributeString("buffer", m_buffer == null ? "0" : "1");
@@ -294,6 +297,10 @@ public class Buff
 
         m_count = System.Convert.ToInt32(xReader.GetAttribute("count"));
 
+        // 周期、移除的计时单位可与总时间不同，各单位的计时都要读回（总时间的计时再由timer读取）
+        m_timerMinute = System.Convert.ToInt32(xReader.GetAttribute("timerMinute"));
+        m_timerDay = System.Convert.ToInt32(xReader.GetAttribute("timerDay"));
+        m_timerYear = System.Convert.ToInt32(xReader.GetAttribute("timerYear"));
         if (tbl.TotalTimeType == 1)
         {
             m_timerDay = System.Convert.ToInt32(xReader.GetAttribute("timer"));
@@ -811,6 +818,7 @@ public class BuffController : ILogicObject
                 BuffData data = BuffFactory.instance.getBuffData(idx);
                 if (data == null)
                 {
+                    xReader.ReadSubtree().Close();      // 表中已无此Buff: 跳过它连同其效果缓存
                     continue;
                 }
 
@@ -818,6 +826,10 @@ public class BuffController : ILogicObject
                 buff.xml_load(xReader);
 
                 m_buffClass[classId].Add( buff );
+            }
+            if (m_buffClass[classId].Count == 0)
+            {
+                m_buffClass.Remove(classId);
             }
         }
 

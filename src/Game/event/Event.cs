@@ -105,11 +105,16 @@ public class EventData
 		FileStream sw = new FileStream(filename, FileMode.OpenOrCreate);
 		sw.SetLength(0);
 		BinaryWriter writer = new BinaryWriter(sw);
-
-		this.Write(writer);
-		writer.Close();
-		sw.Close();
-		sw.Dispose();
+		try
+		{
+			this.Write(writer);
+		}
+		finally
+		{
+			writer.Close();
+			sw.Close();
+			sw.Dispose();
+		}
 	}
 
 	static public EventData readData(string name, byte[] data)

@@ -141,7 +141,7 @@ public class GameEventManager : GameLogic.ILogicObject
 					}
 					if(ed.probability < 0.9)
 					{
-						ed.probability *= 4.0 / ed.triggerCond.seasonList.Count;
+						ed.probability *= 4.0 / (ed.triggerCond.seasonList.Count == 0 ? 4 : ed.triggerCond.seasonList.Count);
 						if (ed.probability > 0.9) { ed.probability = 0.9; }
 					}
 					m_eventDataList_Season.Add(ed);
@@ -173,7 +173,7 @@ public class GameEventManager : GameLogic.ILogicObject
 								timeLength += tr.timeLength;
 							}
 						}
-						ed.probability *= 96.0 / ((double)ed.triggerCond.seasonList.Count * (timeLength / 60));
+						ed.probability *= 96.0 / ((ed.triggerCond.seasonList.Count == 0 ? 4 : ed.triggerCond.seasonList.Count) * (timeLength / 60.0));
 						if (ed.probability > 0.9) { ed.probability = 0.9; }
 					}
 					m_eventDataList_Hour.Add(ed);
@@ -208,7 +208,7 @@ public class GameEventManager : GameLogic.ILogicObject
 								timeLength += tr.timeLength;
 							}
 						}
-						ed.probability *= 5760.0 / ((double)ed.triggerCond.seasonList.Count * timeLength);
+						ed.probability *= 5760.0 / ((double)(ed.triggerCond.seasonList.Count == 0 ? 4 : ed.triggerCond.seasonList.Count) * timeLength);
 						if (ed.probability > 0.9) { ed.probability = 0.9; }
 					}
 					m_eventDataList_Minute.Add(ed);

@@ -212,7 +212,11 @@ public class SkillManager
             {
                 xReader.Read();
             } while (xReader.NodeType != System.Xml.XmlNodeType.Element);
-            m_skillDict[xReader.GetAttribute("name")].xml_load(xReader);
+            Skill sk;
+            if (m_skillDict.TryGetValue(xReader.GetAttribute("name") ?? string.Empty, out sk))
+                sk.xml_load(xReader);
+            else
+                xReader.ReadSubtree().Close();      // 技能表中已无此技能: 跳过它的存档
         }
         return true;
     }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using GameLogic;
 
 /// <summary>
@@ -78,7 +79,7 @@ public static class ExpressionCalculator
             int start = m_pos;
             while (m_pos < m_exp.Length && (char.IsDigit(m_exp[m_pos]) || m_exp[m_pos] == '.'))
                 m_pos++;
-            return double.Parse(m_exp.Substring(start, m_pos - start));
+            return double.Parse(m_exp.Substring(start, m_pos - start), CultureInfo.InvariantCulture);
         }
 
         string name = null;

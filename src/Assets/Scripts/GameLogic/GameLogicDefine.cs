@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml;
 using System.IO;
 using UnityEngine;
@@ -67,7 +68,7 @@ namespace GameLogic
         {
             ValueArgs rtn = new ValueArgs();
             double val;
-            if (!double.TryParse(str, out val))  //解析失败，是表达式
+            if (!double.TryParse(str, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out val))  //解析失败，是表达式
                 rtn.expression = str;
             else
                 rtn.value = val;
@@ -82,7 +83,7 @@ namespace GameLogic
             string[] strs = str.Split(new char[] { ',' },StringSplitOptions.RemoveEmptyEntries);
             foreach (string st in strs)
             {
-                rtn.valueList.Add(double.Parse(st));
+                rtn.valueList.Add(double.Parse(st, CultureInfo.InvariantCulture));
             }
             return rtn;
         }
@@ -136,7 +137,7 @@ namespace GameLogic
                 rtn.valueList = new List<double>();
                 for (int i = 1; i < strs.Length; i++)
                 {
-                    rtn.valueList.Add(double.Parse(strs[i]));
+                    rtn.valueList.Add(double.Parse(strs[i], CultureInfo.InvariantCulture));
                 }
                 return rtn;
             }
@@ -151,7 +152,7 @@ namespace GameLogic
             {
                 double val;
                 rtn.index = int.Parse(strs[0]);
-                if (!double.TryParse(strs[1], out val))  //解析失败，是表达式
+                if (!double.TryParse(strs[1], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out val))  //解析失败，是表达式
                     rtn.expression = strs[1];
                 else
                     rtn.value = val;
@@ -170,7 +171,7 @@ namespace GameLogic
                 rtn.index = int.Parse(strs[0]);
                 rtn.str = strs[1];
                 double val;
-                if (!double.TryParse(strs[2], out val))  //解析失败，是表达式
+                if (!double.TryParse(strs[2], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out val))  //解析失败，是表达式
                     rtn.expression = strs[2];
                 else
                     rtn.value = val;
@@ -186,7 +187,7 @@ namespace GameLogic
             if (strs.Length == 2)
             {
                 rtn.str = strs[0];
-                rtn.value = double.Parse(strs[1]);
+                rtn.value = double.Parse(strs[1], CultureInfo.InvariantCulture);
                 return rtn;
             }
             return null;
@@ -437,15 +438,15 @@ namespace GameLogic
                     if (condName == info.name)
                     {
                         isSucc = true;
-                        condName = info.methodName;
                         string desc = (info.desc == string.Empty)? _target.obj.titleName+info.name : info.desc;
                         desc = LogicManager.buildMethodDesc(LogicManager.buildArgsFormats(info.argsFomt), argsStr, desc);
                         ConditionData cd;
-                        if (_target.obj.conditionDict.TryGetValue(condName, out cd))
-                            set(_target, cd, info.getValue(argsStr), desc, info.showDesc);
+                        //保留扩展名与扩展参数，再次解析(动态条件、保存后读取)时仍按扩展转换
+                        if (_target.obj.conditionDict.TryGetValue(info.methodName, out cd))
+                            set(_target, cd, ValueArgs.buildArgs(info.getValue(argsStr), cd.argsType), desc, info.showDesc);
                         else
                         {
-                            Debug.LogError("方法名错误! MethdodEx:" + _target.name + "/" + info.name + "/" + condName);
+                            Debug.LogError("方法名错误! MethdodEx:" + _target.name + "/" + info.name + "/" + info.methodName);
                         }
                         break;
                     }
@@ -584,15 +585,15 @@ namespace GameLogic
                     if (funcName == info.name)
                     {
                         isSucc = true;
-                        funcName = info.methodName;
                         string desc = (info.desc == string.Empty) ? _target.obj.titleName + info.name : info.desc;
                         desc = LogicManager.buildMethodDesc(LogicManager.buildArgsFormats(info.argsFomt), argsStr, desc);
                         FunctionData fd;
-                        if (_target.obj.functionDict.TryGetValue(funcName, out fd))
-                            set(_target, fd, info.getValue(argsStr), desc, info.showDesc);
+                        //保留扩展名与扩展参数，再次解析(动态方法、保存后读取)时仍按扩展转换
+                        if (_target.obj.functionDict.TryGetValue(info.methodName, out fd))
+                            set(_target, fd, ValueArgs.buildArgs(info.getValue(argsStr), fd.argsType), desc, info.showDesc);
                         else
                         {
-                            Debug.LogError("方法名错误! MethdodEx:" + _target.name + "/" + info.name + "/" + funcName);
+                            Debug.LogError("方法名错误! MethdodEx:" + _target.name + "/" + info.name + "/" + info.methodName);
                         }
                         break;
                     }

@@ -114,6 +114,7 @@ namespace GameLogic{
 				fe.argsStr =valueStr;
 			} else {
 				fe=new FunctionEntry(true,node,funcName,valueStr);			
+				fe.paths = paths;
 			}
 				
 				
@@ -137,6 +138,7 @@ namespace GameLogic{
 				ce.argsStr =valueStr;
 			} else {
 				ce=new ConditionEntry(true,node,condName,valueStr);			
+				ce.paths = paths;
 			}
 
 
@@ -182,7 +184,8 @@ namespace GameLogic{
 					string value = argsArr [i];
 					desc = desc + buildObjValueDesc (type, value) + ",";
 				}
-				desc = desc.Substring (0, desc.Length - 1);
+				if (argsFormatList.Count > 0)
+					desc = desc.Substring (0, desc.Length - 1);
 			}
 			desc=desc.Replace("[",string.Empty);
 			desc=desc.Replace("]",string.Empty);
@@ -422,7 +425,7 @@ namespace GameLogic{
 					break;
 				}
 			}
-			return ret.Substring (0,ret.Length-1);
+			return ret.Length > 0 ? ret.Substring (0,ret.Length-1) : ret;
 		}
 			
 
@@ -435,6 +438,7 @@ namespace GameLogic{
 		public bool loadXml(System.Xml.XmlReader xReader){
 			argsTypeList.Clear ();
 			argsOptionDict.Clear ();
+			argsFomt = string.Empty;
 			string str = string.Empty;
 			name=xReader.GetAttribute ("name");
 			str= xReader.GetAttribute ("showDesc");
