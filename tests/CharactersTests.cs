@@ -116,4 +116,56 @@ public class CharactersTests
             Assert.Contains("DeathAside(Clone)/AsideCurtain/Cause: 饥饿\n", screen);
         }
     }
+
+    // The player's attribute functions: a fall with a floor stops at the floor, and a change to the goods of the scene of
+    // a kind (his home) reaches that scene while he is in another.
+    [Fact]
+    public void aFallWithAFloorStopsThereAndAChangeToTheGoodsOfHisHomeReachesThemFromTheStore()
+    {
+        using (Game game = Game.newGame())
+        {
+            game.run("type Command scene 2", "wait 2");
+            Assert.Equal("100 False True", game.eval(() =>
+            {
+                Dictionary<int, TBL_AttributeFunction> rows = TableDataManager<TBL_AttributeFunction>.instance.getTbls();
+                TBL_AttributeFunction row = rows[111];          // 吃点心: 饱食度 +100
+                row.Value1_1 = -50;
+                row.Value1_2 = 100;                             // down to 100 at the least
+                rows[9001] = row;
+                player.info.Hunger.value = 120;
+                player.AttributeRevise(9001);
+                Goods table = GameWorldManager.instance.sceneManager.findScene(player.homeId).goods.First(g => g.partName == "桌子");
+                row.MainType1 = 8;                              // the goods of a scene: action 102 for the table of his home
+                row.SubType1 = 0;
+                row.Value1_1 = 0;
+                row.Value1_2 = 1;
+                row.Value1_3 = table.classID;
+                row.Value1_4 = table.index;
+                row.Value1_5 = 102;
+                row.Value1_6 = 0;
+                rows[9002] = row;
+                bool before = table.actionIDList.Contains(102);
+                player.AttributeRevise(9002);
+                return player.info.Hunger.value + " " + before + " " + table.actionIDList.Contains(102);
+            }));
+        }
+    }
+
+    // An NPC without a timetable stays away through a game's start and its minutes.
+    [Fact]
+    public void anNpcWithoutATimetableStaysAwayThroughTheStartAndTheMinutes()
+    {
+        using (Game game = Game.newGame())
+            Assert.False(game.eval(() =>
+            {
+                Npc npc = PrefabFactory.instance.create<Npc>(DataPathManager.resPrefabLoadPath + "Character/Npc");
+                npc.cId = 9999;
+                npc.init();
+                npc.resetInfo();
+                npc.onGameStart(true);
+                npc.onGameTimeUpdate(60);
+                npc.onGameTimeUpdate(60);
+                return npc.gameObject.activeSelf;
+            }));
+    }
 }

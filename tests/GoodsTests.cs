@@ -274,4 +274,91 @@ public class GoodsTests
                 return s + "|" + !stall.itemList.Contains(first);
             }));
     }
+
+    // A locked action class leaves the goods' menu; the other actions stay.
+    [Fact]
+    public void aLockedActionClassLeavesTheGoodsMenuAndTheOtherActionsStay()
+    {
+        using (Game game = newGame("1001"))
+        {
+            game.eval(() =>
+            {
+                System.Collections.Generic.Dictionary<int, TBL_Action> acts = TableDataManager<TBL_Action>.instance.getTbls();
+                TBL_Action eat = acts[201];
+                eat.ClassId = 210;                               // 吃点心 in a class of its own
+                acts[201] = eat;
+                goods("桌子").buildActions(true);
+                return GameWorld.Player.lockActClass(210);
+            });
+            tapGoods(game, "桌子");
+            string menu = game.run("show");
+            Assert.DoesNotContain("吃点心", menu);
+            Assert.Contains("ActIcon(Clone)/Text: 画画\n", menu);
+        }
+    }
+
+    // Two rummage in the trash can at once: the one who began first still finds or gives up after his six minutes.
+    [Fact]
+    public void twoRummagingInTheTrashCanAtOnceEachEndTheirOwnSearch()
+    {
+        using (Game game = newGame("1001"))
+        {
+            tapGoods(game, "垃圾桶");
+            game.run("click ActIcon(Clone)#2", "wait 1");
+            Assert.Equal("0 翻垃圾 ", player(game));
+            Assert.True(game.eval(() => GameWorldManager.instance.characterManager.npcList[0].actController.doAction(goods("垃圾桶").actionDict[6], true)));
+            game.run("wait 6");
+            Assert.StartsWith("0 - ", player(game));
+        }
+    }
+
+    // Goods with a lamp under a light controller: its group is read from the scene data and written back.
+    [Fact]
+    public void goodsWithALampUnderALightControllerLoadAndSaveItsGroup()
+    {
+        using (Game game = newGame("1001"))
+            Assert.Equal("7 @7@", game.eval(() =>
+            {
+                Goods table = goods("桌子");
+                Part.BaseData bd = new Part.BaseData();
+                table.saveData(ref bd);
+                bd.tag += "@7@";
+                Goods lamp = PrefabFactory.instance.createPart(table.partId) as Goods;
+                GameObject light = new GameObject("Light");
+                light.AddComponent<Light>();
+                LightController controller = light.AddComponent<LightController>();
+                light.transform.SetParent(lamp.transform, false);
+                lamp.loadData(bd);
+                Part.BaseData saved = new Part.BaseData();
+                lamp.saveData(ref saved);
+                return controller.groupId + " " + saved.tag.Substring(saved.tag.IndexOf('@'));
+            }));
+    }
+
+    // A pack loads each saved stack apart, in both forms of the save, and passes over an item it does not know or has
+    // no room for.
+    [Fact]
+    public void aPackLoadsEachSavedStackApartAndPassesOverAnItemItDoesNotKnowOrHasNoRoomFor()
+    {
+        using (Game game = newGame("1001"))
+            Assert.Equal("4,5|4,5|True 12 12", game.eval(() =>
+            {
+                GoodsPack cabinet = goods("柜子").goodsPack, pack = GameWorld.Player.goodsPack;
+                System.Func<GoodsPack, string> counts = k => string.Join(",", k.itemList.Select(i => i.count.ToString()).ToArray());
+                System.Func<string, System.Xml.XmlReader> xml = t => System.Xml.XmlReader.Create(new System.IO.StringReader(t));
+                cabinet.clear();
+                cabinet.load(new GoodsPack.ItemLifeSaveData { itemId = 1102, itemName = "饼干", count = 4 });
+                cabinet.load(new GoodsPack.ItemLifeSaveData { itemId = 1102, itemName = "饼干", count = 5 });
+                pack.clear();
+                pack.xml_load(xml("<goodsPack num=\"2\"><item id=\"1102\" name=\"饼干\" count=\"4\" durability=\"0\" lifeTime=\"0\"/>"
+                    + "<item id=\"1102\" name=\"饼干\" count=\"5\" durability=\"0\" lifeTime=\"0\"/></goodsPack>"));
+                string s = counts(cabinet) + "|" + counts(pack);
+                while (pack.haveEmptySpace) pack.create(1106);
+                s += "|" + (pack.load(new GoodsPack.ItemLifeSaveData { itemId = 1104, itemName = "玩具车", count = 1, durability = 50 }) == null);
+                s += " " + pack.itemList.Count;
+                pack.xml_load(xml("<goodsPack num=\"2\"><item id=\"9999\" name=\"?\" count=\"1\" durability=\"0\" lifeTime=\"0\"/>"
+                    + "<item id=\"1104\" name=\"玩具车\" count=\"1\" durability=\"50\" lifeTime=\"0\"/></goodsPack>"));
+                return s + " " + pack.itemList.Count;
+            }));
+    }
 }

@@ -153,7 +153,7 @@ public class Goods : Part,IGoodsPackOwner
     {
         get
         {
-            for (GameObject go = gameObject; go != null; go = go.transform.parent.gameObject)
+            for (GameObject go = gameObject; go != null; go = (go.transform.parent == null ? null : go.transform.parent.gameObject))
             {
                 GameScene scene = go.GetComponent<GameScene>();
                 if (scene != null) { return scene; }
@@ -452,7 +452,7 @@ public class Goods : Part,IGoodsPackOwner
     {
         for (int i = m_userList.Count - 1; i >= 0; --i)
         {
-            m_userList[i].onPackItemGoodsUseUp(gd);
+            m_userList[i].onPackItemGoodsDamaged(gd);
         }
     }
 
@@ -1104,10 +1104,10 @@ public class Goods : Part,IGoodsPackOwner
             }
         }
 
-        //--- lightControllerGroupId
-        if(m_haveLightController)
+        //--- lightControllerGroupId（载入先于_onInit，按子物体上的灯光控制器判断）
+        LightController lc = GetComponentInChildren<LightController>();
+        if(lc != null)
         {
-            LightController lc = m_light.GetComponent<LightController>();
             startIndex = bd.tag.IndexOf('@') + 1;
             endIndex = bd.tag.LastIndexOf('@');
             if (startIndex > -1 && endIndex > startIndex)
@@ -1151,7 +1151,7 @@ public class Goods : Part,IGoodsPackOwner
         //--- lightControllerGroupId
         if (m_haveLightController)
         {
-            LightController lc = m_light.GetComponent<LightController>();
+            LightController lc = GetComponentInChildren<LightController>();
             bd.tag += "@" + lc.groupId + "@";
         }
     }

@@ -165,7 +165,8 @@ public class Npc : Character
         m_motionState = MotionState.Idle;
         gameObject.SetActive(false);
 
-        m_nextMotionTimer = _getMotionTime(m_nextMotionIdx);
+        if (m_motionList.Count > 0)
+            m_nextMotionTimer = _getMotionTime(m_nextMotionIdx);
 
         if (!_tryRestoreMotion())
             gameObject.SetActive(false);
@@ -213,7 +214,7 @@ public class Npc : Character
     {
         if (m_motionList.Count <= 1)
         {
-            m_needUpdateMotion = true;
+            m_needUpdateMotion = m_motionList.Count == 1;
             m_nextMotionTimer = 86400f - gameDeltaTime;
             return;
         }

@@ -156,9 +156,9 @@ public class GoodsPack : GameLogic.ILogicObject {
     /// <param name="isLoadData">是否为载入数据过程</param>
     /// <returns></returns>
     public ItemGoods create(TBL_Item item, bool isLoadData = false) {
-        // 查找背包中是否有已存在的项，有则进行累积个数
+        // 查找背包中是否有已存在的项，有则进行累积个数（载入存档时各堆照存档分开）
         foreach (ItemGoods ig in itemList) {
-            if (ig.itemId == item.ItemId && item.StackNum > 0) {
+            if (!isLoadData && ig.itemId == item.ItemId && item.StackNum > 0) {
                 if (ig.count < item.StackNum) {
                     ++ig.count;
                     _onAddItem(ig, 1);
@@ -425,6 +425,8 @@ public class GoodsPack : GameLogic.ILogicObject {
             return null;
         }
         ItemGoods ig = create(item, true);
+        if (ig == null)
+            return null;
         ig.itemName = sd.itemName;
         ig.count = sd.count;
         ig.lifeData.set(sd.durability, sd.lifeTime);
@@ -469,8 +471,14 @@ public class GoodsPack : GameLogic.ILogicObject {
             } while (xReader.NodeType != XmlNodeType.Element);
 
             int itemId = Convert.ToInt32(xReader.GetAttribute("id"));
-            TBL_Item item = tblList[itemId];
+            TBL_Item item;
+            if (!tblList.TryGetValue(itemId, out item)) {
+                Debug.LogWarning("Not found TBL_Item data. ID:" + itemId);
+                continue;
+            }
             ItemGoods ig = create(item, true);
+            if (ig == null)
+                continue;
             ig.itemName = xReader.GetAttribute("name");
             ig.count = Convert.ToInt32(xReader.GetAttribute("count"));
             ig.lifeData.set(Convert.ToSingle(xReader.GetAttribute("durability")),

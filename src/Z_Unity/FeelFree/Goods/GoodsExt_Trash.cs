@@ -5,8 +5,7 @@ public class GoodsExt_Trash : GoodsExt_Base
 {
     const float seekTime = 360f;
 
-    private float m_seekTimer;
-    private Character m_user;
+    private Dictionary<Character, float> m_seekTimers = new Dictionary<Character, float>();     // 各翻找者的计时
     private float m_updateTimer;
     
     protected override void _onInit()
@@ -36,17 +35,19 @@ public class GoodsExt_Trash : GoodsExt_Base
         else
             m_updateTimer -= gameDeltaTime;
 
-        if (m_user != null && m_seekTimer > 0)
+        foreach (Character user in new List<Character>(m_seekTimers.Keys))
         {
-            m_seekTimer -= gameDeltaTime;
-            if (m_seekTimer <= 0)
+            if (!m_seekTimers.ContainsKey(user))
+                continue;
+            m_seekTimers[user] -= gameDeltaTime;
+            if (m_seekTimers[user] <= 0)
             {
-                m_seekTimer = seekTime;
+                m_seekTimers[user] = seekTime;
 
-                if (m_user is Player)
-                    _onPlayerSeekTrash(m_user as Player);
+                if (user is Player)
+                    _onPlayerSeekTrash(user as Player);
                 else
-                    _onNpcSeekTrash(m_user);
+                    _onNpcSeekTrash(user);
             }
         }
     }
@@ -72,14 +73,12 @@ public class GoodsExt_Trash : GoodsExt_Base
                 (user as Player).cancelAllAct();
                 return;
             }
-            m_user = user;
-            m_seekTimer = seekTime;
+            m_seekTimers[user] = seekTime;
         }
     }
     protected override void _onActEnded(Action act, Character user)
     {
-        m_user = null;
-        m_seekTimer = 0;
+        m_seekTimers.Remove(user);
     }
 
     #region 自定义

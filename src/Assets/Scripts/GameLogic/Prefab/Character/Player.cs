@@ -1317,7 +1317,7 @@ public class Player : Character
 
             TBL_Action tbl = act.data;
 
-            int actClass = tbl.ActionId;
+            int actClass = tbl.ClassId;
 
             if (flagData.actClassLockDict.ContainsKey(actClass)
                 && flagData.actClassLockDict[actClass] > 0)
@@ -1928,7 +1928,7 @@ public class Player : Character
 
         if ( SceneEnum > 0)
         {
-            gs = GameWorldManager.instance.sceneManager.findScene((GameSceneManager.SceneType)Value2, this);
+            gs = GameWorldManager.instance.sceneManager.findScene((GameSceneManager.SceneType)SceneEnum, this);
         }
         else if (SceneId == 0)
         {
@@ -1941,7 +1941,7 @@ public class Player : Character
 
         if (gs == null)
         {
-            Debug.LogWarning("Not Found Scene! Scene ID:"+Value1+"or Scene Enum:"+Value2);
+            Debug.LogWarning("Not Found Scene! Scene ID:"+SceneId+"or Scene Enum:"+SceneEnum);
             return;
         }
 
@@ -3183,7 +3183,7 @@ public class Player : Character
         {
             if (CalcSum <= ReviseMin && CalcOne > ReviseMin)
             {
-                CalcTwo = (CalcOne - ReviseMin);
+                CalcTwo = (ReviseMin - CalcOne);
             }
             else if (CalcOne < ReviseMin)
             {
