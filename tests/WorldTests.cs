@@ -194,6 +194,56 @@ public class WorldTests
             }));
     }
 
+    // The walk graph after changes: a road with a node put on it and taken away again is removed whole, and a road that
+    // crosses one and begins at the end of another leads on from there over its own part.
+    [Fact]
+    public void aRoadWithANodeTakenAwayIsRemovedWholeAndARoadBeginningAtAnothersEndLeadsOnOverItsOwnPart()
+    {
+        using (Game game = Game.bare())
+            Assert.Equal("0 0|(15.0, 5.0, 0.0) (10.0, 0.0, 0.0) (5.0, 0.0, 0.0) (5.0, 5.0, 0.0)", game.eval(() =>
+            {
+                Map map = Map.instance;
+                map.addMainPathByLine(new Vector2(0, 0), new Vector2(10, 0));
+                map.removeSingleNode(map.addSingleNode(new Vector2(5, 0)));
+                map.removeMainPathByLine(new Vector2(0, 0), new Vector2(10, 0));
+                string s = map.paths.Count + " " + map.nodes.Count + "|";
+                map.addMainPathByLine(new Vector2(5, -5), new Vector2(5, 5));
+                map.addMainPathByLine(new Vector2(10, 0), new Vector2(15, 5));
+                map.addMainPathByLine(new Vector2(10, 0), new Vector2(0, 0));     // across the first, from the end of the second
+                Vector3[] points;
+                bool found = map.getShortestPathPoints(map.nodes[new Vector2(15, 5)], map.nodes[new Vector2(5, 5)], out points, Vector2.zero);
+                return s + (found ? string.Join(" ", points.Select(p => p.ToString()).ToArray()) : "none");
+            }));
+    }
+
+    // A walk that cannot be made starts nothing: to a point off every road, its call on arrival is dropped, not made when
+    // an earlier walk ends; a walk of a single point ends there at once.
+    [Fact]
+    public void aWalkOffTheRoadsStartsNothingAndAWalkOfOnePointEndsThereAtOnce()
+    {
+        using (Game game = Game.newGame())
+        {
+            Assert.False(game.eval(() =>
+            {
+                Player p = GameWorld.Player;
+                s_log = "";
+                p.moveTo(p.transform.position + new Vector3(3, 0, 0));
+                return p.moveTo(new Vector2(p.transform.position.x, -100), o => s_log = "arrived");
+            }));
+            game.run("wait 3");
+            Assert.Equal("", game.eval(() => s_log));
+            Vector3 to = game.eval(() =>
+            {
+                Player p = GameWorld.Player;
+                p.GetComponent<PathMovementController>().move(new[] { p.transform.position + new Vector3(1, 0, 0) });
+                return p.transform.position + new Vector3(1, 0, 0);
+            });
+            game.run("wait 0.5");
+            Assert.Equal(to + " Idle", eval(game, "player").Split(new[] { ' ' }, 2)[1] + " "
+                + game.eval(() => GameWorld.Player.GetComponent<PathMovementController>().state));
+        }
+    }
+
     [Fact]
     public void theClockRollsDaysIntoSeasonsAndFourSeasonsIntoAYear()
     {
@@ -216,6 +266,29 @@ public class WorldTests
                     s += "|" + t.year + " " + t.season + " " + t.day + " " + t.hour + ":" + t.minute + s_log;
                 }
                 return s.Substring(1);
+            }));
+    }
+
+    // A restore time passed in one step of the clock over the end of an hour (in a speed-up) still restores the goods.
+    [Fact]
+    public void aRestoreTimePassedInOneStepOverTheEndOfAnHourStillRestoresTheGoods()
+    {
+        using (Game game = Game.newGame())
+            Assert.Equal("50 100", game.eval(() =>
+            {
+                Goods g = GameWorldManager.instance.sceneManager.currentScene.goods.First(x => x.partName == "桌子");
+                g.lifeData.set(g.uId, 0, LifeData.LifeType.Durables, 100, 0, true, false);
+                g.lifeDataRestorer.bind(g.lifeData);
+                g.lifeDataRestorer.autoRestore = true;
+                g.lifeDataRestorer.restoreHour = 6;
+                g.lifeDataRestorer.restoreMinute = 59;
+                g.lifeData.durability = 50;
+                GameWorldManager.GameTime t = GameWorldManager.instance.gameTime;
+                t.reset(6 * 3600 + 57 * 60);
+                t.update(60);
+                string s = g.lifeData.durability + " ";
+                t.update(180);                                  // 6:58 to 7:01 in one step
+                return s + g.lifeData.durability;
             }));
     }
 }

@@ -128,7 +128,7 @@ public class PathMovementController : MonoBehaviour {
                     }
                 }
             }
-        } else {                                                    // if has reached the target position
+        } else if(m_path.points.Count > 1) {                        // if has reached the target position (a path of one point has no direction)
             Vector3 unitDirect = (m_path.points[m_path.points.Count - 1] - m_path.points[m_path.points.Count - 2]).normalized;
             if(_onFlipEvent != null) {
                 if(unitDirect.x > 0 && !m_facingRight) {
@@ -140,9 +140,11 @@ public class PathMovementController : MonoBehaviour {
         }
 
         if(m_travelDist >= m_path.totalDistance) {                       // target position reached
-            pos = m_path.points[m_path.points.Count - 1];
-            pos.z = positionZ;
-            transform.position = pos;                           // set position to target position
+            if(m_path.points.Count > 0) {
+                pos = m_path.points[m_path.points.Count - 1];
+                pos.z = positionZ;
+                transform.position = pos;                       // set position to target position
+            }
 
             this._moveEnd();                                    // stop moving
         }

@@ -249,7 +249,7 @@ public class Map {
         if (!m_nodes.ContainsValue(node)) return false;
         if (node.single > 0) {
             if (--node.single == 0) {
-                this._addPath(new Path(node.getPath(0).opposite(node), node.getPath(1).opposite(node)));
+                this._addPath(this._mergeSegmentPath(node));
                 this._removePath(node.getPath(0));
                 this._removePath(node.getPath(0));
                 node.clear();
@@ -267,7 +267,7 @@ public class Map {
         if (m_nodes.TryGetValue(point, out node)) {
             if (node.single > 0) {
                 if (--node.single == 0) {
-                    this._addPath(new Path(node.getPath(0).opposite(node), node.getPath(1).opposite(node)));
+                    this._addPath(this._mergeSegmentPath(node));
                     this._removePath(node.getPath(0));
                     this._removePath(node.getPath(0));
                     node.clear();
@@ -487,22 +487,22 @@ public class Map {
     void _cross(Vector2 intersection, Path oldPath, Path newPath) {
         if (Func.equal_Vector2(newPath.nodeA.position, oldPath.nodeA.position, 0.001f)) {
             this._updateSegmentPathNode(newPath.nodeA, oldPath.nodeA, newPath);
-            newPath.nodeA.addPath(newPath);
+            newPath.nodeA.addPath(this._findSegmentPath(newPath.nodeA, newPath));
             return;
         }
         if (Func.equal_Vector2(newPath.nodeA.position, oldPath.nodeB.position, 0.001f)) {
             this._updateSegmentPathNode(newPath.nodeA, oldPath.nodeB, newPath);
-            newPath.nodeA.addPath(newPath);
+            newPath.nodeA.addPath(this._findSegmentPath(newPath.nodeA, newPath));
             return;
         }
         if (Func.equal_Vector2(newPath.nodeB.position, oldPath.nodeA.position, 0.001f)) {
             this._updateSegmentPathNode(newPath.nodeB, oldPath.nodeA, newPath);
-            newPath.nodeB.addPath(newPath);
+            newPath.nodeB.addPath(this._findSegmentPath(newPath.nodeB, newPath));
             return;
         }
         if (Func.equal_Vector2(newPath.nodeB.position, oldPath.nodeB.position, 0.001f)) {
             this._updateSegmentPathNode(newPath.nodeB, oldPath.nodeB, newPath);
-            newPath.nodeB.addPath(newPath);
+            newPath.nodeB.addPath(this._findSegmentPath(newPath.nodeB, newPath));
             return;
         }
 
@@ -611,6 +611,27 @@ public class Map {
                 return p;
         }
         return null;
+    }
+
+    // join the two paths at a single node: the path it split is whole again, or, where a side is split further, the joined path replaces its part next to the node
+    Path _mergeSegmentPath(Node node) {
+        Node a = node.getPath(0).opposite(node), b = node.getPath(1).opposite(node);
+        foreach (Path mainPath in m_mainPaths) {
+            Path from = this._findSegmentPath(node, mainPath);
+            if (from == null || from.crossNode != node) continue;
+            Path split = from.segments[0].crossNode != null ? from.segments[0] : from.segments[1];
+            from.crossNode = split.crossNode;
+            if (from.crossNode == null) {
+                from.segments = new Path[2];
+                from.nodeA.addPath(from);
+                from.nodeB.addPath(from);
+                return from;
+            }
+            Path merged = new Path(a, b);
+            from.segments = split == from.segments[0] ? new Path[] { split.segments[0], merged } : new Path[] { merged, split.segments[1] };
+            return merged;
+        }
+        return new Path(a, b);
     }
 
     void _updateSegmentPathNode(Node oldNode, Node newNode, Path path) {

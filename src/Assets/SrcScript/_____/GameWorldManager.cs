@@ -806,9 +806,10 @@ public class GameWorldManager : MonoBehaviour, ILogicObject
 
     public bool onTime(int addMinute, int hour, int minute)
     {
-        if (gameTime.hour != hour) return false;
-        if (gameTime.minute == minute) return true;
-        if (minute < gameTime.minute && minute > gameTime.minute - addMinute) return true;
+        // 目标时刻到现在的分钟数（可跨小时、跨日）
+        int passed = ((gameTime.hour - hour) * 60 + gameTime.minute - minute + 24 * 60) % (24 * 60);
+        if (passed == 0) return true;
+        if (passed < addMinute) return true;
         return false;
     }
 

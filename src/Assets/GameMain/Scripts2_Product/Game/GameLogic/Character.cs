@@ -431,7 +431,11 @@ public class Character : Part, GameLogic.ILogicObject, IGoodsPackOwner
 			}
 			else
 			{
-				if(m_wordList.Count > 0 && weight > m_wordList[0].weight)
+				if(m_wordList.Count == 0)
+				{
+					m_wordList.Add(new Word(text, weight));
+				}
+				else if(weight > m_wordList[0].weight)
 				{
 					m_wordList[0].text = text;
 					m_wordList[0].weight = weight;
@@ -1018,7 +1022,7 @@ public class Character : Part, GameLogic.ILogicObject, IGoodsPackOwner
             lineIntersection = map.getVerticalLineIntersection(transform.position - new Vector3(posOffset.x, posOffset.y - 0.01f), ref m_lastOrigin);
         }
 
-        if ((m_lastDest - m_lastOrigin).magnitude <= 0.001f)
+        if (lineIntersection && (m_lastDest - m_lastOrigin).magnitude <= 0.001f)
         {
 			if(m_moveEndEvent != null)
 			{
@@ -1042,10 +1046,20 @@ public class Character : Part, GameLogic.ILogicObject, IGoodsPackOwner
             {
                 m_movement.move(pathPoints);
             }
+            else
+            {
+                lineIntersection = false;
+            }
             map.removeSingleNode(node1);
             map.removeSingleNode(node2);
         }
-		return true;
+		if(!lineIntersection)
+		{
+			// 走不到：不移动，到达时的回调与预订的位置作废
+			m_moveEndEvent = null;
+			cancelBook();
+		}
+		return lineIntersection;
 	}	
 	
 	public void waitAnim(AnimState anim)
