@@ -883,30 +883,36 @@ public class GameScene : MonoBehaviour, ILogicObject, IGoodsPackOwner
     {
         FileStream fs = new FileStream(path + name + ".scene", FileMode.Create);
         BinaryWriter bw = new BinaryWriter(fs);
-        bw.Write("[SCEN]");
-
-        bw.Write(name);
-        bw.Write(sceneID);
-        bw.Write(sceneName);
-
-        bw.Write(_saveExtData());
-
-        bw.Write(m_bc.size.x);
-        bw.Write(m_bc.size.y);
-        bw.Write(m_bc.offset.x);
-        bw.Write(m_bc.offset.y);
-
-        m_gateway.saveData(bw);
-
-        // Save top-down
-        bw.Write(m_partsConfigData.Count);
-        foreach (Part.BaseData bd in m_partsConfigData)
+        try
         {
-            bd.save(bw);
+            bw.Write("[SCEN]");
+
+            bw.Write(name);
+            bw.Write(sceneID);
+            bw.Write(sceneName);
+
+            bw.Write(_saveExtData());
+
+            bw.Write(m_bc.size.x);
+            bw.Write(m_bc.size.y);
+            bw.Write(m_bc.offset.x);
+            bw.Write(m_bc.offset.y);
+
+            m_gateway.saveData(bw);
+
+            // Save top-down
+            bw.Write(m_partsConfigData.Count);
+            foreach (Part.BaseData bd in m_partsConfigData)
+            {
+                bd.save(bw);
+            }
         }
-        bw.Close();
-        fs.Close();
-        fs.Dispose();
+        finally
+        {
+            bw.Close();
+            fs.Close();
+            fs.Dispose();
+        }
     }       
 
     private bool _loadConfigData(BinaryReader br)
