@@ -249,7 +249,8 @@ public class AttributeZeal : AttributeObject
     {
         do
         {
-            xReader.Read();
+            if (!xReader.Read())
+                break;
         } while (xReader.NodeType != XmlNodeType.Element);
 
         _grade.value = double.Parse(xReader.GetAttribute("grade"));
@@ -364,6 +365,7 @@ public class AttributeZeal : AttributeObject
             if (_val.value > _gradeList[oldGrade] || _val.value <= _gradeList[oldGrade - 1])
             {
                 _onUpdateGrade();
+                _updateUpTime();
                 int newGrade = (int)_grade.value;
                 if (onGradeChangedEvent != null)
                 {
@@ -391,10 +393,11 @@ public class AttributeZeal : AttributeObject
         {
             _maxGrade.value = 1;
         }
-        else if (_maxGrade.value < _grade.value)
+        if (_maxGrade.value < _grade.value)
         {
             _grade.value = _maxGrade.value;
             _val.value = _gradeList[(int)_grade.value];
+            _updateUpTime();
         }
     }
 

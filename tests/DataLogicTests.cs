@@ -140,4 +140,120 @@ public class DataLogicTests
             Assert.Equal("550 70 bad", result);
         }
     }
+
+    // A graded value whose locked Max is above its last grade point: the top point moves by what is added to it, also
+    // after a new grade list, and the dynamic reset goes back to the static points, not to those of the config.
+    [Fact]
+    public void aGradedValueKeepsItsTopGradePointAndItsStaticPointsAboveTheConfiguredOnes()
+    {
+        using (Game game = Game.bare())
+        {
+            string result = game.eval(folder =>
+            {
+                File.WriteAllText(folder + "/grade.dat", "[体力]\nType=GradeValue\nMin=0\nMax=1200\nGradeList=200,600,1000\n");
+                var strength = AttributeObject.CreateByConfig(folder + "/grade.dat")["体力"] as AttributeGradeValue;
+                strength.addRange(4, -100);
+                string r = strength.valueString + " ";
+                strength.setRange(new double[] { 0, 300, 700, 900 });
+                strength.addRange(4, -100);
+                r += strength.valueString + " ";
+                strength.addDynamicRange(1, 50, null);
+                strength.resetAllDynamicRange();
+                return r + strength.valueString;
+            }, game.saveFolder);
+            Assert.Equal("0:1 (200,600,1000,1100) 0:1 (300,700,900,1100) 0:1 (300,700,900,1100)", result);
+        }
+    }
+
+    // A level saved without indentation loads its experience ranges back, and a shorter range list lowers the level.
+    [Fact]
+    public void aLevelLoadsAnUnindentedSaveAndTakesAShorterExperienceList()
+    {
+        using (Game game = Game.bare())
+        {
+            string result = game.eval(folder =>
+            {
+                var atts = attributes(folder);
+                var job = atts["岗位等级"] as AttributeLevel;
+                job.addExpRange(1, 50);
+                job.addExp(150);
+                StringWriter text = new StringWriter();
+                System.Xml.XmlTextWriter writer = new System.Xml.XmlTextWriter(text);
+                writer.WriteStartElement("Player");
+                job.xml_save(writer);
+                atts["性别"].xml_save(writer);
+                writer.WriteEndElement();
+                writer.Flush();
+                job.reset();
+                System.Xml.XmlReader reader = new System.Xml.XmlTextReader(new StringReader(text.ToString()));
+                reader.Read();
+                string r;
+                try { job.xml_load(reader); r = job.level + ":" + job.exp + ":" + job.maxExp + " "; }
+                catch (Exception e) { r = e.Message + " "; }
+                try { job.setExpRange(new List<int> { 100 }); r += job.level + ":" + job.exp; }
+                catch (Exception e) { r += e.GetType().Name; }
+                return r;
+            }, game.saveFolder);
+            Assert.Equal("1:50:250 0:50", result);
+        }
+    }
+
+    // A value array keeps a value set on it through later additions, and a temporary addition is undone on its own slot.
+    [Fact]
+    public void aValueArrayKeepsASetValueAndUndoesATemporaryAdditionOnItsSlot()
+    {
+        using (Game game = Game.bare())
+        {
+            string result = game.eval(folder =>
+            {
+                var coeff = attributes(folder)["饱食效率系数"] as AttributeValueArray;
+                coeff.setValue(1, 2);
+                coeff.addValue(2, 0.5);
+                string r = coeff.valueString + " ";
+                FunctionEntry undo = new FunctionEntry();
+                coeff.addDynamicValue(3, 0.5, undo);
+                r += coeff.valueString + " ";
+                undo.operate();
+                return r + coeff.valueString;
+            }, game.saveFolder);
+            Assert.Equal("2,1.5,1.2 2,1.5,1.7 2,1.5,1.2", result);
+        }
+    }
+
+    // A flag takes back the text it shows.
+    [Fact]
+    public void aFlagTakesBackTheTextItShows()
+    {
+        using (Game game = Game.bare())
+        {
+            double result = game.eval(folder =>
+            {
+                AttributeObject sex = attributes(folder)["性别"];
+                sex.value = 1;
+                string shown = sex.valueString;
+                sex.value = 0;
+                sex.valueString = shown;
+                return sex.value;
+            }, game.saveFolder);
+            Assert.Equal(1, result);
+        }
+    }
+
+    // A zeal that falls to a lower grade recovers at that grade's rate.
+    [Fact]
+    public void aZealRecoversAtTheRateOfTheGradeItFellTo()
+    {
+        using (Game game = Game.bare())
+        {
+            string result = game.eval(folder =>
+            {
+                var zeal = attributes(folder)["儿童节目热情值"] as AttributeZeal;
+                zeal.initMaxGrade(3);
+                zeal.value = 5;
+                zeal.up();
+                return Math.Round(zeal.value, 2) + ":" + zeal.grade;
+            }, game.saveFolder);
+            Assert.Equal("5.17:1", result);
+        }
+    }
 }

@@ -18,6 +18,8 @@ public class AttributeValue : AttributeObject
 
 	protected int _dot = DEFAULT_DOT;
 
+	protected static Random _rand = new Random();
+
 	public override double value
 	{
 		get { return _cur.value; }
@@ -249,7 +251,8 @@ public class AttributeValue : AttributeObject
 		// 属性节点
 		do
 		{
-			xReader.Read();
+			if (!xReader.Read())
+				break;
 		} while(xReader.NodeType != XmlNodeType.Element);
 
 		_staticVal = Double.Parse(xReader.GetAttribute("static"));
@@ -310,8 +313,7 @@ public class AttributeValue : AttributeObject
 
 	public bool setRandomValue(int from, int to)
 	{
-		Random rand = new Random();
-		return setValue(rand.Next(from, to + 1));
+		return setValue(_rand.Next(from, to + 1));
 	}
 
 	// 比例

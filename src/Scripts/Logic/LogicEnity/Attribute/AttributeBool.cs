@@ -90,7 +90,8 @@ public class AttributeBool : AttributeObject
     {
         do
         {
-            xReader.Read();
+            if (!xReader.Read())
+                break;
         } while (xReader.NodeType != XmlNodeType.Element);
 
         _bVal = bool.Parse(xReader.GetAttribute("value"));
@@ -123,11 +124,11 @@ public class AttributeBool : AttributeObject
     }
     private bool _set(string s)
     {
-        if (s == "true")
+        if (string.Equals(s, "true", StringComparison.OrdinalIgnoreCase))
         {
             return set(true);
         }
-        else if (s == "false")
+        else if (string.Equals(s, "false", StringComparison.OrdinalIgnoreCase))
         {
             return set(false);
         }

@@ -188,7 +188,8 @@ public class AttributeValueArray : AttributeObject
     {
         do
         {
-            xReader.Read();
+            if (!xReader.Read())
+                break;
         } while (xReader.NodeType != XmlNodeType.Element);
 
 
@@ -200,7 +201,8 @@ public class AttributeValueArray : AttributeObject
         {
             do
             {
-                xReader.Read();
+                if (!xReader.Read())
+                    break;
             } while (xReader.NodeType != XmlNodeType.Element);
 
             _valueList.Add(new VariateObject(xReader.GetAttribute("name"), double.Parse(xReader.GetAttribute("value"))));
@@ -255,6 +257,7 @@ public class AttributeValueArray : AttributeObject
         idx--;
         if (idx >= _valueList.Count)
             return false;
+        _staticValueList[idx] = value - _dynamicValueList[idx];
         _valueList[idx].value = value;
         return true;
     }
@@ -264,6 +267,7 @@ public class AttributeValueArray : AttributeObject
         if (idx >= _valueList.Count)
             return false;
         _valueList[idx].name = name;
+        _staticValueList[idx] = value - _dynamicValueList[idx];
         _valueList[idx].value = value;
         return true;
     }
@@ -288,7 +292,7 @@ public class AttributeValueArray : AttributeObject
         if (buf != null)
         {
             ValueArgs args = new ValueArgs();
-            args.index = idx;
+            args.index = idx + 1;
             args.value = -add;
             buf.set(createIndexNode(), _funcDict[NAME_FUNC_AddValueBuf], args, string.Empty, false);
         }

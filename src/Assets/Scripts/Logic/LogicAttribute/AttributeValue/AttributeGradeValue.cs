@@ -165,7 +165,7 @@ public class AttributeGradeValue : AttributeValue
         {
             _staticGradeList.Add(_max.value);
             _gradeList.Add(_max.value);
-            _dynamicGradeList.Add(_max.value);
+            _dynamicGradeList.Add(0);
         }
         _maxGrade.value = _gradeList.Count - 1;
         _gradeValue.value = 0;
@@ -254,7 +254,8 @@ public class AttributeGradeValue : AttributeValue
         {
             do
             {
-                xReader.Read();
+                if (!xReader.Read())
+                    break;
             } while (xReader.NodeType != XmlNodeType.Element);
             _staticGradeList.Add(double.Parse(xReader.GetAttribute("static")));
             _dynamicGradeList.Add(double.Parse(xReader.GetAttribute("dynamic")));
@@ -325,7 +326,7 @@ public class AttributeGradeValue : AttributeValue
         {
             _staticGradeList.Add(_max.value);
             _gradeList.Add(_max.value);
-            _dynamicGradeList.Add(_max.value);
+            _dynamicGradeList.Add(0);
         }
         _maxGrade.value = _gradeList.Count - 1;
         _onValueUpdated();
@@ -403,6 +404,6 @@ public class AttributeGradeValue : AttributeValue
         _dynamicGradeList.Clear();
         _dynamicGradeList.AddRange(new double[_staticGradeList.Count]);            //动态增加修正量的链表清空
         _gradeList.Clear();
-        _gradeList.AddRange(_initGradeList.ToArray());  //修正后的级别区间链表全部清出，并赋值为静态的链表
+        _gradeList.AddRange(_staticGradeList.ToArray());  //修正后的级别区间链表全部清出，并赋值为静态的链表
     }
 }

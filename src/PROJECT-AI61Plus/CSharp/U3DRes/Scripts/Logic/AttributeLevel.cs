@@ -184,7 +184,7 @@ public class AttributeLevel : AttributeObject
     }
     public int maxExp
     {
-        get { return _expRangeList[(int)_level.value]; }
+        get { return _expRangeList[_staticLv]; }
     }
     public override void reset()
     {
@@ -250,7 +250,8 @@ public class AttributeLevel : AttributeObject
     {
         do
         {
-            xReader.Read();
+            if (!xReader.Read())
+                break;
         }
         while (xReader.NodeType != System.Xml.XmlNodeType.Element);
         _staticLv = int.Parse(xReader.GetAttribute("static"));
@@ -262,10 +263,11 @@ public class AttributeLevel : AttributeObject
         {
             do
             {
-                xReader.Read();
+                if (!xReader.Read())
+                    break;
             }
             while (xReader.NodeType != System.Xml.XmlNodeType.Element);
-            _expRangeList.Add(int.Parse(xReader.ReadElementString()));
+            _expRangeList.Add(int.Parse(xReader.ReadString()));
         }
         _maxExp.value = _expRangeList[_staticLv];
         _updateValues();
@@ -313,6 +315,7 @@ public class AttributeLevel : AttributeObject
     {
         _expRangeList = list;
         _maxLevel.value = _expRangeList.Count - 1;
+        _reviseLv();
         _updateValues();
     }
     public bool addExpRange(int idx, int add)
