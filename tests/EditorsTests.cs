@@ -141,6 +141,10 @@ public class EditorsTests
                 PathsViewer pv = Object.FindObjectOfType<SceneEditorEx>().pathsViewer;
                 return pv.gameObject.activeSelf + " " + pv.GetComponentsInChildren<LineRenderer>().Length + " " + pv.GetComponentsInChildren<SpriteRenderer>().Length;
             }));
+            // a viewer gone no longer draws the roads the map gets
+            game.eval(() => { Object.Destroy(Object.FindObjectOfType<SceneEditorEx>().pathsViewer.gameObject); return 0; });
+            game.run("drag 1360 540 1360 740");
+            Assert.Equal("Floor(0.0, -4.0, 0.0) Ledge(4.0, 2.0, 0.0) 0", parts(game) + " " + game.eval(() => Object.FindObjectsOfType<LineRenderer>().Length));
         });
     }
 

@@ -20,6 +20,10 @@ public class PathsViewer : MonoBehaviour {
         Map.instance.registerEvent(this._onAddPath, this._onRemovePath, this._onAddNode, this._onRemoveNode, this._onClear);
     }
 
+	void OnDestroy () {
+        Map.instance.unregisterEvent(this._onAddPath, this._onRemovePath, this._onAddNode, this._onRemoveNode, this._onClear);
+    }
+
     public void init() {
 
     }

@@ -168,6 +168,15 @@ public class Map {
         this._onClear += onClear;
     }
 
+    public void unregisterEvent(onAddPathDelegate onAddPath, onRemovePathDelegate onRemovePath, 
+             onAddNodeDelegate onAddNode, onRemoveNodeDelegate onRemoveNode, onClearDelegate onClear) {
+        this._onAddPath -= onAddPath;
+        this._onRemovePath -= onRemovePath;
+        this._onAddNode -= onAddNode;
+        this._onRemoveNode -= onRemoveNode;
+        this._onClear -= onClear;
+    }
+
     public static Map instance { 
         get {
             if (m_instance == null) {
