@@ -126,14 +126,14 @@ public abstract class AttributeObject : ILogicObject
 		// 返回内容
 		Dictionary<string, AttributeObject> rd = new Dictionary<string, AttributeObject>();
 
-		string returnString = string.Empty;
+		string line = string.Empty;
 
 		do
 		{
 			// 判断一个 [类名][定义类型]
-			if (returnString.Contains("[") && returnString.Contains("]"))
+			if (line.Contains("[") && line.Contains("]"))
 			{
-				str1 = returnString.Split(new char[2] { '[', ']' }, StringSplitOptions.RemoveEmptyEntries)[0];
+				str1 = line.Split(new char[2] { '[', ']' }, StringSplitOptions.RemoveEmptyEntries)[0];
 
 				// 创建
 				if (rd.ContainsKey(str1))
@@ -144,12 +144,12 @@ public abstract class AttributeObject : ILogicObject
 				{
 					do
 					{
-						returnString = sr.ReadLine();
-						returnString = returnString.Replace(" ", string.Empty);
+						line = sr.ReadLine();
+						line = line.Replace(" ", string.Empty);
 
-						if (returnString.Contains("Type") && returnString.Contains("="))
+						if (line.Contains("Type") && line.Contains("="))
 						{
-							string[] @params = returnString.Split(new char[] { '=' }, StringSplitOptions.RemoveEmptyEntries);
+							string[] @params = line.Split(new char[] { '=' }, StringSplitOptions.RemoveEmptyEntries);
 							if (@params.Length >= 2)
 							{
 								switch (@params[1])
@@ -196,31 +196,31 @@ public abstract class AttributeObject : ILogicObject
 								}
 							}
 						}
-						else if (returnString.Contains("Desc") && returnString.Contains("="))
+						else if (line.Contains("Desc") && line.Contains("="))
 						{
-							string[] @params = returnString.Split(new char[] { '=' }, StringSplitOptions.RemoveEmptyEntries);
+							string[] @params = line.Split(new char[] { '=' }, StringSplitOptions.RemoveEmptyEntries);
 							if (@params.Length >= 2)
 							{
 								rd[str1]._desc = @params[1];
 							}
 						}
-						else if (returnString.Contains("="))
+						else if (line.Contains("="))
 						{
 							if (rd.ContainsKey(str1))
 							{
-								rd[str1]._onLoadConfigData(returnString);
+								rd[str1]._onLoadConfigData(line);
 							}
 							else
 							{
 								throw new Exception("未定义类型:" + str1);
 							}
 						}
-					} while (!sr.EndOfStream && !returnString.Contains("[") && !returnString.Contains("]"));
+					} while (!sr.EndOfStream && !line.Contains("[") && !line.Contains("]"));
 				}
 			}
 			else
 			{
-				returnString = sr.ReadLine();
+				line = sr.ReadLine();
 			}
 		} while (!sr.EndOfStream);
 
