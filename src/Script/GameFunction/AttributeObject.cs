@@ -121,7 +121,7 @@ public abstract class AttributeObject : ILogicObject
 		// 读取文件内容
 		byte[] configbytes = Func.readBytes(configFilename);
 		StreamReader sr = new StreamReader(new MemoryStream(configbytes));
-		string str1 = string.Empty;
+		string name = string.Empty;
 
 		// 返回内容
 		Dictionary<string, AttributeObject> rd = new Dictionary<string, AttributeObject>();
@@ -133,12 +133,12 @@ public abstract class AttributeObject : ILogicObject
 			// 判断一个 [类名][定义类型]
 			if (line.Contains("[") && line.Contains("]"))
 			{
-				str1 = line.Split(new char[2] { '[', ']' }, StringSplitOptions.RemoveEmptyEntries)[0];
+				name = line.Split(new char[2] { '[', ']' }, StringSplitOptions.RemoveEmptyEntries)[0];
 
 				// 创建
-				if (rd.ContainsKey(str1))
+				if (rd.ContainsKey(name))
 				{
-					throw new Exception("重复定义:" + str1);
+					throw new Exception("重复定义:" + name);
 				}
 				else
 				{
@@ -155,39 +155,39 @@ public abstract class AttributeObject : ILogicObject
 								switch (@params[1])
 								{
 									case "Value":
-										rd[str1] = new AttributeValue();
-										rd[str1]._type = Type.Value;
-										rd[str1]._name = str1;
+										rd[name] = new AttributeValue();
+										rd[name]._type = Type.Value;
+										rd[name]._name = name;
 										break;
 									case "GradeValue":
-										rd[str1] = new AttributeGradeValue();
-										rd[str1]._type = Type.GradeValue;
-										rd[str1]._name = str1;
+										rd[name] = new AttributeGradeValue();
+										rd[name]._type = Type.GradeValue;
+										rd[name]._name = name;
 										break;
 									case "String":
-										rd[str1] = new AttributeString();
-										rd[str1]._type = Type.String;
-										rd[str1]._name = str1;
+										rd[name] = new AttributeString();
+										rd[name]._type = Type.String;
+										rd[name]._name = name;
 										break;
 									case "Bool":
-										rd[str1] = new AttributeBool();
-										rd[str1]._type = Type.Bool;
-										rd[str1]._name = str1;
+										rd[name] = new AttributeBool();
+										rd[name]._type = Type.Bool;
+										rd[name]._name = name;
 										break;
 									case "Level":
-										rd[str1] = new AttributeLevel();
-										rd[str1]._type = Type.Level;
-										rd[str1]._name = str1;
+										rd[name] = new AttributeLevel();
+										rd[name]._type = Type.Level;
+										rd[name]._name = name;
 										break;
 									case "ValueArray":
-										rd[str1] = new AttributeValueArray();
-										rd[str1]._type = Type.ValueArray;
-										rd[str1]._name = str1;
+										rd[name] = new AttributeValueArray();
+										rd[name]._type = Type.ValueArray;
+										rd[name]._name = name;
 										break;
 									case "Zeal":
-										rd[str1] = new AttributeZeal();
-										rd[str1]._type = Type.Zeal;
-										rd[str1]._name = str1;
+										rd[name] = new AttributeZeal();
+										rd[name]._type = Type.Zeal;
+										rd[name]._name = name;
 										break;
 									case "StringArray":
 										break;
@@ -201,18 +201,18 @@ public abstract class AttributeObject : ILogicObject
 							string[] @params = line.Split(new char[] { '=' }, StringSplitOptions.RemoveEmptyEntries);
 							if (@params.Length >= 2)
 							{
-								rd[str1]._desc = @params[1];
+								rd[name]._desc = @params[1];
 							}
 						}
 						else if (line.Contains("="))
 						{
-							if (rd.ContainsKey(str1))
+							if (rd.ContainsKey(name))
 							{
-								rd[str1]._onLoadConfigData(line);
+								rd[name]._onLoadConfigData(line);
 							}
 							else
 							{
-								throw new Exception("未定义类型:" + str1);
+								throw new Exception("未定义类型:" + name);
 							}
 						}
 					} while (!sr.EndOfStream && !line.Contains("[") && !line.Contains("]"));
