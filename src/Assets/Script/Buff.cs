@@ -459,21 +459,21 @@ public class BuffController : ILogicObject
         _condDict.Add(NAME_COND_HaveClass, new ConditionData(NAME_COND_HaveClass, GameLogic.ValueArgs.Type.Index, new List<ArgsInputType>() { ArgsInputType.BuffClass },
             ( ILogicObject target, ValueArgs args )=>
             {
-                return (target as BuffController).haveBuffClass( (int) args.index );
+                return (target as BuffController).haveBuffClass( args.index );
             },
             "拥有[0]类Buff", false
             ));
         _condDict.Add(NAME_COND_BuffCountGreaterEqual, new ConditionData(NAME_COND_BuffCountGreaterEqual, GameLogic.ValueArgs.Type.IndexValue, new List<ArgsInputType>() { ArgsInputType.Buff, ArgsInputType.BuffCount },
             (ILogicObject target, ValueArgs args) =>
             {
-                return (target as BuffController).getBuffCount((int)args.index) >= args.value;
+                return (target as BuffController).getBuffCount(args.index) >= args.value;
             },
             "[0]Buff层数大于等于[1]", false
             ));
         _condDict.Add(NAME_COND_BuffCountLessEqual, new ConditionData(NAME_COND_BuffCountLessEqual, GameLogic.ValueArgs.Type.IndexValue, new List<ArgsInputType>() { ArgsInputType.Buff, ArgsInputType.BuffCount },
             (ILogicObject target, ValueArgs args) =>
             {
-                return (target as BuffController).getBuffCount((int)args.index) <= args.value;
+                return (target as BuffController).getBuffCount(args.index) <= args.value;
             },
             "[0]Buff层数小于等于[1]", false
             ));
@@ -481,7 +481,7 @@ public class BuffController : ILogicObject
         _funcDict.Add(NAME_FUNC_AddBuffCount, new FunctionData(NAME_FUNC_AddBuffCount, GameLogic.ValueArgs.Type.IndexValue, new List<ArgsInputType>() { ArgsInputType.Buff, ArgsInputType.BuffCount },
             (ILogicObject target, ValueArgs args, int count, FunctionEntry buf) =>
             {
-                return (target as BuffController).create((int) args.index, (int)args.value);
+                return (target as BuffController).create(args.index, (int)args.value);
             },
             "添加[1]层[0]Buff", false
             ));
@@ -489,7 +489,7 @@ public class BuffController : ILogicObject
         _funcDict.Add(NAME_FUNC_RemoveBuffCount, new FunctionData(NAME_FUNC_RemoveBuffCount, GameLogic.ValueArgs.Type.IndexValueArray, new List<ArgsInputType>() { ArgsInputType.Buff, ArgsInputType.BuffLevel, ArgsInputType.BuffCount },
             (ILogicObject target, ValueArgs args, int count, FunctionEntry buf) =>
             {
-                return (target as BuffController).removeBuff((int)args.index, (int)args.valueList[0], (int)args.valueList[1]);
+                return (target as BuffController).removeBuff(args.index, (int)args.valueList[0], (int)args.valueList[1]);
             },
             "移除[2]层[1]级[0]Buff", false
             ));
@@ -497,7 +497,7 @@ public class BuffController : ILogicObject
         _funcDict.Add(NAME_FUNC_RemoveBuffClass, new FunctionData(NAME_FUNC_RemoveBuffClass, GameLogic.ValueArgs.Type.IndexValueArray, new List<ArgsInputType>() { ArgsInputType.BuffClass, ArgsInputType.BuffLevel, ArgsInputType.BuffCount },
             (ILogicObject target, ValueArgs args, int count, FunctionEntry buf) =>
             {
-                return (target as BuffController).removeBuffWithClass((int)args.index, (int)args.valueList[0], (int)args.valueList[1]);
+                return (target as BuffController).removeBuffWithClass(args.index, (int)args.valueList[0], (int)args.valueList[1]);
             },
             "移除[2]层[1]级[0]类Buff", false
             ));
