@@ -123,8 +123,7 @@ namespace GameLogic{
 
 		public static FunctionEntry buildFunctionEntry(string logicObjName,string funcName,string valueStr ){
 			ILogicObject lo =instance._logicObjectDist [logicObjName];
-			FunctionEntry fe = new FunctionEntry (false,lo.createIndexNode(), funcName,  valueStr);
-			return fe;
+			return new FunctionEntry (false,lo.createIndexNode(), funcName,  valueStr);
 		}
 
 		public static ConditionEntry buildConditionEntry(List <string> paths,string condName,string valueStr){
@@ -147,8 +146,7 @@ namespace GameLogic{
 
 		public static ConditionEntry buildConditionEntry(string logicObjName,string condName,string valueStr ){
 			ILogicObject lo =instance._logicObjectDist [logicObjName];
-			ConditionEntry ce = new ConditionEntry(false,lo.createIndexNode(), condName,  valueStr);
-			return ce;
+			return new ConditionEntry(false,lo.createIndexNode(), condName,  valueStr);
 		}
 
 		public static string buildMethodDesc(List<ArgsInputType> argsFormatList,string args,string desc){
@@ -362,8 +360,7 @@ namespace GameLogic{
 				}
 			}	
 			public IndexNode<ILogicObject> createIndexNode(){
-				IndexNode<ILogicObject> node= new IndexNode<ILogicObject>("选项",this);
-				return node;
+				return new IndexNode<ILogicObject>("选项",this);
 			}
 		}
 	}
