@@ -678,13 +678,13 @@ public class GameEventManager : GameLogic.ILogicObject
 		}
 
 		//验证触发概率
-		bool isRR = false;
+		bool isChancePassed = false;
 		//剩余时间发生随机数检测
 		for(int i = 0; i < count; i++)
 		{
-			if (m_random.NextDouble() <= ed.probability) { isRR = true; break; }
+			if (m_random.NextDouble() <= ed.probability) { isChancePassed = true; break; }
 		}
-		if (!isRR) { return false; }	//剩余时间内均未通过触发概率事件
+		if (!isChancePassed) { return false; }	//剩余时间内均未通过触发概率事件
 
 		//主条件检测
 		return this._checkMainConds(ed);
