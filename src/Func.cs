@@ -181,7 +181,7 @@ public static class Func
 		return false;
 	}
 
-	public static bool equal_Vector2(Vector2 left, Vector2 right, float tolerance = 0.001f)
+	public static bool equal_Vector2(Vector2 left, Vector2 right, float tolerance = TOLERANCE_ZERO)
 	{
 		if (left.x > right.x + TOLERANCE_ZERO ||
 		   	left.x < right.x - TOLERANCE_ZERO ||
