@@ -589,11 +589,11 @@ public class BuffController : ILogicObject
                 removeBuffWithClass(tblData.ClassId, 999999, -1);
             }
 
-            Buff buff = new Buff(m_character, buffData, this, count);               // 创建新的Buff
+            new Buff(m_character, buffData, this, count);               // 创建新的Buff
         }
         else
         {
-            Buff buff = new Buff(m_character, buffData, this, count);               // 创建新的Buff
+            new Buff(m_character, buffData, this, count);               // 创建新的Buff
         }
 
         return true;
