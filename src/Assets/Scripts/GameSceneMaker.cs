@@ -47,11 +47,11 @@ public class GameSceneMaker : MonoBehaviour {
         m_scene = GetComponent<GameScene>();
 
         //计算SceneSize
-        Vector2 worldTouchPos = new Vector2();
+        Vector2 screenSize = new Vector2();
         Camera cam = Camera.main;
-        worldTouchPos.x = Screen.width;
-        worldTouchPos.y = Screen.height;
-        m_camSize = cam.ScreenToWorldPoint((Vector3)worldTouchPos);//实际上应该是half size.
+        screenSize.x = Screen.width;
+        screenSize.y = Screen.height;
+        m_camSize = cam.ScreenToWorldPoint((Vector3)screenSize);//实际上应该是half size.
 
         //---------------------------------
         //-触摸系统的事件----
