@@ -42,7 +42,7 @@ public class GameSceneMaker : MonoBehaviour {
         gwm.SceneMakerMode = true;
         gwm.init();
 
-        m_pathsViewer = GameObject.Instantiate<GameObject>((GameObject)Resources.Load<GameObject>(pathsViewerPath)).GetComponent<PathsViewer>();
+        m_pathsViewer = GameObject.Instantiate<GameObject>(Resources.Load<GameObject>(pathsViewerPath)).GetComponent<PathsViewer>();
 
         m_scene = GetComponent<GameScene>();
 
@@ -51,7 +51,7 @@ public class GameSceneMaker : MonoBehaviour {
         Camera cam = Camera.main;
         screenSize.x = Screen.width;
         screenSize.y = Screen.height;
-        m_camSize = cam.ScreenToWorldPoint((Vector3)screenSize);//实际上应该是half size.
+        m_camSize = cam.ScreenToWorldPoint(screenSize);//实际上应该是half size.
 
         //---------------------------------
         //-触摸系统的事件----

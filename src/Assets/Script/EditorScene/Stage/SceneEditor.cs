@@ -74,7 +74,7 @@ public class SceneEditor : StageManager
     sSize = new Vector2();
     sSize.x = Screen.width;
     sSize.y = Screen.height;
-    m_camSize = (Vector2)cam.ScreenToWorldPoint(sSize);
+    m_camSize = cam.ScreenToWorldPoint(sSize);
 
     m_sceneManager = gameObject.GetComponentInChildren<GameSceneManager>();
     if (m_sceneManager == null)
