@@ -28,15 +28,15 @@ namespace Scene_Editor
 
 		public void load()
 		{
-			OpenFileDialog FilesSeclet = new OpenFileDialog();
-			FilesSeclet.Title = "请选择头像图片";
-			FilesSeclet.Multiselect = false;
-			FilesSeclet.Filter = "图片文件(*.jpg,*.png,*.bmp)|*.jpg;*.png;*.bmp";
+			OpenFileDialog fileDialog = new OpenFileDialog();
+			fileDialog.Title = "请选择头像图片";
+			fileDialog.Multiselect = false;
+			fileDialog.Filter = "图片文件(*.jpg,*.png,*.bmp)|*.jpg;*.png;*.bmp";
 
-			if (FilesSeclet.ShowDialog() == DialogResult.OK)
+			if (fileDialog.ShowDialog() == DialogResult.OK)
 			{
-				_fileName = Path.ChangeExtension(FilesSeclet.SafeFileName, ".jpg");
-				StartCoroutine(GetTexture(("file://" + FilesSeclet.FileName)));
+				_fileName = Path.ChangeExtension(fileDialog.SafeFileName, ".jpg");
+				StartCoroutine(GetTexture(("file://" + fileDialog.FileName)));
 			}
 			else
 			{
