@@ -14,8 +14,8 @@ public abstract class GameEditor : StageManager
             stage = defaultStage.sName;
         }
 
-        StageManager.Stage testStage;
-        bool ret = m_stages.TryGetValue(stage, out testStage);
+        StageManager.Stage newStage;
+        bool ret = m_stages.TryGetValue(stage, out newStage);
         if (!ret)
         {
             Debug.Log("Open " + sName + "error! not found " + stage + "!");
@@ -25,7 +25,7 @@ public abstract class GameEditor : StageManager
         gameObject.SetActive(true);
 
         m_canvas.sortingOrder = level + 1;
-        m_currentStage = testStage;
+        m_currentStage = newStage;
         m_currentStage.enter(m_canvas.sortingOrder);
 
         return true;
