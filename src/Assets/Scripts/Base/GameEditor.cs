@@ -90,17 +90,17 @@ public class GameEvent : MonoBehaviour
         btn.interactable = enabled;
 
         var text = btn.transform.FindChild("title").GetComponent<Text>();
-        var texts = btn.transform.FindChild("condition").GetComponent<Text>();
+        var conditionText = btn.transform.FindChild("condition").GetComponent<Text>();
         text.text = res.title;
-        texts.text = res.condition;
+        conditionText.text = res.condition;
      
         if (!enabled) {
             var c = text.color;
             c.a *= 0.6f;
             text.color = c;
-            c = texts.color;
+            c = conditionText.color;
             c.a *= 0.8f;
-            texts.color = c;
+            conditionText.color = c;
         }
 
         EventTriggerListener.Get(btn.gameObject).onClick += () => {
