@@ -97,13 +97,11 @@ public class SceneEditStageEx : StageManager.Stage
   {
     if (m_sceneEditor.pathsViewer.isActiveAndEnabled)
     {
-      UnityEngine.UI.Text text = btn.GetComponentInChildren<Text>();
       btn.image.color = Color.red;
       m_sceneEditor.pathsViewer.gameObject.SetActive(false);
     }
     else
     {
-      Text text = btn.GetComponentInChildren<Text>();
       btn.image.color = Color.white;
       m_sceneEditor.pathsViewer.gameObject.SetActive(true);
     }
