@@ -70,9 +70,6 @@ public class SceneEditStageEx : StageManager.Stage
       item.releaseTouchEventUp(_onPartTouchUp);
       item.releaseTouchEventDrag(_onPartTouchDrag);
     }
-    Rect ss = Camera.main.pixelRect;
-    var cs = ss.size;
-    cs.Set(m_sceneEditor.cameraSize.x, m_sceneEditor.cameraSize.y);
     m_sceneEditor.pathsViewer.gameObject.SetActive(false);
   }
 
