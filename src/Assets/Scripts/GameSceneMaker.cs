@@ -42,16 +42,16 @@ public class GameSceneMaker : MonoBehaviour {
         gwm.SceneMakerMode = true;
         gwm.init();
 
-        m_pathsViewer = GameObject.Instantiate<GameObject>((GameObject)Resources.Load<GameObject>(pathsViewerPath)).GetComponent<PathsViewer>();
+        m_pathsViewer = GameObject.Instantiate<GameObject>(Resources.Load<GameObject>(pathsViewerPath)).GetComponent<PathsViewer>();
 
         m_scene = GetComponent<GameScene>();
 
         //计算SceneSize
-        Vector2 worldTouchPos = new Vector2();
+        Vector2 screenSize = new Vector2();
         Camera cam = Camera.main;
-        worldTouchPos.x = Screen.width;
-        worldTouchPos.y = Screen.height;
-        m_camSize = cam.ScreenToWorldPoint((Vector3)worldTouchPos);//实际上应该是half size.
+        screenSize.x = Screen.width;
+        screenSize.y = Screen.height;
+        m_camSize = cam.ScreenToWorldPoint(screenSize);//实际上应该是half size.
 
         //---------------------------------
         //-触摸系统的事件----

@@ -14,8 +14,8 @@ public abstract class GameEditor : StageManager
             stage = defaultStage.sName;
         }
 
-        StageManager.Stage testStage;
-        bool ret = m_stages.TryGetValue(stage, out testStage);
+        StageManager.Stage newStage;
+        bool ret = m_stages.TryGetValue(stage, out newStage);
         if (!ret)
         {
             Debug.Log("Open " + sName + "error! not found " + stage + "!");
@@ -25,7 +25,7 @@ public abstract class GameEditor : StageManager
         gameObject.SetActive(true);
 
         m_canvas.sortingOrder = level + 1;
-        m_currentStage = testStage;
+        m_currentStage = newStage;
         m_currentStage.enter(m_canvas.sortingOrder);
 
         return true;
@@ -90,17 +90,17 @@ public class GameEvent : MonoBehaviour
         btn.interactable = enabled;
 
         var text = btn.transform.FindChild("title").GetComponent<Text>();
-        var texts = btn.transform.FindChild("condition").GetComponent<Text>();
+        var conditionText = btn.transform.FindChild("condition").GetComponent<Text>();
         text.text = res.title;
-        texts.text = res.condition;
+        conditionText.text = res.condition;
      
         if (!enabled) {
             var c = text.color;
             c.a *= 0.6f;
             text.color = c;
-            c = texts.color;
+            c = conditionText.color;
             c.a *= 0.8f;
-            texts.color = c;
+            conditionText.color = c;
         }
 
         EventTriggerListener.Get(btn.gameObject).onClick += () => {

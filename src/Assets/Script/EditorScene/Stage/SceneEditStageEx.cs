@@ -70,9 +70,6 @@ public class SceneEditStageEx : StageManager.Stage
       item.releaseTouchEventUp(_onPartTouchUp);
       item.releaseTouchEventDrag(_onPartTouchDrag);
     }
-    Rect ss = Camera.main.pixelRect;
-    var cs = ss.size;
-    cs.Set(m_sceneEditor.cameraSize.x, m_sceneEditor.cameraSize.y);
     m_sceneEditor.pathsViewer.gameObject.SetActive(false);
   }
 
@@ -97,13 +94,11 @@ public class SceneEditStageEx : StageManager.Stage
   {
     if (m_sceneEditor.pathsViewer.isActiveAndEnabled)
     {
-      UnityEngine.UI.Text text = btn.GetComponentInChildren<Text>();
       btn.image.color = Color.red;
       m_sceneEditor.pathsViewer.gameObject.SetActive(false);
     }
     else
     {
-      Text text = btn.GetComponentInChildren<Text>();
       btn.image.color = Color.white;
       m_sceneEditor.pathsViewer.gameObject.SetActive(true);
     }
