@@ -214,7 +214,7 @@ public class GameSceneStage : StageManager.Stage
         //监听player的移动事件
         m_player.registerMoveEvent(_onPlayerMoveStart, _onPlayerMoveEnded);
         m_player.registerBuffEvent(_onPlayerBuffUpdate);
-        m_player.registerPlayerInfoChangedEvent(_onPlayerConstitutionChanged, _onPlayerWisdomChanged, _onPlayerCharismaChanged, _onPlayerHungerChanged, _onPlayerSleepChanged, _onPlayerCleanChanged, _onPlayerAmusementChanged, _onPlayerFleeingChanged, _onPlayerSexChanged, _onPlayerSkillLvUp, _onPlayerSkillExpAdded);
+        m_player.registerPlayerInfoChangedEvent(_onPlayerConstitutionChanged, _onPlayerWisdomChanged, _onPlayerCharismaChanged, _onPlayerHungerChanged, _onPlayerSleepChanged, _onPlayerCleanChanged, _onPlayerAmusementChanged, _onPlayerFeelingChanged, _onPlayerSexChanged, _onPlayerSkillLvUp, _onPlayerSkillExpAdded);
         m_player.registerLeaveSceneEvent(_onPlayerChangeSceneStart);
         m_player.goodsPack.registerEvent(_onPlayerPackAddItem, _onPlayerPackRemoveItem, _onPlayerPackFull);
         m_player.registerMoneyChanged(_onPlayerMoneyChanged);
@@ -269,7 +269,7 @@ public class GameSceneStage : StageManager.Stage
         m_player.onLeaveGameSceneStage();
         m_player.releaseMoveEvent(_onPlayerMoveStart, _onPlayerMoveEnded);
         m_player.releaseBuffEvent(_onPlayerBuffUpdate);
-        m_player.releasePlayerInfoChangedEvent(_onPlayerConstitutionChanged, _onPlayerWisdomChanged, _onPlayerCharismaChanged, _onPlayerHungerChanged, _onPlayerSleepChanged, _onPlayerCleanChanged, _onPlayerAmusementChanged, _onPlayerFleeingChanged, _onPlayerSexChanged, _onPlayerSkillLvUp, _onPlayerSkillExpAdded);
+        m_player.releasePlayerInfoChangedEvent(_onPlayerConstitutionChanged, _onPlayerWisdomChanged, _onPlayerCharismaChanged, _onPlayerHungerChanged, _onPlayerSleepChanged, _onPlayerCleanChanged, _onPlayerAmusementChanged, _onPlayerFeelingChanged, _onPlayerSexChanged, _onPlayerSkillLvUp, _onPlayerSkillExpAdded);
         m_player.releaseLeaveSceneEvent(_onPlayerChangeSceneStart);
         m_player.goodsPack.releaseEvent(_onPlayerPackAddItem, _onPlayerPackRemoveItem, _onPlayerPackFull);
         m_player.releaseMoneyChanged(_onPlayerMoneyChanged);
@@ -676,7 +676,7 @@ public class GameSceneStage : StageManager.Stage
     }
 
     /// <summary>玩家的心情属性变化时</summary>
-    private void _onPlayerFleeingChanged(double val, int grade)
+    private void _onPlayerFeelingChanged(double val, int grade)
     {
         gameUI.uiNeedFeeling.onGradeUpdate(grade);
     }
