@@ -86,7 +86,7 @@ public class GameStartupStage : StageManager.Stage
                         m_waitTimer += deltaTime;
                         if (m_waitTimer >= gameStartShowWaitTime)
                         {
-                            m_startupShow = Object.Instantiate(gameUI.startupShow) as GameStartupShow;
+                            m_startupShow = Object.Instantiate(gameUI.startupShow);
                             m_startupShow.fadeInOutTime = gameStartShowFadeInOutTime;
                             m_startupShow.startupStage = this;
                             m_startupShow.transform.SetParent(transform);

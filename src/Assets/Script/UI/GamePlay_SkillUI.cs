@@ -38,7 +38,7 @@ public class SkillUI : MonoBehaviour
 
             if (sk.visible)
             {
-                var newItem = Instantiate(skillItem) as RectTransform;
+                var newItem = Instantiate(skillItem);
                 _setSkillItem(newItem, sk);
                 newItem.transform.SetParent(this.mainGrid.transform,false);
                 EventTriggerListener.Get(newItem.gameObject).onDown   += delegate {  downDel(sk); };
@@ -68,7 +68,7 @@ public class SkillUI : MonoBehaviour
         var StarArea = item.FindChild("UI_StarArea").GetComponent<GridLayoutGroup>();
         for (int i = 0; i < sk.level; i++)
         {
-            var stars = Instantiate(star) as GameObject;
+            var stars = Instantiate(star);
             stars.transform.SetParent(StarArea.transform);
         }
 
@@ -83,7 +83,7 @@ public class SkillUI : MonoBehaviour
         {
             if ( Se.obj.titleName == "体质"|| Se.obj.titleName == "智慧" || Se.obj.titleName == "魅力"  )
             {
-                var upRank = Instantiate(upRankItem) as RectTransform;
+                var upRank = Instantiate(upRankItem);
                 _setUpRankItem(upRank, Se, sk.level);
                 upRank.parent = UpRankArea.transform;
             }

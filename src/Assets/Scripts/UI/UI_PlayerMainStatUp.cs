@@ -108,7 +108,7 @@ public class UI_PlayerMainStatUp : MonoBehaviour
         {
             if (EndFx != null)
             {
-                GameObject FxBomb = (GameObject)Instantiate(EndFx);
+                GameObject FxBomb = Instantiate(EndFx);
                 FxBomb.transform.SetParent(this.transform.parent, false);
                 FxBomb.transform.localPosition = this.transform.localPosition;
 
