@@ -228,7 +228,6 @@ public class GameSceneManager : MonoBehaviour, ILogicObject {
 
     private void _onMinuteChanged(int addMinute)
     {
-        GameWorldManager gwm = GameWorldManager.instance;
         foreach (GameScene scene in m_scenes.Values)
         {
             scene.onMinuteChanged(addMinute);
@@ -260,7 +259,6 @@ public class GameSceneManager : MonoBehaviour, ILogicObject {
     public void loadTemplateData()
     {
         DirectoryInfo folder = new DirectoryInfo(DataPathManager.prefabScenesData);
-        DirectoryInfo folder2 = new DirectoryInfo(DataPathManager.sceneData);
 
         //遍历城市场景文件夹中的关卡模板目录
         foreach (FileInfo file in folder.GetFiles())

@@ -263,8 +263,6 @@ public class GameSceneStage : StageManager.Stage
         m_onSpeedUpHourDown = false;
         m_onSpeedUpMinuteDown = false;
 
-        GameScene scene = m_sceneManager.currentScene;
-
         m_sceneManager.releaseSceneEvent(_beforeSceneChange, _onSceneChanged);
         m_player.onLeaveGameSceneStage();
         m_player.releaseMoveEvent(_onPlayerMoveStart, _onPlayerMoveEnded);
@@ -1870,7 +1868,6 @@ public class GameSceneStage : StageManager.Stage
                     else
                     {
                         int count = args.Length >= 3 ? Convert.ToInt32(args[2]) : 1;
-                        int buffId = Convert.ToInt32(args[1]);
                         _addBuff(Convert.ToInt32(args[1]), count);
                     }
                 }

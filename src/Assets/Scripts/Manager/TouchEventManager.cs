@@ -144,8 +144,6 @@ public class TouchEventManager : MonoBehaviour {
         int maxLayerOrder = 0;
         float minDepth = 9999f;
 
-        var layers = SortingLayer.layers;
-
         foreach (var hit in hits) {
             var p = hit.transform.GetComponent<Part>();
             if (p == null) continue;
