@@ -105,8 +105,8 @@ public class GameStoreUI_Trash : GameStoreUIBase
 	private void _onPageUIUpdate(int pageNum, int itemIdx, GameObject uiItem)
 	{
 		ItemGoods item = this.m_itemList[pageNum][itemIdx];
-		GameStoreUI_Item component = uiItem.GetComponent<GameStoreUI_Item>();
-		component.init(item, GameStoreUI_Item.ShowCostType.Null, this.m_pack.freshKeepingRate);
+		GameStoreUI_Item itemUI = uiItem.GetComponent<GameStoreUI_Item>();
+		itemUI.init(item, GameStoreUI_Item.ShowCostType.Null, this.m_pack.freshKeepingRate);
 		EventTriggerListener.Get(uiItem).onClick += delegate()
 		{
 			this._onItemBtnClicked(item);
@@ -119,20 +119,20 @@ public class GameStoreUI_Trash : GameStoreUIBase
 		{
 			this.uiGroupTips.gameObject.SetActive(true);
 		}
-		UITextData uitextData = new UITextData
+		UITextData nameText = new UITextData
 		{
 			fontSize = 40,
 			color = Color.black,
 			align = TextAlignment.Center,
 			text = item.itemName
 		};
-		UITextData uitextData2 = new UITextData();
-		uitextData2.color = Color.black;
-		uitextData2.fontSize = 0x20;
-		uitextData2.text = item.itemData.Desc;
+		UITextData descText = new UITextData();
+		descText.color = Color.black;
+		descText.fontSize = 32;
+		descText.text = item.itemData.Desc;
 		List<UITextData> list = new List<UITextData>();
-		list.Add(uitextData);
-		list.Add(uitextData2);
+		list.Add(nameText);
+		list.Add(descText);
 		list.AddRange(base.getItemActDesc(item.itemData));
 		this.uiTextBoxTips.setText(list, this.uiTextBoxTips.GetComponent<RectTransform>().sizeDelta.y);
 		this.m_currentItem = item;
