@@ -214,7 +214,7 @@ public class GameSceneStage : StageManager.Stage
         //监听player的移动事件
         m_player.registerMoveEvent(_onPlayerMoveStart, _onPlayerMoveEnded);
         m_player.registerBuffEvent(_onPlayerBuffUpdate);
-        m_player.registerPlayerInfoChangedEvent(_onPlayerConstitutionChanged, _onPlayerWisdomChanged, _onPlayerCharismaChanged, _onPlayerHungerChanged, _onPlayerSleepChanged, _onPlayerCleanChanged, _onPlayerAmusementChanged, _onPlayerFleeingChanged, _onPlayerSexChanged, _onPlayerSkillLvUp, _onPlayerSkillExpAdded);
+        m_player.registerPlayerInfoChangedEvent(_onPlayerConstitutionChanged, _onPlayerWisdomChanged, _onPlayerCharismaChanged, _onPlayerHungerChanged, _onPlayerSleepChanged, _onPlayerCleanChanged, _onPlayerAmusementChanged, _onPlayerFeelingChanged, _onPlayerSexChanged, _onPlayerSkillLvUp, _onPlayerSkillExpAdded);
         m_player.registerLeaveSceneEvent(_onPlayerChangeSceneStart);
         m_player.goodsPack.registerEvent(_onPlayerPackAddItem, _onPlayerPackRemoveItem, _onPlayerPackFull);
         m_player.registerMoneyChanged(_onPlayerMoneyChanged);
@@ -263,13 +263,11 @@ public class GameSceneStage : StageManager.Stage
         m_onSpeedUpHourDown = false;
         m_onSpeedUpMinuteDown = false;
 
-        GameScene scene = m_sceneManager.currentScene;
-
         m_sceneManager.releaseSceneEvent(_beforeSceneChange, _onSceneChanged);
         m_player.onLeaveGameSceneStage();
         m_player.releaseMoveEvent(_onPlayerMoveStart, _onPlayerMoveEnded);
         m_player.releaseBuffEvent(_onPlayerBuffUpdate);
-        m_player.releasePlayerInfoChangedEvent(_onPlayerConstitutionChanged, _onPlayerWisdomChanged, _onPlayerCharismaChanged, _onPlayerHungerChanged, _onPlayerSleepChanged, _onPlayerCleanChanged, _onPlayerAmusementChanged, _onPlayerFleeingChanged, _onPlayerSexChanged, _onPlayerSkillLvUp, _onPlayerSkillExpAdded);
+        m_player.releasePlayerInfoChangedEvent(_onPlayerConstitutionChanged, _onPlayerWisdomChanged, _onPlayerCharismaChanged, _onPlayerHungerChanged, _onPlayerSleepChanged, _onPlayerCleanChanged, _onPlayerAmusementChanged, _onPlayerFeelingChanged, _onPlayerSexChanged, _onPlayerSkillLvUp, _onPlayerSkillExpAdded);
         m_player.releaseLeaveSceneEvent(_onPlayerChangeSceneStart);
         m_player.goodsPack.releaseEvent(_onPlayerPackAddItem, _onPlayerPackRemoveItem, _onPlayerPackFull);
         m_player.releaseMoneyChanged(_onPlayerMoneyChanged);
@@ -676,7 +674,7 @@ public class GameSceneStage : StageManager.Stage
     }
 
     /// <summary>玩家的心情属性变化时</summary>
-    private void _onPlayerFleeingChanged(double val, int grade)
+    private void _onPlayerFeelingChanged(double val, int grade)
     {
         gameUI.uiNeedFeeling.onGradeUpdate(grade);
     }
@@ -1870,7 +1868,6 @@ public class GameSceneStage : StageManager.Stage
                     else
                     {
                         int count = args.Length >= 3 ? Convert.ToInt32(args[2]) : 1;
-                        int buffId = Convert.ToInt32(args[1]);
                         _addBuff(Convert.ToInt32(args[1]), count);
                     }
                 }
