@@ -20,14 +20,14 @@ public class Character : Part, GameLogic.ILogicObject, IGoodsPackOwner
 	public delegate void onMoveStartDelegate();
 	public delegate void onMoveStopDelegate();
 	public delegate void onActionUpdateDelegate(Part p);
-	public delegate void onActionClassUpdatDelegatee(Part p, bool isAdd);
+	public delegate void onActionClassUpdateDelegate(Part p, bool isAdd);
 	public delegate void onActionClassResetDelegate();
 	public delegate void onLeaveSceneDelegate(Character character, GameScene targetScene);
 	
 	private event onMoveStopDelegate _onMoveStopEvent;
     private event onMoveStartDelegate _onMoveStartEvent;
 	private event onActionUpdateDelegate _onActionUpdate;
-	private event onActionClassUpdatDelegatee _onActionClassUpdate;
+	private event onActionClassUpdateDelegate _onActionClassUpdate;
 	private event onActionClassResetDelegate _onActionClassReset;
 	private	event onLeaveSceneDelegate _onLeaveSceneEvent;
 	
@@ -105,14 +105,14 @@ public class Character : Part, GameLogic.ILogicObject, IGoodsPackOwner
 		this._onMoveStopEvent -= stopEvent;
 	}
 	
-	public void registerActionEvent(onActionUpdateDelegate act, onActionClassUpdatDelegatee actClass, onActionClassResetDelegate reset)
+	public void registerActionEvent(onActionUpdateDelegate act, onActionClassUpdateDelegate actClass, onActionClassResetDelegate reset)
 	{
 		this._onActionUpdate += act;
 		this._onActionClassUpdate += actClass;
 		this._onActionClassReset += reset;
 	}
 	
-	public void releaseActionEvent(onActionUpdateDelegate act, onActionClassUpdatDelegatee actClass, onActionClassResetDelegate reset)
+	public void releaseActionEvent(onActionUpdateDelegate act, onActionClassUpdateDelegate actClass, onActionClassResetDelegate reset)
 	{
 		this._onActionUpdate -= act;
 		this._onActionClassUpdate -= actClass;
