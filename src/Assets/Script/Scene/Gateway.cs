@@ -10,7 +10,6 @@ public class Gateway : Goods {
     // Use this for initialization
     void Start()
     {
-        SpriteRenderer renderer = GetComponent<SpriteRenderer>();
         if (userPlaceList.Count == 0)
         {
             userPlaceList.Add(new UserPlace());

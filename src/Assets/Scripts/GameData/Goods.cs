@@ -362,11 +362,6 @@ public class Goods : Part,IGoodsPackOwner
                     break;
             }
         }
-        SpriteRenderer render = GetComponentInChildren<SpriteRenderer>();
-        if (render != null)
-        {
-            Vector3 z = render.transform.localPosition;
-        }
     }
 
     public override void update(float deltaTime)

@@ -62,7 +62,6 @@ public class GameMap : MonoBehaviour
             RectTransform rt = m_target.GetComponent<RectTransform>();
              
             m_effectTimer += Time.deltaTime;
-            float halfRate = effectRate * 0.5f;
             if (m_effectTimer < (effectRate * 0.5f * effectTime) )
             {
                 float addValue = m_effectZoomInSpeed * Time.deltaTime;

@@ -147,7 +147,6 @@ public class Character : Part, GameLogic.ILogicObject, IGoodsPackOwner
 	{
         m_movement = transform.GetComponent<PathMovementController>();
         m_movement.registerEvent(_onFlip,  _onMoveStart,  _onMoveEnd, _onVerticalMovement);
-        BoxCollider2D bc = GetComponent<BoxCollider2D>();
         m_animator = GetComponentInChildren<CharacterAnimator>();
         idle();
 		m_layer = transform.position.z;

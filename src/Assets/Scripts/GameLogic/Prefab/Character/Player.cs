@@ -591,8 +591,6 @@ public class Player : Character
             }
         }
 
-        BoxCollider2D bc2d = GetComponent<BoxCollider2D>();
-
         info.Age = getAttribute("年龄") as AttributeValue;
         info.Money = getAttribute("金钱") as AttributeValue;
 
@@ -1227,7 +1225,6 @@ public class Player : Character
 
     private void _updateActList()
     {
-        GameSceneManager sceneMag = GameWorldManager.instance.sceneManager;
         switch (m_actionUIState)
         {
             case ActionUIState.Goods:
