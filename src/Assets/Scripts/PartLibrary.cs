@@ -92,15 +92,15 @@ public class PartLibrary {
             break;
             case Part.Type.ROAD:
             Road road = part as Road;
-            this.m_roads[road.partId] = part as Road;
+            this.m_roads[road.partId] = road;
             break;
             case Part.Type.STAIR:
             Stair stair = part as Stair;
-            this.m_stairs[stair.partId] = part as Stair;
+            this.m_stairs[stair.partId] = stair;
             break;
             case Part.Type.GATE:
             Gate gate = part as Gate;
-            this.m_gates[gate.partId] = part as Gate;
+            this.m_gates[gate.partId] = gate;
             break;
             case Part.Type.GATEWAY:
             Gateway gateway = part as Gateway;

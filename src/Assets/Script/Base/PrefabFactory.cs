@@ -87,7 +87,7 @@ public class PrefabFactory
     if (tObj == null)
     {
       UnityEngine.Debug.LogWarning("Create Prefab failed! :" + resFilename);
-      return (T)null;
+      return null;
     }
     else
       return UnityEngine.Object.Instantiate<T>(tObj);

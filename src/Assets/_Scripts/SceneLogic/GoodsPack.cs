@@ -313,7 +313,7 @@ public class GoodsPack : GameLogic.ILogicObject {
             return -1;
 
         if (m_owner is Player) 
-            ((Player)m_owner).AttributeRevise((int)ig.itemData.AttributeId, 1);
+            ((Player)m_owner).AttributeRevise(ig.itemData.AttributeId, 1);
 
         if (Func.IsSomeValueInMask(ig.itemData.Flag, 4)) { //道具有“使用时保持状态”属性的情况
             ig.itemUsed = true;

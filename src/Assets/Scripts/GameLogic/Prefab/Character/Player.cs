@@ -1448,7 +1448,7 @@ public class Player : Character
 
         if (_checkMBTI(tbl.MBTI1))
         {
-            if (tbl.PlayerText1 != string.Empty && Func.ChancePass((float)SayChance, 100))
+            if (tbl.PlayerText1 != string.Empty && Func.ChancePass(SayChance, 100))
             {
                 say(tbl.PlayerText1, 5);
                 return true;
@@ -1456,7 +1456,7 @@ public class Player : Character
         }
         else if (_checkMBTI(tbl.MBTI2))
         {
-            if (tbl.PlayerText2 != string.Empty && Func.ChancePass((float)SayChance, 100))
+            if (tbl.PlayerText2 != string.Empty && Func.ChancePass(SayChance, 100))
             {
                 say(tbl.PlayerText2, 5);
                 return true;
@@ -1464,7 +1464,7 @@ public class Player : Character
         }
         else if (_checkMBTI(tbl.MBTI3))
         {
-            if (tbl.PlayerText3 != string.Empty && Func.ChancePass((float)SayChance, 100))
+            if (tbl.PlayerText3 != string.Empty && Func.ChancePass(SayChance, 100))
             {
                 say(tbl.PlayerText3, 5);
                 return true;
@@ -1472,7 +1472,7 @@ public class Player : Character
         }
         else if (_checkMBTI(tbl.MBTI4))
         {
-            if (tbl.PlayerText4 != string.Empty && Func.ChancePass((float)SayChance, 100))
+            if (tbl.PlayerText4 != string.Empty && Func.ChancePass(SayChance, 100))
             {
                 say(tbl.PlayerText4, 5);
                 return true;
