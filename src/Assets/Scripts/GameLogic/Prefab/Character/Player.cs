@@ -3441,7 +3441,7 @@ public class Player : Character
         sleep.value = 1000;
         sleepCost.value = 1;
         clean.value = 1000;
-        cleanCost.value = 0.2000000029802322f;
+        cleanCost.value = 0.2f;
         happiness.value = 10000;
         amusement.value = 1000;
         amusementCost.value = 1;
@@ -3450,7 +3450,7 @@ public class Player : Character
         feelingCost.value = 1;
         feelingLockCost.set(false);
         sexuality.value = 1000;
-        sexualityCost.value = 0.2000000029802322f;
+        sexualityCost.value = 0.2f;
         sexualityLockCost.set(false);
 
         EI.value = Func.RandomNumberExclusiveZero(100);
