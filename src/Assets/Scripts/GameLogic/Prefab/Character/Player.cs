@@ -1204,7 +1204,7 @@ public class Player : Character
 
     public void setActionUIState(ActionUIState state)
     {
-        bool isDrit = m_actionUIState != state;
+        bool isDirty = m_actionUIState != state;
 
         m_actionUIState = state;
 
@@ -1216,7 +1216,7 @@ public class Player : Character
         {
             actCanvas.gameObject.SetActive(true);
 
-            if (isDrit)
+            if (isDirty)
             {
                 _updateActionUI();
             }
@@ -2656,8 +2656,8 @@ public class Player : Character
             att.xml_save(xWriter);
         }
 
-        XmlSerializer aa = new XmlSerializer(subInfo.GetType());
-        aa.Serialize(xWriter, subInfo);
+        XmlSerializer serializer = new XmlSerializer(subInfo.GetType());
+        serializer.Serialize(xWriter, subInfo);
 
         skillManager.xml_save(xWriter);
 
@@ -2708,13 +2708,13 @@ public class Player : Character
             att.xml_load(xReader);
         }
 
-        XmlSerializer aa = new XmlSerializer(subInfo.GetType());
+        XmlSerializer serializer = new XmlSerializer(subInfo.GetType());
         do
         {
             xReader.Read();
         }
         while (xReader.NodeType != XmlNodeType.Element);
-        subInfo = aa.Deserialize(xReader) as CharacterSubData;
+        subInfo = serializer.Deserialize(xReader) as CharacterSubData;
 
         changeHome(subInfo.homeId);
         changeSchool(subInfo.schoolId);
