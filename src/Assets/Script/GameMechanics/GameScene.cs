@@ -225,7 +225,7 @@ public class GameScene : MonoBehaviour, ILogicObject, IGoodsPackOwner
         }
     }
 
-    public bool haveGodds(int id)
+    public bool haveGoods(int id)
     {
         foreach (Goods g in m_goods)
         {
@@ -238,7 +238,7 @@ public class GameScene : MonoBehaviour, ILogicObject, IGoodsPackOwner
         return false;
     }
 
-    public bool haveGoddsWithClass(int classId)
+    public bool haveGoodsWithClass(int classId)
     {
         foreach (Goods g in m_goods)
         {
@@ -1342,13 +1342,13 @@ public class GameScene : MonoBehaviour, ILogicObject, IGoodsPackOwner
     private static ConditionData.Condition  condHaveGoods = 
         new ConditionData.Condition((ILogicObject target, ValueArgs args) => 
         { 
-            return (target as GameScene).haveGodds(args.index);
+            return (target as GameScene).haveGoods(args.index);
         });
 
     private static ConditionData.Condition  condHaveGoodsClass = 
         new ConditionData.Condition((ILogicObject target, ValueArgs args) => 
         {
-            return (target as GameScene).haveGoddsWithClass(args.index);
+            return (target as GameScene).haveGoodsWithClass(args.index);
         });
 
     private static ConditionData.Condition  condHaveAction = 
