@@ -320,8 +320,8 @@ public class Map {
                         if (type == Func.CrossType.COLLINEAR) this._separateCollinear(intersection[0], intersection[1], this._findSegmentPath(intersection[0], oldPath), this._findSegmentPath(intersection[1], mainPath));
                         else if (type == Func.CrossType.CONTAINS) {
                             if (Func.equal_Vector2(intersection[0], oldPath.nodeA.position, 0.001f)) 
-                                this._spearateContains(intersection[0], intersection[1], this._findSegmentPath(intersection[0], mainPath), this._findSegmentPath(intersection[1], mainPath));
-                            else this._spearateContains(intersection[0], intersection[1], this._findSegmentPath(intersection[0], oldPath), this._findSegmentPath(intersection[1], oldPath));
+                                this._separateContains(intersection[0], intersection[1], this._findSegmentPath(intersection[0], mainPath), this._findSegmentPath(intersection[1], mainPath));
+                            else this._separateContains(intersection[0], intersection[1], this._findSegmentPath(intersection[0], oldPath), this._findSegmentPath(intersection[1], oldPath));
                             
                         }
                         else this._separate(intersection[0], this._findSegmentPath(intersection[0], oldPath), this._findSegmentPath(intersection[0], mainPath));
@@ -463,7 +463,7 @@ public class Map {
         this._addPath(from);
     }
 
-    void _spearateContains(Vector2 intersectionFrom, Vector2 intersectionMove, Path from, Path moveOff) {
+    void _separateContains(Vector2 intersectionFrom, Vector2 intersectionMove, Path from, Path moveOff) {
         if (Func.equal_Vector2(intersectionFrom, from.nodeA.position, 0.001f)) {
             this._removePath(moveOff.segments[0]);
             this._removePath(moveOff.segments[1].segments[1]);
