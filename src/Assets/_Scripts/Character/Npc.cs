@@ -728,24 +728,24 @@ public class Npc : Character
             return;
 
         bool isReacted = false;
-        _tryRection(0, ref isReacted, motion.ConId1, motion.ReAction1);
-        _tryRection(1, ref isReacted, motion.ConId2, motion.ReAction2);
-        _tryRection(2, ref isReacted, motion.ConId3, motion.ReAction3);
-        _tryRection(3, ref isReacted, motion.ConId4, motion.ReAction4);
+        _tryReaction(0, ref isReacted, motion.ConId1, motion.ReAction1);
+        _tryReaction(1, ref isReacted, motion.ConId2, motion.ReAction2);
+        _tryReaction(2, ref isReacted, motion.ConId3, motion.ReAction3);
+        _tryReaction(3, ref isReacted, motion.ConId4, motion.ReAction4);
     }
 
-    void _tryRection(int num, ref bool isReacted, int conId, int rectionId)
+    void _tryReaction(int num, ref bool isReacted, int conId, int reactionId)
     {
         if (isReacted || m_reactFlag[num])
             return;
 
-        if (rectionId > 0)
+        if (reactionId > 0)
         {
             if (conId > 0)
             {
                 if (GameWorld.Player.CheckCondition(conId))
                 {
-                    if (ReactionSay(rectionId))
+                    if (ReactionSay(reactionId))
                     {
                         m_reactFlag[num] = true;
                         isReacted = true;
@@ -754,7 +754,7 @@ public class Npc : Character
             }
             else
             {
-                if (ReactionSay(rectionId))
+                if (ReactionSay(reactionId))
                 {
                     m_reactFlag[num] = true;
                     isReacted = true;
