@@ -26,9 +26,9 @@ public class Gateway : Goods {
     public override Vector3 bookPlace(Character user, bool special = false)
     {
         user.actController.stopAction(ActionController.InterruptType.ActEnd, true);
-        if (!m_wiatPlace.bookList.Contains(user))
-            m_wiatPlace.bookList.Add(user);
-        user.targetPlace = m_wiatPlace;
+        if (!m_waitPlace.bookList.Contains(user))
+            m_waitPlace.bookList.Add(user);
+        user.targetPlace = m_waitPlace;
         return transform.position;
     }
 

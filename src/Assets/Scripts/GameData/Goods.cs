@@ -111,7 +111,7 @@ public class Goods : Part,IGoodsPackOwner
 
     protected List<Character> m_userList = new List<Character>();
     protected List<Goods> m_dynamicMemberList = new List<Goods>();
-    protected UserPlace m_wiatPlace = new UserPlace();
+    protected UserPlace m_waitPlace = new UserPlace();
     //----EditData
     private string memberTag;
 
@@ -329,8 +329,8 @@ public class Goods : Part,IGoodsPackOwner
             p.endAnimOffset = new Vector2(p.endAnimOffset.x * -1, p.endAnimOffset.y);
         }
 
-        m_wiatPlace.goods = this;
-        m_wiatPlace.tag = true;
+        m_waitPlace.goods = this;
+        m_waitPlace.tag = true;
         lifeData.set(uId);
         if (!GameWorldManager.instance.SceneMakerMode)
         {
@@ -607,11 +607,11 @@ public class Goods : Part,IGoodsPackOwner
             }
         }
 
-        if (m_wiatPlace.bookList.Contains(user) == false)
+        if (m_waitPlace.bookList.Contains(user) == false)
         {
-            m_wiatPlace.bookList.Add(user);
+            m_waitPlace.bookList.Add(user);
         }
-        user.targetPlace = m_wiatPlace;
+        user.targetPlace = m_waitPlace;
         return this.transform.position;
     }
 
@@ -793,8 +793,8 @@ public class Goods : Part,IGoodsPackOwner
     {
         if (m_manager != null) { m_manager.notifyUserOnPlaceEmpty(); return; }
         List<Character> characterList = new List<Character>();
-        characterList.AddRange(m_wiatPlace.bookList);
-        m_wiatPlace.bookList.Clear();
+        characterList.AddRange(m_waitPlace.bookList);
+        m_waitPlace.bookList.Clear();
 
         foreach (UserPlace place in userPlaceList)
         {
@@ -803,8 +803,8 @@ public class Goods : Part,IGoodsPackOwner
         }
         foreach (Goods g in m_memberList)
         {
-            characterList.AddRange(g.m_wiatPlace.bookList);
-            g.m_wiatPlace.bookList.Clear();
+            characterList.AddRange(g.m_waitPlace.bookList);
+            g.m_waitPlace.bookList.Clear();
 
             foreach (UserPlace place in g.userPlaceList)
             {
