@@ -46,8 +46,8 @@ public class PartLibrary {
     }
 
     private void _loadAssets(string path) {
-        DirectoryInfo direction = new DirectoryInfo(path);
-        foreach(FileInfo fi in direction.GetFiles()) {
+        DirectoryInfo directory = new DirectoryInfo(path);
+        foreach(FileInfo fi in directory.GetFiles()) {
             if(fi.Extension == ".prefab") {
                 string name = fi.Name.Substring(0, fi.Name.LastIndexOf('.'));
                 _loadAsset(name);
