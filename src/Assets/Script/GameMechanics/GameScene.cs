@@ -602,30 +602,30 @@ public class GameScene : MonoBehaviour, ILogicObject, IGoodsPackOwner
             {
                 if(m_goodsExSaveData.ContainsKey(g.uId))
                 {
-                    GoodsExSaveData savaData = m_goodsExSaveData[g.uId];
-                    if (savaData.condition != 0)
+                    GoodsExSaveData saveData = m_goodsExSaveData[g.uId];
+                    if (saveData.condition != 0)
                     {
-                        g.setUseCondition(savaData.condition);
+                        g.setUseCondition(saveData.condition);
                     }
-                    if(savaData.lifeData != null)
+                    if(saveData.lifeData != null)
                     {
-                        g.lifeData.set(savaData.lifeData.durability, savaData.lifeData.lifeTime);
+                        g.lifeData.set(saveData.lifeData.durability, saveData.lifeData.lifeTime);
                     }
 
                     bool rebuildActions = false;
-                    if(savaData.actIdList != null)
+                    if(saveData.actIdList != null)
                     {
                         g.actListChanged = true;
 
                         rebuildActions = true;
                         g.actionIDList.Clear();
-                        g.actionIDList.AddRange(savaData.actIdList);
+                        g.actionIDList.AddRange(saveData.actIdList);
                     }
 
-                    if(savaData.itemsData != null)
+                    if(saveData.itemsData != null)
                     {
                         rebuildActions = true;
-                        foreach(GoodsPack.ItemLifeSaveData lifeData in savaData.itemsData)
+                        foreach(GoodsPack.ItemLifeSaveData lifeData in saveData.itemsData)
                         {
                             g.goodsPack.load(lifeData);
                         }

@@ -420,7 +420,7 @@ public class Goods : Part,IGoodsPackOwner
             }
         }
     }
-    public void onMemberGoodsDamged(Goods gd)
+    public void onMemberGoodsDamaged(Goods gd)
     {
         if (gd is ItemGoods)
         {
@@ -470,11 +470,11 @@ public class Goods : Part,IGoodsPackOwner
         {
             if (m_manager != null)
             {
-                m_manager.onMemberGoodsDamged(this);
+                m_manager.onMemberGoodsDamaged(this);
             }
             else
             {
-                onMemberGoodsDamged(this);
+                onMemberGoodsDamaged(this);
             }
         }
     }

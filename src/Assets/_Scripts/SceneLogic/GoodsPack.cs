@@ -393,8 +393,8 @@ public class GoodsPack : GameLogic.ILogicObject {
         return ig.durabilityRate >= from && ig.durabilityRate <= to;
     }
 
-    public bool classItemDurableCheck(int calssId, int type, float rate) {
-        ItemGoods ig = findItemGoodsByClass(calssId);
+    public bool classItemDurableCheck(int classId, int type, float rate) {
+        ItemGoods ig = findItemGoodsByClass(classId);
         if (ig == null) {
             return false;
         }

@@ -254,7 +254,7 @@ public class Character : Part, GameLogic.ILogicObject, IGoodsPackOwner
             this.onMoving();
         }
 		this._updateUIDirection();
-		_updateSpeek(Time.deltaTime);
+		_updateSpeak(Time.deltaTime);
 		
 		_onUpdate(deltaTime);
 		if(uiConUp.gameObject.activeSelf)
@@ -1099,7 +1099,7 @@ public class Character : Part, GameLogic.ILogicObject, IGoodsPackOwner
 	protected virtual void _onActStart(Action act){}
 	protected virtual void _onActEnded(Action act, ActionController.InterruptType type){}
 	
-	private void _updateSpeek(float deltaTime)
+	private void _updateSpeak(float deltaTime)
 	{
         if (m_speakTimer > 0.0f)
         {

@@ -1690,7 +1690,7 @@ public class Player : Character
             }
             case 11:
             {
-                _ConditionToAttributeFunciton((int)Value1, (int)Value2, (int)Value3, (int)Value4, (int)Value5, (int)Value6);
+                _ConditionToAttributeFunction((int)Value1, (int)Value2, (int)Value3, (int)Value4, (int)Value5, (int)Value6);
                 break;
             }
             default:
@@ -2110,7 +2110,7 @@ public class Player : Character
             good.durability += (float)ReviseValue;
         }
     }
-    private void _ConditionToAttributeFunciton(int ConID1, int Effect1, int ConID2, int Effect2, int ConID3, int Effect3)
+    private void _ConditionToAttributeFunction(int ConID1, int Effect1, int ConID2, int Effect2, int ConID3, int Effect3)
     {
         List<int> ConId = new List<int>();
         ConId.Add(ConID1);
@@ -3144,7 +3144,7 @@ public class Player : Character
         }
     }
 
-    private double CalcReveseValue(double PlayerValue, float ValueRevise, float ReviseMin, float ReviseMax, int RelatedType, float RelatedValue, float PercentMinMax, int Flag)
+    private double CalcReviseValue(double PlayerValue, float ValueRevise, float ReviseMin, float ReviseMax, int RelatedType, float RelatedValue, float PercentMinMax, int Flag)
     {
         double Parameter_Energy = 0;
 
@@ -3202,16 +3202,16 @@ public class Player : Character
     }
     public void reviseValue(AttributeValue att, float ValueRevise, float ReviseMin, float ReviseMax, int RelatedType, float RelatedValue, float PercentMinMax, int Flag)
     {
-        att.addValue(CalcReveseValue(att.value, ValueRevise, ReviseMin, ReviseMax, RelatedType, RelatedValue, PercentMinMax, Flag));
+        att.addValue(CalcReviseValue(att.value, ValueRevise, ReviseMin, ReviseMax, RelatedType, RelatedValue, PercentMinMax, Flag));
     }
     public void reviseGrade(AttributeGradeValue att, float ValueRevise, float ReviseMin, float ReviseMax, int RelatedType, float RelatedValue, float PercentMinMax, int Flag)
     {
-        att.addValue(CalcReveseValue(att.value, ValueRevise, ReviseMin, ReviseMax, RelatedType, RelatedValue, PercentMinMax, Flag));
+        att.addValue(CalcReviseValue(att.value, ValueRevise, ReviseMin, ReviseMax, RelatedType, RelatedValue, PercentMinMax, Flag));
     }
 
     public void reviseLevel(AttributeLevel att, int ValueRevise, float ReviseMin, float ReviseMax, int RelatedType, float RelatedValue, float PercentMinMax, int Flag)
     {
-        att.addExp((int)CalcReveseValue(att.value, ValueRevise, ReviseMin, ReviseMax, RelatedType, RelatedValue, PercentMinMax, Flag));
+        att.addExp((int)CalcReviseValue(att.value, ValueRevise, ReviseMin, ReviseMax, RelatedType, RelatedValue, PercentMinMax, Flag));
     }
     public void reviseValueArray(AttributeValueArray att, int Index1, float Value1, int Index2, float Value2, int Index3, float Value3)
     {
@@ -3377,7 +3377,7 @@ public class Player : Character
         AttributeGradeValue matbaptitude = getAttribute("数学资质") as AttributeGradeValue;
         AttributeGradeValue pbaptitude = getAttribute("编程资质") as AttributeGradeValue;
         AttributeGradeValue hbaptitude = getAttribute("手工资质") as AttributeGradeValue;
-        AttributeGradeValue survial = getAttribute("生命值") as AttributeGradeValue;
+        AttributeGradeValue survival = getAttribute("生命值") as AttributeGradeValue;
         AttributeGradeValue satiety = getAttribute("饱食度") as AttributeGradeValue;
         AttributeValue satietyCost = getAttribute("饱食度消耗") as AttributeValue;
         AttributeGradeValue sleep = getAttribute("睡眠值") as AttributeGradeValue;
@@ -3435,7 +3435,7 @@ public class Player : Character
         pbaptitude.value = Func.RandomAptitude();
         hbaptitude.value = Func.RandomAptitude();
 
-        survial.value = 10000;
+        survival.value = 10000;
         satiety.value = 500;
         satietyCost.value = 1;
         sleep.value = 1000;
