@@ -47,18 +47,18 @@ public class GameCharacterManager : MonoBehaviour
 			{
 				if (npc.NpcId != 0 && !m_npcDict.ContainsKey(npc.NpcId))
 				{
-					Npc asc = PrefabFactory.instance.create<Npc>(DataPathManager.resPrefabLoadPath + "Character/Npc");
-					asc.transform.SetParent(this.transform);
-					asc.cId = npc.NpcId;
-					asc.faceId = npc.FaceId;
-					asc.faceAgeType = npc.FaceAgeType;
-					asc.name = npc.Name;
+					Npc newNpc = PrefabFactory.instance.create<Npc>(DataPathManager.resPrefabLoadPath + "Character/Npc");
+					newNpc.transform.SetParent(this.transform);
+					newNpc.cId = npc.NpcId;
+					newNpc.faceId = npc.FaceId;
+					newNpc.faceAgeType = npc.FaceAgeType;
+					newNpc.name = npc.Name;
 
-					m_npcDict[npc.NpcId] = asc;
-					m_npcList.Add(asc);
+					m_npcDict[npc.NpcId] = newNpc;
+					m_npcList.Add(newNpc);
 
-					asc.init();
-					asc.registerLeaveSceneEvent(new Character.onLeaveSceneDelegate(_onNpcLeaveScene));
+					newNpc.init();
+					newNpc.registerLeaveSceneEvent(new Character.onLeaveSceneDelegate(_onNpcLeaveScene));
 				}
 			}
 		}
