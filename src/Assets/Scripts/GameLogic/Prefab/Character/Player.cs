@@ -1492,35 +1492,35 @@ public class Player : Character
         {
             return false;
         }
-        if( Func.IsSomeValueInMask(MBTIMask, (int)MBTI.E) && (info.EI.value >= 0) )
+        if( Func.IsSomeValueInMask(MBTIMask, 1) && (info.EI.value >= 0) )
         {
             return false;
         }
-        if( Func.IsSomeValueInMask(MBTIMask, (int)MBTI.I) && (info.EI.value <= 0) )
+        if( Func.IsSomeValueInMask(MBTIMask, 2) && (info.EI.value <= 0) )
         {
             return false;
         }
-        if( Func.IsSomeValueInMask(MBTIMask, (int)MBTI.S) && (info.SN.value >= 0) )
+        if( Func.IsSomeValueInMask(MBTIMask, 4) && (info.SN.value >= 0) )
         {
             return false;
         }
-        if( Func.IsSomeValueInMask(MBTIMask, (int)MBTI.N) && (info.SN.value <= 0) )
+        if( Func.IsSomeValueInMask(MBTIMask, 8) && (info.SN.value <= 0) )
         {
             return false;
         }
-        if( Func.IsSomeValueInMask(MBTIMask, (int)MBTI.F) && (info.FT.value >= 0) )
+        if( Func.IsSomeValueInMask(MBTIMask, 16) && (info.FT.value >= 0) )
         {
             return false;
         }
-        if( Func.IsSomeValueInMask(MBTIMask, (int)MBTI.T) && (info.FT.value <= 0) )
+        if( Func.IsSomeValueInMask(MBTIMask, 32) && (info.FT.value <= 0) )
         {
             return false;
         }
-        if( Func.IsSomeValueInMask(MBTIMask, (int)MBTI.J) && (info.PJ.value >= 0) )
+        if( Func.IsSomeValueInMask(MBTIMask, 64) && (info.PJ.value >= 0) )
         {
             return false;
         }
-        if( Func.IsSomeValueInMask(MBTIMask, (int)MBTI.P) && (info.PJ.value <= 0) )
+        if( Func.IsSomeValueInMask(MBTIMask, 128) && (info.PJ.value <= 0) )
         {
             return false;
         }
@@ -1533,49 +1533,49 @@ public class Player : Character
         float MBTISum = 0;
         float MBTINum = 0;
         float TotalMBTIGrade = 0;
-        if (Func.IsSomeValueInMask(MBTIMask, (int)MBTI.E) && ( info.EI.value < 0 ) )
+        if (Func.IsSomeValueInMask(MBTIMask, 1) && ( info.EI.value < 0 ) )
         {
             MBTISum = MBTISum + Mathf.Abs((float)info.EI.value);
             MBTINum++;
             TotalMBTIGrade = TotalMBTIGrade + 100;
         }
-        else if (Func.IsSomeValueInMask(MBTIMask, (int)MBTI.I) && (info.EI.value > 0))
+        else if (Func.IsSomeValueInMask(MBTIMask, 2) && (info.EI.value > 0))
         {
             MBTISum = MBTISum + Mathf.Abs((float)info.EI.value);
             MBTINum++;
             TotalMBTIGrade = TotalMBTIGrade + 100;
         }
-        if (Func.IsSomeValueInMask(MBTIMask, (int)MBTI.S) && (info.SN.value < 0))
+        if (Func.IsSomeValueInMask(MBTIMask, 4) && (info.SN.value < 0))
         {
             MBTISum = MBTISum + Mathf.Abs((float)info.SN.value);
             MBTINum++;
             TotalMBTIGrade = TotalMBTIGrade + 100;
         }
-        else if (Func.IsSomeValueInMask(MBTIMask, (int)MBTI.N) && (info.SN.value > 0))
+        else if (Func.IsSomeValueInMask(MBTIMask, 8) && (info.SN.value > 0))
         {
             MBTISum = MBTISum + Mathf.Abs((float)info.SN.value);
             MBTINum++;
             TotalMBTIGrade = TotalMBTIGrade + 100;
         }
-        if (Func.IsSomeValueInMask(MBTIMask, (int)MBTI.F) && (info.FT.value < 0))
+        if (Func.IsSomeValueInMask(MBTIMask, 16) && (info.FT.value < 0))
         {
             MBTISum = MBTISum + Mathf.Abs((float)info.FT.value);
             MBTINum++;
             TotalMBTIGrade = TotalMBTIGrade + 100;
         }
-        else if (Func.IsSomeValueInMask(MBTIMask, (int)MBTI.T) && (info.FT.value > 0))
+        else if (Func.IsSomeValueInMask(MBTIMask, 32) && (info.FT.value > 0))
         {
             MBTISum = MBTISum + Mathf.Abs((float)info.FT.value);
             MBTINum++;
             TotalMBTIGrade = TotalMBTIGrade + 100;
         }
-        if (Func.IsSomeValueInMask(MBTIMask, (int)MBTI.J) && (info.PJ.value < 0))
+        if (Func.IsSomeValueInMask(MBTIMask, 64) && (info.PJ.value < 0))
         {
             MBTISum = MBTISum + Mathf.Abs((float)info.PJ.value);
             MBTINum++;
             TotalMBTIGrade = TotalMBTIGrade + 100;
         }
-        else if (Func.IsSomeValueInMask(MBTIMask, (int)MBTI.P) && (info.PJ.value > 0))
+        else if (Func.IsSomeValueInMask(MBTIMask, 128) && (info.PJ.value > 0))
         {
             MBTISum = MBTISum + Mathf.Abs((float)info.PJ.value);
             MBTINum++;
