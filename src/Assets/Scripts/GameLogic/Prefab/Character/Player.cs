@@ -591,8 +591,6 @@ public class Player : Character
             }
         }
 
-        BoxCollider2D bc2d = GetComponent<BoxCollider2D>();
-
         info.Age = getAttribute("年龄") as AttributeValue;
         info.Money = getAttribute("金钱") as AttributeValue;
 
@@ -1206,7 +1204,7 @@ public class Player : Character
 
     public void setActionUIState(ActionUIState state)
     {
-        bool isDrit = m_actionUIState != state;
+        bool isDirty = m_actionUIState != state;
 
         m_actionUIState = state;
 
@@ -1218,7 +1216,7 @@ public class Player : Character
         {
             actCanvas.gameObject.SetActive(true);
 
-            if (isDrit)
+            if (isDirty)
             {
                 _updateActionUI();
             }
@@ -1227,7 +1225,6 @@ public class Player : Character
 
     private void _updateActList()
     {
-        GameSceneManager sceneMag = GameWorldManager.instance.sceneManager;
         switch (m_actionUIState)
         {
             case ActionUIState.Goods:
@@ -1451,7 +1448,7 @@ public class Player : Character
 
         if (_checkMBTI(tbl.MBTI1))
         {
-            if (tbl.PlayerText1 != string.Empty && Func.ChancePass((float)SayChance, 100))
+            if (tbl.PlayerText1 != string.Empty && Func.ChancePass(SayChance, 100))
             {
                 say(tbl.PlayerText1, 5);
                 return true;
@@ -1459,7 +1456,7 @@ public class Player : Character
         }
         else if (_checkMBTI(tbl.MBTI2))
         {
-            if (tbl.PlayerText2 != string.Empty && Func.ChancePass((float)SayChance, 100))
+            if (tbl.PlayerText2 != string.Empty && Func.ChancePass(SayChance, 100))
             {
                 say(tbl.PlayerText2, 5);
                 return true;
@@ -1467,7 +1464,7 @@ public class Player : Character
         }
         else if (_checkMBTI(tbl.MBTI3))
         {
-            if (tbl.PlayerText3 != string.Empty && Func.ChancePass((float)SayChance, 100))
+            if (tbl.PlayerText3 != string.Empty && Func.ChancePass(SayChance, 100))
             {
                 say(tbl.PlayerText3, 5);
                 return true;
@@ -1475,7 +1472,7 @@ public class Player : Character
         }
         else if (_checkMBTI(tbl.MBTI4))
         {
-            if (tbl.PlayerText4 != string.Empty && Func.ChancePass((float)SayChance, 100))
+            if (tbl.PlayerText4 != string.Empty && Func.ChancePass(SayChance, 100))
             {
                 say(tbl.PlayerText4, 5);
                 return true;
@@ -1693,7 +1690,7 @@ public class Player : Character
             }
             case 11:
             {
-                _ConditionToAttributeFunciton((int)Value1, (int)Value2, (int)Value3, (int)Value4, (int)Value5, (int)Value6);
+                _ConditionToAttributeFunction((int)Value1, (int)Value2, (int)Value3, (int)Value4, (int)Value5, (int)Value6);
                 break;
             }
             default:
@@ -2113,7 +2110,7 @@ public class Player : Character
             good.durability += (float)ReviseValue;
         }
     }
-    private void _ConditionToAttributeFunciton(int ConID1, int Effect1, int ConID2, int Effect2, int ConID3, int Effect3)
+    private void _ConditionToAttributeFunction(int ConID1, int Effect1, int ConID2, int Effect2, int ConID3, int Effect3)
     {
         List<int> ConId = new List<int>();
         ConId.Add(ConID1);
@@ -2659,8 +2656,8 @@ public class Player : Character
             att.xml_save(xWriter);
         }
 
-        XmlSerializer aa = new XmlSerializer(subInfo.GetType());
-        aa.Serialize(xWriter, subInfo);
+        XmlSerializer serializer = new XmlSerializer(subInfo.GetType());
+        serializer.Serialize(xWriter, subInfo);
 
         skillManager.xml_save(xWriter);
 
@@ -2711,13 +2708,13 @@ public class Player : Character
             att.xml_load(xReader);
         }
 
-        XmlSerializer aa = new XmlSerializer(subInfo.GetType());
+        XmlSerializer serializer = new XmlSerializer(subInfo.GetType());
         do
         {
             xReader.Read();
         }
         while (xReader.NodeType != XmlNodeType.Element);
-        subInfo = aa.Deserialize(xReader) as CharacterSubData;
+        subInfo = serializer.Deserialize(xReader) as CharacterSubData;
 
         changeHome(subInfo.homeId);
         changeSchool(subInfo.schoolId);
@@ -3147,7 +3144,7 @@ public class Player : Character
         }
     }
 
-    private double CalcReveseValue(double PlayerValue, float ValueRevise, float ReviseMin, float ReviseMax, int RelatedType, float RelatedValue, float PercentMinMax, int Flag)
+    private double CalcReviseValue(double PlayerValue, float ValueRevise, float ReviseMin, float ReviseMax, int RelatedType, float RelatedValue, float PercentMinMax, int Flag)
     {
         double Parameter_Energy = 0;
 
@@ -3205,16 +3202,16 @@ public class Player : Character
     }
     public void reviseValue(AttributeValue att, float ValueRevise, float ReviseMin, float ReviseMax, int RelatedType, float RelatedValue, float PercentMinMax, int Flag)
     {
-        att.addValue(CalcReveseValue(att.value, ValueRevise, ReviseMin, ReviseMax, RelatedType, RelatedValue, PercentMinMax, Flag));
+        att.addValue(CalcReviseValue(att.value, ValueRevise, ReviseMin, ReviseMax, RelatedType, RelatedValue, PercentMinMax, Flag));
     }
     public void reviseGrade(AttributeGradeValue att, float ValueRevise, float ReviseMin, float ReviseMax, int RelatedType, float RelatedValue, float PercentMinMax, int Flag)
     {
-        att.addValue(CalcReveseValue(att.value, ValueRevise, ReviseMin, ReviseMax, RelatedType, RelatedValue, PercentMinMax, Flag));
+        att.addValue(CalcReviseValue(att.value, ValueRevise, ReviseMin, ReviseMax, RelatedType, RelatedValue, PercentMinMax, Flag));
     }
 
     public void reviseLevel(AttributeLevel att, int ValueRevise, float ReviseMin, float ReviseMax, int RelatedType, float RelatedValue, float PercentMinMax, int Flag)
     {
-        att.addExp((int)CalcReveseValue(att.value, ValueRevise, ReviseMin, ReviseMax, RelatedType, RelatedValue, PercentMinMax, Flag));
+        att.addExp((int)CalcReviseValue(att.value, ValueRevise, ReviseMin, ReviseMax, RelatedType, RelatedValue, PercentMinMax, Flag));
     }
     public void reviseValueArray(AttributeValueArray att, int Index1, float Value1, int Index2, float Value2, int Index3, float Value3)
     {
@@ -3380,7 +3377,7 @@ public class Player : Character
         AttributeGradeValue matbaptitude = getAttribute("数学资质") as AttributeGradeValue;
         AttributeGradeValue pbaptitude = getAttribute("编程资质") as AttributeGradeValue;
         AttributeGradeValue hbaptitude = getAttribute("手工资质") as AttributeGradeValue;
-        AttributeGradeValue survial = getAttribute("生命值") as AttributeGradeValue;
+        AttributeGradeValue survival = getAttribute("生命值") as AttributeGradeValue;
         AttributeGradeValue satiety = getAttribute("饱食度") as AttributeGradeValue;
         AttributeValue satietyCost = getAttribute("饱食度消耗") as AttributeValue;
         AttributeGradeValue sleep = getAttribute("睡眠值") as AttributeGradeValue;
@@ -3438,13 +3435,13 @@ public class Player : Character
         pbaptitude.value = Func.RandomAptitude();
         hbaptitude.value = Func.RandomAptitude();
 
-        survial.value = 10000;
+        survival.value = 10000;
         satiety.value = 500;
         satietyCost.value = 1;
         sleep.value = 1000;
         sleepCost.value = 1;
         clean.value = 1000;
-        cleanCost.value = 0.2000000029802322f;
+        cleanCost.value = 0.2f;
         happiness.value = 10000;
         amusement.value = 1000;
         amusementCost.value = 1;
@@ -3453,7 +3450,7 @@ public class Player : Character
         feelingCost.value = 1;
         feelingLockCost.set(false);
         sexuality.value = 1000;
-        sexualityCost.value = 0.2000000029802322f;
+        sexualityCost.value = 0.2f;
         sexualityLockCost.set(false);
 
         EI.value = Func.RandomNumberExclusiveZero(100);
